@@ -1,0 +1,76 @@
+using System;
+using Kingdee.BOS.Core.DynamicForm.PlugIn;
+using Kingdee.BOS.Core.Metadata.FormElement;
+using System.Windows.Forms;
+
+namespace midevel.GalreBex
+{
+    ///<summary>
+    ///金蝶K3 旗舰版4.2
+    ///</summary>
+    public class KingK3_Ultimate_42 : MideVel_Class
+    {
+        /// <summary>
+        /// The text before ClaseSplit is the label for this interface type, and the class name
+        /// follows the separator.
+        /// </summary>
+        public static string FinanceType = "金蝶K3 旗舰版4.2"+MideVelFcreate.ClaseSplit+"KingK3_Ultimate_42";
+
+        ///<summary>
+        ///导出接口文件
+        ///</summary>
+        ///<param name="dgv">数据集</param>
+        public override bool Export(DataGridView dgv)
+        {
+            // Each entry gives the column name, the .NET type name and a length, with an empty
+            // length for non-strings. This layout is used by ExportFile, and the names must match
+            // the grid columns from CreateGridView. The layout has 15 dimension groups and ends
+            // with fhandler and fexrttype.
+            clo = new string[,]{
+                                {"fdate","DateTime",""},{"ftransdate","DateTime",""},{"fperiod","Decimal",""},{"fgroup","String","10"},{"fnum","Decimal",""},
+                                {"fentryid","Decimal",""},{"fexp","String","80"},{"facctid","String","40"},{"fclsname1","String","80"},{"fobjid1","String","80"},
+                                {"fobjname1","String","80"},{"fclsname2","String","80"},{"fobjid2","String","80"},{"fobjname2","String","80"},{"fclsname3","String","80"},
+                                {"fobjid3","String","80"},{"fobjname3","String","80"},{"fclsname4","String","80"},{"fobjid4","String","80"},{"fobjname4","String","80"},
+                                {"fclsname5","String","80"},{"fobjid5","String","80"},{"fobjname5","String","80"},{"fclsname6","String","80"},{"fobjid6","String","80"},
+                                {"fobjname6","String","80"},{"fclsname7","String","80"},{"fobjid7","String","80"},{"fobjname7","String","80"},{"fclsname8","String","80"},
+                                {"fobjid8","String","80"},{"fobjname8","String","80"},{"fclsname9","String","80"},{"fobjid9","String","80"},{"fobjname9","String","80"},
+                                {"fclsname10","String","80"},{"fobjid10","String","80"},{"fobjname10","String","80"},{"fclsname11","String","80"},{"fobjid11","String","80"},
+                                {"fobjname11","String","80"},{"fclsname12","String","80"},{"fobjid12","String","80"},{"fobjname12","String","80"},{"fclsname13","String","80"},
+                                {"fobjid13","String","80"},{"fobjname13","String","80"},{"fclsname14","String","80"},{"fobjid14","String","80"},{"fobjname14","String","80"},
+                                {"fclsname15","String","80"},{"fobjid15","String","80"},{"fobjname15","String","80"},{"ftransid","String","80"},{"fcyid","String","80"},
+                                {"fexchrate","Decimal",""},{"fdc","String","1"},{"ffcyamt","Decimal",""},{"fqty","Decimal",""},{"fprice","Decimal",""},
+                                {"fdebit","Decimal",""},{"fcredit","Decimal",""},{"fsettlcode","String","80"},{"fsettleno","String","40"},{"fprepare","String","80"},{"fpay","String","80"},{"fcash","String","80"},
+                                {"fposter","String","80"},{"fchecker","String","80"},{"fattchment","Decimal",""},{"fposted","Decimal",""},{"fmodule","String","10"},
+                                {"fdeleted","Decimal",""},{"fserialno","Int32",""},{"funitname","String","80"},{"freference","String","80"},{"fcashflow","Int32",""},
+                                {"fhandler","String","5"},{"fexrttype","String","10"}
+                               };
+
+            // This returns true regardless of how ExportFile ends.
+            ExportFile(GetDgvToTable(dgv));
+            return true;
+        }
+        ///<summary>
+        ///创建DataGrid列
+        ///</summary>
+        ///<param name="dgv">数据集</param>
+        public override bool CreateGridView(ref DataGridView dgv)
+        {
+            // These names and their order must stay in step with clo in Export, because the grid
+            // feeds GetDgvToTable and then ExportFile.
+            string[] colsajj = {
+                                "fdate","ftransdate","fperiod","fgroup","fnum","fentryid","fexp","facctid","fclsname1","fobjid1",
+                                "fobjname1","fclsname2","fobjid2","fobjname2","fclsname3","fobjid3","fobjname3","fclsname4","fobjid4","fobjname4",
+                                "fclsname5","fobjid5","fobjname5","fclsname6","fobjid6","fobjname6","fclsname7","fobjid7","fobjname7","fclsname8",
+                                "fobjid8","fobjname8","fclsname9","fobjid9","fobjname9","fclsname10","fobjid10","fobjname10","fclsname11","fobjid11",
+                                "fobjname11","fclsname12","fobjid12","fobjname12","fclsname13","fobjid13","fobjname13","fclsname14","fobjid14","fobjname14",
+                                "fclsname15","fobjid15","fobjname15","ftransid","fcyid","fexchrate","fdc","ffcyamt","fqty","fprice",
+                                "fdebit","fcredit","fsettlcode","fsettleno","fprepare","fpay","fcash","fposter","fchecker","fattchment",
+                                "fposted","fmodule","fdeleted","fserialno","funitname","freference","fcashflow","fhandler","fexrttype"
+                               };
+            CreateDGVColumn(ref dgv, colsajj);
+            // This returns false, the same as every other implementation of CreateGridView shown
+            // here.
+            return false;
+        }
+    }
+}
