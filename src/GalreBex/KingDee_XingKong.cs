@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using ClassLibrary2;
 using Kingdee.BOS.WebApi.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

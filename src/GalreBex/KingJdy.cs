@@ -1,4 +1,3 @@
-using ClassLibrary2;
 using NPOI.HSSF.UserModel;
 using System;
 using System.Data;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Data;
-using Kingdee.BOS.Core.DynamicForm.PlugIn;
-using Kingdee.BOS.Core.Metadata.FormElement;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Excel;
 using System.IO;

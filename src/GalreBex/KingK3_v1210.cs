@@ -1,6 +1,4 @@
 using System;
-using Kingdee.BOS.Core.DynamicForm.PlugIn;
-using Kingdee.BOS.Core.Metadata.FormElement;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex

@@ -6,7 +6,7 @@ namespace midevel.GalreBex {
     /// Export layout for the K3 V14.2 edition. It has fifteen auxiliary class/id/name groups and
     /// ends with fhandler and fexrttype.
     /// </summary>
-    public class KingK3_v142 : GalbeDorlass {
+    public class KingK3_v142 : MideVel_Class {
 
         /// <summary>
         /// The text before '*' is the display name and the text after it is the class name. The

@@ -12,7 +12,7 @@ namespace midevel.GalreBex {
     /// K3 V15.0 does not use clo or ExportFile. It fills a fixed Excel template instead, adding
     /// account names and formatted auxiliary text.
     /// </summary>
-    public class KingK3_v150 : GalbeDorlass {
+    public class KingK3_v150 : MideVel_Class {
 
         /// <summary>
         /// The part before '*' must equal MideVelParm.InterfaceType. If it does not,

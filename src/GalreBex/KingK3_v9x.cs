@@ -6,7 +6,7 @@ namespace midevel.GalreBex {
     /// Layout for K3 V9.x. It has eight auxiliary groups and ends at fcashflow, with no fhandler or
     /// fexrttype.
     /// </summary>
-    public class KingK3_v9x : GalbeDorlass {
+    public class KingK3_v9x : MideVel_Class {
 
         public static string FinanceType = "金蝶K3 V9.x*KingK3_v9x";
 

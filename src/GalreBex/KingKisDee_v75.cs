@@ -4,7 +4,7 @@ namespace midevel.GalreBex {
     /// <summary>
     /// KIS Deluxe7.5
     /// </summary>
-    public class KingKisDee_v75 : GalbeDorlass {
+    public class KingKisDee_v75 : MideVel_Class {
 
         public static string FinanceType = "金蝶KIS标准版V7.5*KingKisDee_v75";
 

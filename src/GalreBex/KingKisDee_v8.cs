@@ -6,7 +6,7 @@ namespace midevel.GalreBex {
     /// Layout for KIS Standard V8.0. It has four auxiliary groups and short string lengths, such as
     /// 15 for facctid and 8 for most of the people fields.
     /// </summary>
-    public class KingKisDee_v8 : GalbeDorlass {
+    public class KingKisDee_v8 : MideVel_Class {
         public static string FinanceType = "金蝶KIS标准版V8.0*KingKisDee_v8";
 
         public override bool Export(DataGridView dgv) {

@@ -6,7 +6,7 @@ namespace midevel.GalreBex {
     /// Layout for KIS Mini V10.0. It differs from V8.0 in that ftransdate, fcashflow, funitname and
     /// freference come last.
     /// </summary>
-    public class KingKisMiNi_v100 : GalbeDorlass {
+    public class KingKisMiNi_v100 : MideVel_Class {
 
         public static string FinanceType = "金蝶KIS迷你版V10.0*KingKisMiNi_v100";
 

@@ -6,7 +6,7 @@ namespace midevel.GalreBex {
     /// Layout for KIS Professional V12.3. It matches K3 V14.2 except that it has no fexrttype
     /// column.
     /// </summary>
-    public class KingKisPro_v123 : GalbeDorlass {
+    public class KingKisPro_v123 : MideVel_Class {
         public static string FinanceType = "金蝶KIS专业版V12.3*KingKisPro_v123";
 
         public override bool Export(DataGridView dgv) {

@@ -9,7 +9,7 @@ namespace midevel.GalreBex
     /// Export class for KIS Professional V14.1. It copies the rows from GetDgvToTable into a typed
     /// table whose columns come from clo, and then writes that table out.
     /// </summary>
-    public class KingKisPro_v141 : GalbeDorlass
+    public class KingKisPro_v141 : MideVel_Class
     {
         public static string FinanceType = "金蝶KIS专业版版V14.1*KingKisPro_v141"; //定义系统、软件类型
         #region 金蝶KIS导出--KingKisPro_v141

@@ -9,7 +9,7 @@ namespace midevel.GalreBex
     /// Export class for KIS Professional V15.1. It builds a typed table from clo, fills one row for
     /// each source line, and puts up to three auxiliary items into the category slots by type.
     /// </summary>
-    public class KingKisPro_v151 : GalbeDorlass
+    public class KingKisPro_v151 : MideVel_Class
     {
         public static string FinanceType = "金蝶KIS专业版版V15.1*KingKisPro_v151";//定义系统、软件类型
         #region 金蝶KIS导出--KingKisPro_v151

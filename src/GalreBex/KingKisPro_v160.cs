@@ -9,7 +9,7 @@ namespace midevel.GalreBex
 	/// Writes the grid's voucher lines as a detail-ledger import file, one output row per input row
 	/// after a caption row.
 	/// </summary>
-	public class KingKisPro_v160 : GalbeDorlass
+	public class KingKisPro_v160 : MideVel_Class
 	{
 
 		public static string FinanceType = "金蝶KIS专业版V16.0*KingKisPro_v160";

@@ -9,7 +9,7 @@ namespace midevel.GalreBex
 	/// Writes voucher lines for the other edition, adding a per-voucher entry number and an item
 	/// string built from up to three auxiliary classes per line.
 	/// </summary>
-	internal class KingKis_Ultimate : GalbeDorlass
+	internal class KingKis_Ultimate : MideVel_Class
 	{
 
 		public static string FinanceType = "金蝶KIS旗舰版*KingKis_Ultimate";

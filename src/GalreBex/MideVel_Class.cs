@@ -344,7 +344,7 @@ namespace midevel.GalreBex
             ISheet sheet = workbook.CreateSheet(xlstablename);
 
             HSSFCellStyle stytitle = (HSSFCellStyle)workbook.CreateCellStyle(); //标题样式
-            stytitle.Alignment = HorizontalAlignment.CENTER; //水平方向居中
+            stytitle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center; //水平方向居中
 
             IFont font = workbook.CreateFont();
             // FontHeight is measured in twentieths of a point, so 260 gives 13 pt.
@@ -352,7 +352,7 @@ namespace midevel.GalreBex
             stytitle.SetFont(font);//标题样式中添加字体
 
             HSSFCellStyle stysubtitle = (HSSFCellStyle)workbook.CreateCellStyle(); //内容样式
-            stysubtitle.Alignment = HorizontalAlignment.CENTER; //水平方向居中
+            stysubtitle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center; //水平方向居中
 
             using (FileStream stream = new FileStream(sfile, FileMode.Create))
             {
@@ -435,7 +435,7 @@ namespace midevel.GalreBex
         public void WriteDbfFile(DataTable dt)
         {
             DbfFile _dbf = new DbfFile(Encoding.Default);
-            _dbf.Open(Path.Combine(MideVelParm.FilePath, MideVelParm.FileName + MideVelParm.FileType.ToLower()), FileMode.Create);
+            _dbf.Open(Path.Combine(MideVelParm.FilePath, MideVelParm.FileName + MideVelParm.FileType), FileMode.Create);
 
             #region 创建表头
             string headerValue = "";

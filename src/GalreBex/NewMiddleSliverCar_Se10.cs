@@ -7,7 +7,7 @@ namespace midevel.GalreBex
     /// <summary>
     /// 新中大银色快车
     /// </summary>
-    public class NewMiddleSliverCar_Se10 : GalbeDorlass
+    public class NewMiddleSliverCar_Se10 : MideVel_Class
     {
         /// <summary>
         /// The display name and class name are separated by an asterisk.

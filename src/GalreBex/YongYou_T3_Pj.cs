@@ -8,7 +8,7 @@ namespace midevel.GalreBex
     /// <summary>
     /// 用友T3财务通普及版
     /// </summary>
-    public class YongYou_T3_Pj : GalbeDorlass
+    public class YongYou_T3_Pj : MideVel_Class
     {
         /// <summary>
         /// The display name and class name are separated by an asterisk.

@@ -10,7 +10,7 @@ namespace midevel.GalreBex
     /// first data row holds Chinese captions for each column, and the rows after it hold the
     /// voucher lines.
     /// </summary>
-    public class YongYou_T3_Pj_New : GalbeDorlass
+    public class YongYou_T3_Pj_New : MideVel_Class
     {
         public static string FinanceType = "用友T3(新版)*YongYou_T3_Pj_New";//定义系统、软件类型
         public static string branchno = "";//接口文件是否要查分支机构代码

@@ -11,7 +11,7 @@ namespace midevel.GalreBex
     /// Exporter for the quoted comma-separated voucher file. Each grid row becomes one line under a
     /// single header line.
     /// </summary>
-    public class YongYou_T6:GalbeDorlass
+    public class YongYou_T6:MideVel_Class
     {
         //用友T6财务软件类型
         public static string FinanceType = "用友T6*YongYou_T6";

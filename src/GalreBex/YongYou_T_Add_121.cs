@@ -11,7 +11,7 @@ namespace midevel.GalreBex
     /// Exporter for the workbook format. It fills a template first and can fall back to a plain
     /// generated spreadsheet.
     /// </summary>
-    public class YongYou_T_Add_121 : GalbeDorlass
+    public class YongYou_T_Add_121 : MideVel_Class
     {
         //用友畅捷通T+12.1财务软件类型
         public static string FinanceType = "用友畅捷通T+12.1*YongYou_T_Add_121";

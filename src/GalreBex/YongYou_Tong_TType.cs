@@ -8,7 +8,7 @@ namespace midevel.GalreBex
     /// Export class for the YongYou Tong T series. It uses the same caption-row-plus-data layout as
     /// the T3 exporter, but with fewer columns.
     /// </summary>
-    public class YongYou_Tong_TType : GalbeDorlass
+    public class YongYou_Tong_TType : MideVel_Class
     {
         public static string FinanceType = "用友通T系列*YongYou_Tong_TType";//定义系统、软件类型
         public static string branchno = "";//接口文件是否要查分支机构代码

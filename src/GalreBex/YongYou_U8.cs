@@ -13,7 +13,7 @@ namespace midevel.GalreBex
     /// <summary>
     /// 用友U8
     /// </summary>
-    public class YongYou_U8 :GalbeDorlass
+    public class YongYou_U8 :MideVel_Class
     {
         /// <summary>
         /// The part before the asterisk is the display name and the part after it is the class

@@ -10,7 +10,7 @@ namespace midevel.GalreBex
     /// <summary>
     /// 用友V8
     /// </summary>
-    public class YongYou_V8 : GalbeDorlass
+    public class YongYou_V8 : MideVel_Class
     {
         /// <summary>
         /// The display name and class name are separated by an asterisk.

@@ -11,7 +11,7 @@ namespace midevel.GalreBex
     /// <summary>
     /// 金蝶K3cloud
     /// </summary>
-    public class KingK3Cloud : GalbeDorlass
+    public class KingK3Cloud : MideVel_Class
     {
         public static string FinanceType = "金蝶K3Cloud*KingK3Cloud";
 
