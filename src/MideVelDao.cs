@@ -371,7 +371,7 @@ namespace midevel
                         + " left join pos_item_cls c on c.item_clsno = d.item_clsno left join pos_supcust s on s.supcust_no = m.supcust_no"
                         + " left join pos_branch b on b.branch_no = m.branch_no left join pos_branch db on db.branch_no = m.d_branch_no"
                         + " where m.sheet_no = @no order by d.item_no", parms);
-                    FormatRates(dt, "in_tax_rate", "sale_tax_rate");
+                    dt = FormatRates(dt, "in_tax_rate", "sale_tax_rate");
                     break;
                 case "S":
                     dt = Sql(columns, ref err,
@@ -382,7 +382,7 @@ namespace midevel
                         + " from pos_sale s left join pos_branch b on b.branch_no = s.branch_no left join pos_item_cls c on c.item_clsno = s.item_clsno"
                         + " left join pos_supcust p on p.supcust_no = s.supcust_no"
                         + " where s.oper_date >= @from and s.oper_date < @to" + BranchFilter(branch, "s.branch_no") + " order by s.oper_date,s.branch_no,s.item_no", parms);
-                    FormatRates(dt, "item_pmrate_s", "item_smrate_s");
+                    dt = FormatRates(dt, "item_pmrate_s", "item_smrate_s");
                     break;
                 case "G":
                     dt = Sql(columns, ref err,
@@ -423,19 +423,18 @@ namespace midevel
         /// <summary>
         /// 税率（0.13）显示为 "13.00%"，与科目税率过滤条件一致
         /// </summary>
-        private static void FormatRates(DataTable dt, params string[] columns)
+        private static DataTable FormatRates(DataTable dt, params string[] columns)
         {
             DataTable copy = dt.Clone();
             foreach (string c in columns) copy.Columns[c].DataType = typeof(string);
             foreach (DataRow row in dt.Rows)
             {
-                DataRow nr = copy.Rows.Add(row.ItemArray.Select(v => v is DBNull ? (object)DBNull.Value : v.ToString()).ToArray());
-                foreach (string c in columns)
-                    nr[c] = Km_ConverHelper.StrToDecimal(row[c]).ToString("0.00%");
+                DataRow nr = copy.NewRow();
+                foreach (DataColumn col in dt.Columns)
+                    nr[col.ColumnName] = columns.Contains(col.ColumnName) ? (object)Km_ConverHelper.StrToDecimal(row[col]).ToString("0.00%") : row[col];
+                copy.Rows.Add(nr);
             }
-            dt.Clear();
-            foreach (string c in columns) dt.Columns[c].DataType = typeof(string);
-            foreach (DataRow row in copy.Rows) dt.ImportRow(row);
+            return copy;
         }
         #endregion
 

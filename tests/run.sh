@@ -2,6 +2,7 @@
 # Builds the program and its tests, then runs the tests under Mono inside Xvfb.
 set -euo pipefail
 cd "$(dirname "$0")/.."
+dotnet build stubs/SqlServerStandIn -c Release -nologo -v q
 dotnet build tests/MideVel.Tests -c Release -nologo -v q
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"

@@ -1,0 +1,47 @@
+-- Sample data for the SQL Server stand-in: POS records and sheets of 2026-12-01, and the finance settings
+-- (subjects, sheet settings) that the settings pages would otherwise enter.
+insert into pos_branch values ('01', '总店');
+insert into pos_branch values ('02', '东门店');
+insert into pos_department values ('01', '生鲜部');
+insert into pos_item_cls values ('01', '食品');
+insert into pos_item_cls values ('02', '日用品');
+insert into pos_supcust values ('S001', '华南食品公司', 'S');
+insert into pos_supcust values ('C001', '城西超市', 'C');
+insert into pos_payway values ('RMB', '人民币');
+insert into pos_payway values ('YHK', '银行卡');
+insert into pos_bank values ('B01', '工商银行');
+insert into pos_money values ('M01', '人民币存款');
+insert into pos_sheet_master values ('JH202612010001', 'JH', '2026-12-01 09:30:00', '01', '', 'S001', '01', '', '', '', 339.00);
+insert into pos_sheet_detail values ('JH202612010001', '100001', '01', 13.00, 0, 113.00, 113.00, 0.13, 0.13, 'Y');
+insert into pos_sheet_detail values ('JH202612010001', '100002', '02', 26.00, 0, 226.00, 226.00, 0.13, 0.13, 'Y');
+insert into pos_sheet_master values ('JH202612010002', 'JH', '2026-12-01 15:10:00', '02', '', 'S001', '01', '', '', '', 56.50);
+insert into pos_sheet_detail values ('JH202612010002', '100003', '01', 6.50, 0, 56.50, 56.50, 0.13, 0.13, 'Y');
+insert into pos_sheet_master values ('PA202612010001', 'PA', '2026-12-01 11:00:00', '01', '', 'S001', '01', 'YHK', 'B01', '', 500.00);
+insert into pos_sheet_detail values ('PA202612010001', '1', '', 0, 0, 0, 500.00, 0, 0, 'Y');
+insert into pos_sale values ('2026-12-01 10:05:00', '01', '100001', '01', '01', 'S001', 113.00, 80.00, 13.00, 9.20, 0.13, 0.13, 'Y', '', '');
+insert into pos_sale values ('2026-12-01 16:40:00', '01', '100002', '02', '01', 'S001', 226.00, 150.00, 26.00, 17.26, 0.13, 0.13, 'Y', '', '');
+insert into pos_payflow values ('2026-12-01 10:05:00', '01', 'RMB', 113.00);
+insert into pos_payflow values ('2026-12-01 16:40:00', '01', 'RMB', 226.00);
+
+insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('1001', '库存现金', '1', 1, '', 'P');
+insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('1002', '银行存款', '1', 1, '', 'N');
+insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('1405', '库存商品', '1', 1, '', 'N');
+insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('2202', '应付账款', '2', 1, '', 'N');
+insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('2221', '应交税费', '2', 1, '', 'N');
+insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('222101', '进项税额', '2', 2, '2221', 'T');
+insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('222102', '销项税额', '2', 2, '2221', 'S');
+insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('6001', '主营业务收入', '5', 1, '', 'N');
+insert into Finance_t_Sub_Tax (Subject_ID, TaxRate, is_select) values ('222101', '0.13', '1');
+insert into Finance_t_Sub_Tax (Subject_ID, TaxRate, is_select) values ('222102', '0.13', '1');
+insert into Finance_t_Sub_Pay (Subject_ID, pay_way, pay_name, is_select) values ('1001', 'RMB', '人民币', '1');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, other1) values ('JH', '记', '');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, other1) values ('PA', '付', '');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, other1) values ('ItemSale', '收', '');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('JH', 1, '1405', '借', 'C', 'W');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('JH', 2, '222101', '借', 'C', 'H');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('JH', 3, '2202', '贷', 'C', 'H');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('PA', 1, '2202', '借', 'D', 'H');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('PA', 2, '1002', '贷', 'D', 'H');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('ItemSale', 1, '1001', '借', 'D', 'H');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('ItemSale', 2, '6001', '贷', 'D', 'W');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('ItemSale', 3, '222102', '贷', 'D', 'H');

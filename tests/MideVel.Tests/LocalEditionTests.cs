@@ -1,0 +1,113 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using midevel;
+using Xunit;
+
+namespace MideVel.Tests
+{
+    /// <summary>The jobs of a local edition (PRO) on the SQL Server stand-in with the sample data of 2026-12-01.</summary>
+    public class LocalEditionTests : IDisposable
+    {
+        readonly StandIn sql = new StandIn();
+        readonly AppHost app;
+
+        public LocalEditionTests()
+        {
+            app = new AppHost(AppHost.Ini(sql.Port.ToString()));
+            Assert.Empty(app.Start());
+        }
+
+        public void Dispose() { app.Dispose(); sql.Dispose(); }
+
+        T C<T>(string name) where T : class { return app.Get<T>(name); }
+
+        /// <summary>Chooses the sheet type for 2026-12-01 as a user does: the dates, then the type.</summary>
+        void Choose(string sheetType)
+        {
+            var day = new DateTime(2026, 12, 1);
+            C<DateTimePicker>("dtp_from").Value = day;
+            C<DateTimePicker>("dtp_to").Value = day;
+            C<DateTimePicker>("dateTimePicker3").Value = day;
+            var sheet = C<ComboBox>("cbx_sheet");
+            sheet.SelectedValue = sheetType == "JH" ? "PA" : "JH";
+            sheet.SelectedValue = sheetType;
+        }
+
+        /// <summary>Clicks a button and waits until the window is enabled again after its worker thread.</summary>
+        System.Collections.Generic.List<string> Click(string button)
+        {
+            return Ui.Run(() =>
+            {
+                C<Button>(button).PerformClick();
+                AppHost.Pump(200);
+                var end = DateTime.Now.AddSeconds(30);
+                while (!C<Button>("btn_close").Enabled && DateTime.Now < end) AppHost.Pump(50);
+            });
+        }
+
+        string[] SheetList() { return C<DataGridView>("dgv_sheet").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["sheet_no"].Value.ToString()).ToArray(); }
+
+        DataGridViewRow[] Lines() { return C<DataGridView>("dgv_export").Rows.Cast<DataGridViewRow>().ToArray(); }
+
+        static decimal Amount(DataGridViewRow r, string col) { return Km_ConverHelper.StrToDecimal(r.Cells[col].Value); }
+
+        void AssertBalanced(decimal total)
+        {
+            var lines = Lines();
+            Assert.Contains("合计", lines.Last().Cells.Cast<DataGridViewCell>().Select(c => Convert.ToString(c.Value)));
+            var body = lines.Take(lines.Length - 1).ToArray();
+            Assert.Equal(total, body.Sum(r => Amount(r, "fdebit")));
+            Assert.Equal(total, body.Sum(r => Amount(r, "fcredit")));
+            Assert.Equal(total, Amount(lines.Last(), "fdebit"));
+        }
+
+        [Fact]
+        public void Sheet_list_of_a_type_and_day_and_select_all()
+        {
+            Choose("JH");
+            Assert.Equal(new[] { "JH202612010001", "JH202612010002" }, SheetList());
+            C<CheckBox>("cbx_all").Checked = true;
+            Assert.All(C<DataGridView>("dgv_sheet").Rows.Cast<DataGridViewRow>(), r => Assert.Equal("1", r.Cells["check_mk"].Value));
+        }
+
+        [Fact]
+        public void Query_convert_and_export_an_ordinary_sheet_type_records_the_sheets()
+        {
+            Choose("JH");
+            C<CheckBox>("cbx_all").Checked = true;
+            Click("btn_select");
+            Assert.Equal(3, C<DataGridView>("dgv_detail").Rows.Count);
+            Click("btn__tran");
+            AssertBalanced(395.50m);
+            Assert.Contains(Lines(), r => (string)r.Cells["facctid"].Value == "222101" && Amount(r, "fdebit") == 39.00m);
+
+            C<ComboBox>("cbx_datatype").SelectedItem = ".TXT";
+            var msgs = Click("btn__createfile");
+            Assert.Contains(msgs, m => m.Contains("接口文件生成成功"));
+            var file = Directory.GetFiles(Path.Combine(app.Dir, "ACDATA"), "*.TXT").Single();
+            Assert.Contains("JH202612010002", File.ReadAllText(file));
+            Assert.Equal(2, sql.Query("select sheet_no from Finance_t_Voucher").Rows.Count);
+            Assert.Empty(SheetList());
+        }
+
+        [Fact]
+        public void Payment_and_sales_types_convert_to_balanced_vouchers()
+        {
+            Choose("PA");
+            C<CheckBox>("cbx_all").Checked = true;
+            Click("btn_select");
+            Click("btn__tran");
+            AssertBalanced(500m);
+
+            Choose("ItemSale");
+            Click("btn_select");
+            Assert.True(C<DataGridView>("dgv_sale").Visible);
+            Assert.Equal(2, C<DataGridView>("dgv_sale").Rows.Count);
+            Click("btn__tran");
+            AssertBalanced(339m);
+        }
+    }
+}
