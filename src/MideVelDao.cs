@@ -215,8 +215,12 @@ namespace midevel
         public static DataTable GetBranchList(ref string err)
         {
             const string columns = "jxc_id,jxc_name";
-            if (IsWeb) return Web("%", "46", columns, ref err);
-            return Sql(columns, ref err, "select branch_no as jxc_id,branch_name as jxc_name from pos_branch order by branch_no");
+            DataTable dt = IsWeb ? Web("%", "46", columns, ref err)
+                : Sql(columns, ref err, "select branch_no as jxc_id,branch_name as jxc_name from pos_branch order by branch_no");
+            // 门店选择框显示 "[编码]名称"，主窗口从中取出编码和名称
+            foreach (DataRow row in dt.Rows)
+                row["jxc_name"] = "[" + row["jxc_id"].ToString().Trim() + "]" + row["jxc_name"].ToString().Trim();
+            return dt;
         }
 
         public static DataTable GetItemClasslList(ref string err)

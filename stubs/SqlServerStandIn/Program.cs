@@ -1,6 +1,7 @@
 // Stand-in for SQL Server: listens on 127.0.0.1 and speaks enough TDS for Mono's SqlClient, handing the SQL to
 // one SQLite database per database name in the data folder. Not the real server.
 //   dotnet SqlServerStandIn.dll --port 14330 --user U --password P --data DIR [--init DB=a.sql,b.sql]...
+// The --init scripts run only when that database does not exist yet.
 using System.Net;
 using System.Net.Sockets;
 
@@ -22,6 +23,8 @@ public static class Program
         foreach (string init in opts.GetValueOrDefault("--init") ?? new List<string>())
         {
             string db = init.Substring(0, init.IndexOf('='));
+            // Scripts build a new database only; an existing one keeps its data.
+            if (store.Exists(db)) continue;
             foreach (string file in init.Substring(db.Length + 1).Split(','))
                 store.RunScript(db, File.ReadAllText(file));
         }

@@ -28,9 +28,13 @@ public sealed class Store
         Directory.CreateDirectory(dir);
     }
 
+    string File(string database) => Path.Combine(dir, database.ToLowerInvariant() + ".db");
+
+    public bool Exists(string database) => System.IO.File.Exists(File(database));
+
     public SqliteConnection Open(string database)
     {
-        var conn = new SqliteConnection("Data Source=" + Path.Combine(dir, database.ToLowerInvariant() + ".db") + ";Default Timeout=30");
+        var conn = new SqliteConnection("Data Source=" + File(database) + ";Default Timeout=30");
         conn.Open();
         using var pragma = conn.CreateCommand();
         pragma.CommandText = "PRAGMA journal_mode=WAL; PRAGMA busy_timeout=30000;";

@@ -37,7 +37,7 @@ namespace MideVel.Tests
         }
 
         /// <summary>Clicks a button and waits until the window is enabled again after its worker thread.</summary>
-        System.Collections.Generic.List<string> Click(string button)
+        System.Collections.Generic.List<string> Click(string button, Action<Form> onDialog = null)
         {
             return Ui.Run(() =>
             {
@@ -45,7 +45,7 @@ namespace MideVel.Tests
                 AppHost.Pump(200);
                 var end = DateTime.Now.AddSeconds(30);
                 while (!C<Button>("btn_close").Enabled && DateTime.Now < end) AppHost.Pump(50);
-            });
+            }, onDialog);
         }
 
         string[] SheetList() { return C<DataGridView>("dgv_sheet").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["sheet_no"].Value.ToString()).ToArray(); }
@@ -91,6 +91,47 @@ namespace MideVel.Tests
             Assert.Contains("JH202612010002", File.ReadAllText(file));
             Assert.Equal(2, sql.Query("select sheet_no from Finance_t_Voucher").Rows.Count);
             Assert.Empty(SheetList());
+
+            string preview = null;
+            Click("btn_print", f => { preview = f.GetType().Name; f.Close(); });
+            Assert.Equal("PrintPreviewDialog", preview);
+            string[] listed = null;
+            Click("btn_Liulan", f => { listed = Ui.Field<ListView>(f, "lv_files").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); f.Close(); });
+            Assert.Equal(new[] { Path.GetFileName(file) }, listed);
+        }
+
+        [Fact]
+        public void Choosing_a_branch_limits_the_sheet_list()
+        {
+            Choose("JH");
+            Click("cb_selectbranch", f =>
+            {
+                var grid = Ui.Field<DataGridView>(f, "dgv_select");
+                foreach (DataGridViewRow r in grid.Rows) r.Cells["choose"].Value = (string)r.Cells["branch_no"].Value == "02" ? "1" : "0";
+                Ui.Field<Button>(f, "btnOK").PerformClick();
+            });
+            Assert.Equal("[02]东门店", C<TextBox>("tb_branchno").Text.Trim());
+            Assert.Equal("02", MideVelParm.SubBranch);
+            Assert.Equal(new[] { "JH202612010002" }, SheetList());
+        }
+
+        [Fact]
+        public void All_business_types_convert_in_one_run()
+        {
+            Choose("JH");
+            var msgs = Click("btn_transall");
+            Assert.Contains(msgs, m => m.Contains("所有业务类型"));
+            AssertBalanced(395.50m + 500m + 339m);
+        }
+
+        [Fact]
+        public void No_sheet_type_or_no_ticked_sheet_gives_the_program_message()
+        {
+            Choose("JH");
+            Click("btn_select");
+            Assert.Contains("单据信息没有数据！", Click("btn__tran"));
+            C<ComboBox>("cbx_sheet").SelectedIndex = -1;
+            Assert.Contains("请先选择单据类型！", Click("btn_select"));
         }
 
         [Fact]

@@ -6,23 +6,31 @@ using System.Windows.Forms;
 namespace MideVel.Tests
 {
     /// <summary>
-    /// Runs an action on this thread while a timer closes every message box it opens (under Mono a
-    /// MessageBox is a Form in Application.OpenForms) and records their texts.
+    /// Runs an action on this thread while a timer answers every message box it opens with its first button
+    /// (OK/Yes; under Mono a MessageBox is a Form in Application.OpenForms) and records their texts. Any other
+    /// dialog is handed once to onDialog, which must close it.
     /// </summary>
     public static class Ui
     {
-        public static List<string> Run(Action action, Func<Form, bool> closeAlso = null)
+        public static List<string> Run(Action action, Action<Form> onDialog = null)
         {
             var texts = new List<string>();
+            var seen = new HashSet<Form>();
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (f.GetType().Name == "MessageBoxForm" || (closeAlso != null && closeAlso(f)))
+                    if (f.GetType().Name == "MessageBoxForm")
                     {
-                        texts.Add(f.GetType().Name == "MessageBoxForm" ? MessageText(f) : f.Text);
-                        f.Close();
+                        if (!seen.Add(f)) continue;
+                        texts.Add(MessageText(f));
+                        var button = AllControls(f).OfType<Button>().OrderBy(b => b.Left).FirstOrDefault();
+                        if (button != null) button.PerformClick(); else f.Close();
+                    }
+                    else if (f.Modal && onDialog != null && seen.Add(f))
+                    {
+                        onDialog(f);
                     }
                 }
             };
@@ -30,6 +38,20 @@ namespace MideVel.Tests
             try { action(); }
             finally { timer.Stop(); timer.Dispose(); }
             return texts;
+        }
+
+        public static IEnumerable<Control> AllControls(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (var d in AllControls(child)) yield return d;
+            }
+        }
+
+        public static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
         }
 
         static string MessageText(Form f)
