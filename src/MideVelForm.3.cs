@@ -795,7 +795,7 @@ namespace midevel
                     {
                         if (Convert.ToString(dgv_export.Rows[i].Cells["fdc"].Value).Trim() == "D")
                         {
-                            if (Convert.ToString(dgv_export.Rows[i].Cells["fcredit"].Value).Trim() == "0")//-0.00的情况下与0相等
+                            if (Convert.ToString(dgv_export.Rows[i].Cells["fdebit"].Value).Trim() == "0")//-0.00的情况下与0相等
                             {
                                 dgv_export.Rows.RemoveAt(i);
                                 i--; continue;

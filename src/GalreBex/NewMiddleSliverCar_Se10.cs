@@ -51,7 +51,7 @@ namespace midevel.GalreBex
             tempstr = "";
             // This uses Today, so the time part is always 00:00:00.
             curren = System.DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss");
-            for (i = 0; i < dgv.Rows.Count; i++)
+            for (i = 0; i < dgv.Rows.Count - 1; i++)
             {
                 DataRow dr = temptable.NewRow();
                 dr["bz"] = "0";

@@ -109,6 +109,7 @@ namespace midevel.GalreBex
                         crcode = "";
                     }
                     temStr = temStr + "\"" + crcode + "\"" + ",";
+                    crcode = "";
 
                     temStr = temStr + ",";
                     // For sheet types SO, RI and PS the customer code is looked up; for all other

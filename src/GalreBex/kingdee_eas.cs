@@ -74,7 +74,7 @@ namespace midevel.GalreBex
             string strErr = "";
 
             //多分公司
-            if (MideVelParm.SubBranch == "*")
+            if (MideVelParm.SubBranch == "%")
             {
                 branchno = "000";
             }

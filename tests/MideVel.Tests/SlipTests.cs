@@ -1,0 +1,108 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using midevel;
+using midevel.GalreBex;
+using Xunit;
+
+namespace MideVel.Tests
+{
+    /// <summary>Slips of the conversion and the exporters that gave wrong output.</summary>
+    public class SlipTests
+    {
+        /// <summary>The voucher grid as the main window builds it, every cell filled, one line and the 合计 row.</summary>
+        static DataGridView Grid(MideVel_Class finance, params (string col, string value)[] line)
+        {
+            var dgv = new DataGridView { AllowUserToAddRows = false };
+            foreach (var c in new[] { "flow_no", "fperiod", "fgroup", "fnum", "fexp", "facctid", "fdebit", "fcredit", "project_type" })
+                dgv.Columns.Add(c, c);
+            finance.CreateGridView(ref dgv);
+            for (int r = 0; r < 2; r++)
+            {
+                int i = dgv.Rows.Add();
+                foreach (DataGridViewColumn c in dgv.Columns) dgv.Rows[i].Cells[c.Index].Value = r == 0 ? "" : null;
+            }
+            foreach (var (col, value) in line) dgv.Rows[0].Cells[col].Value = value;
+            dgv.Rows[1].Cells["flow_no"].Value = "合计";
+            return dgv;
+        }
+
+        [Fact]
+        public void Set_vouch_entry_drops_debit_lines_whose_debit_is_zero_and_keeps_the_others()
+        {
+            using (var app = new AppHost(AppHost.Ini("1")))
+            {
+                app.Start();
+                var dgv = app.Get<DataGridView>("dgv_export");
+                void Line(string flow, string debit, string credit)
+                {
+                    int i = dgv.Rows.Add();
+                    foreach (DataGridViewColumn c in dgv.Columns) dgv.Rows[i].Cells[c.Index].Value = "";
+                    var cells = dgv.Rows[i].Cells;
+                    cells["flow_no"].Value = flow; cells["fnum"].Value = "1"; cells["fdate"].Value = "2026-12-01"; cells["fdc"].Value = "D";
+                    cells["fdebit"].Value = debit; cells["fcredit"].Value = credit;
+                }
+                Line("1", "0", "0.00");
+                Line("2", "10.00", "0");
+                app.Form.Set_vouch_entry();
+                Assert.Equal(new[] { "2" }, dgv.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["flow_no"].Value));
+            }
+        }
+
+        [Fact]
+        public void Kingdee_eas_uses_company_000_when_all_branches_are_chosen()
+        {
+            MideVelParm.SubBranch = "%";
+            var finance = new KingDee_EAS();
+            var table = finance.GetDgvToTable(Grid(finance, ("fperiod", "12"), ("fgroup", "记"), ("fnum", "7"), ("fdebit", "1.00"), ("fcredit", "0")));
+            Assert.Equal("000", table.Rows[1]["fcompany"]);
+        }
+
+        [Fact]
+        public void YongYou_T3_Pj_New_captions_stay_on_their_columns()
+        {
+            var finance = new YongYou_T3_Pj_New();
+            var captions = finance.GetDgvToTable(Grid(finance)).Rows[0];
+            Assert.Equal("分录科目是否可修改", captions["flkm"]);
+            Assert.Equal("现金贷方", captions["xjdf"]);
+        }
+
+        [Fact]
+        public void NewMiddleSliverCar_exports_without_reading_the_total_row()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "midevel_se10_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            MideVelParm.InterfaceType = "新中大银色快车SE10.0";
+            MideVelParm.FilePath = dir + "\\"; MideVelParm.FileName = "se10"; MideVelParm.FileType = ".TXT";
+            var finance = new NewMiddleSliverCar_Se10();
+            var msgs = Ui.Run(() => finance.Export(Grid(finance, ("fnum", "7"), ("fexp", "采购入库单"), ("facctid", "1405"), ("fdebit", "300.00"), ("fcredit", "0.00"))));
+            Assert.Contains(msgs, m => m.Contains("接口文件生成成功"));
+            Assert.Contains("采购入库单", File.ReadAllText(Path.Combine(dir, "se10.TXT"), Encoding.Default));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void YongYou_2005_leaves_the_supplier_field_empty_after_a_project_code()
+        {
+            using (var sql = new StandIn())
+            {
+                MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
+                MideVelParm.SheetType = "JH"; MideVelParm.VoucherDate = "2026-12-01";
+                var dir = Path.Combine(Path.GetTempPath(), "midevel_2005_" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(dir);
+                MideVelParm.FilePath = dir + "\\"; MideVelParm.FileName = "uf2005"; MideVelParm.FileType = ".TXT";
+                var dt = new DataTable();
+                foreach (var c in "fgroup,fnum,fexp,facctid,fdebit,fcredit,fprepare,ftransid,fdate,fclsname1,fobjid1,fclsname2,fobjid2,fclsname3,fobjid3".Split(','))
+                    dt.Columns.Add(c);
+                dt.Rows.Add("记", "1", "采购入库单", "1405", "300.00", "0.00", "", "", "2026-12-01", "仓库", "01", "", "", "", "");
+                Ui.Run(() => new YongYou_2005().Interface_File_uf2005(dt));
+                var line = File.ReadAllLines(Path.Combine(dir, "uf2005.TXT"), Encoding.Default)[1];
+                Assert.EndsWith(",\"01\",,,,", line);
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
