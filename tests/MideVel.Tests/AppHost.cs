@@ -48,6 +48,39 @@ namespace MideVel.Tests
             return (T)typeof(MideVelForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
         }
 
+        /// <summary>Chooses the sheet type for 2026-12-01, the day of the sample data, as a user does: dates, then type.</summary>
+        public void Choose(string sheetType)
+        {
+            var day = new DateTime(2026, 12, 1);
+            Get<DateTimePicker>("dtp_from").Value = day;
+            Get<DateTimePicker>("dtp_to").Value = day;
+            Get<DateTimePicker>("dateTimePicker3").Value = day;
+            var sheet = Get<ComboBox>("cbx_sheet");
+            sheet.SelectedValue = sheetType == "JH" ? "PA" : "JH";
+            sheet.SelectedValue = sheetType;
+        }
+
+        /// <summary>Clicks a button and waits until the window is enabled again after its worker thread.</summary>
+        public System.Collections.Generic.List<string> Click(string button, Action<Form> onDialog = null)
+        {
+            return Ui.Run(() =>
+            {
+                Get<Button>(button).PerformClick();
+                Pump(200);
+                var end = DateTime.Now.AddSeconds(30);
+                while (!Get<Button>("btn_close").Enabled && DateTime.Now < end) Pump(50);
+            }, onDialog);
+        }
+
+        /// <summary>Ticks every sheet of the type on 2026-12-01, queries and converts them.</summary>
+        public void Convert(string sheetType)
+        {
+            Choose(sheetType);
+            Get<CheckBox>("cbx_all").Checked = true;
+            Click("btn_select");
+            Click("btn__tran");
+        }
+
         public void Dispose()
         {
             if (Form != null) { Form.Hide(); Form.Dispose(); }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Windows.Forms;
 using Xunit;
 
 namespace MideVel.Tests
@@ -16,25 +15,49 @@ namespace MideVel.Tests
             using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "用友U8")))
             {
                 app.Start();
-                var day = new DateTime(2026, 12, 1);
-                app.Get<DateTimePicker>("dtp_from").Value = day;
-                app.Get<DateTimePicker>("dtp_to").Value = day;
-                app.Get<DateTimePicker>("dateTimePicker3").Value = day;
-                app.Get<ComboBox>("cbx_sheet").SelectedValue = "PA";
-                app.Get<CheckBox>("cbx_all").Checked = true;
-                Ui.Run(() =>
-                {
-                    app.Get<Button>("btn_select").PerformClick();
-                    app.Get<Button>("btn__tran").PerformClick();
-                    var end = DateTime.Now.AddSeconds(30);
-                    do AppHost.Pump(100); while (!app.Get<Button>("btn_close").Enabled && DateTime.Now < end);
-                    app.Get<Button>("btn__createfile").PerformClick();
-                });
+                app.Convert("PA");
+                app.Click("btn__createfile");
                 var file = Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")).Single();
                 var lines = File.ReadAllLines(file, Encoding.Default);
                 Assert.StartsWith("\"凭证输出\",\"V800\"", lines[0]);
                 Assert.Contains(lines, l => l.StartsWith("\"2026-12-01\",\"付\",\"0001\"") && l.Contains("\"1002\"") && l.Contains(",500.00,"));
                 Assert.Single(sql.Query("select sheet_no from Finance_t_Voucher where sheet_no = 'PA202612010001'").Rows);
+            }
+        }
+
+        static string YongYouIni(int sqlPort, string financePort)
+        {
+            return AppHost.Ini(sqlPort.ToString(), "用友V8", "Conect_Yongy=YES\r\nSeverName_Yongy=127.0.0.1\r\nPort_Yongy=" + financePort
+                + "\r\nDatabase_Yongy=ufdata\r\nUid_Yongy=YOUR_DB_USER\r\nPassWord_Yongy=YOUR_DB_PASSWORD\r\n");
+        }
+
+        [Fact]
+        public void YongYou_V8_writes_the_voucher_lines_into_GL_accvouch()
+        {
+            using (var sql = new StandIn(" --init \"ufdata=" + Path.Combine(StandIn.Root, "stubs", "SqlServerStandIn", "yongyou.sql") + "\""))
+            using (var app = new AppHost(YongYouIni(sql.Port, sql.Port.ToString())))
+            {
+                app.Start();
+                app.Convert("PA");
+                Assert.Contains("接口成功保存到数据库！", app.Click("btn__createfile"));
+                var rows = sql.Query("select iperiod,csign,ino_id,inid,dbill_date,cdigest,ccode,md,mc from GL_accvouch order by inid", "ufdata");
+                Assert.Equal(2, rows.Rows.Count);
+                Assert.Equal(new object[] { 12L, "付", 1L, 1L, "2026-12-01", "供应商付款单--PA202612010001--01", "2202", 500.0, 0.0 }, rows.Rows[0].ItemArray);
+                Assert.Equal(new object[] { "1002", 0.0, 500.0 }, rows.Rows[1].ItemArray.Skip(6).ToArray());
+                Assert.Single(sql.Query("select sheet_no from Finance_t_Voucher").Rows);
+            }
+        }
+
+        [Fact]
+        public void YongYou_V8_with_the_finance_database_unreachable_shows_the_error_and_writes_nothing()
+        {
+            using (var sql = new StandIn(" --init \"ufdata=" + Path.Combine(StandIn.Root, "stubs", "SqlServerStandIn", "yongyou.sql") + "\""))
+            using (var app = new AppHost(YongYouIni(sql.Port, "1")))
+            {
+                app.Start();
+                app.Convert("PA");
+                Assert.Contains(app.Click("btn__createfile"), m => m.StartsWith("接口文件生成失败！") && m.Length > "接口文件生成失败！".Length);
+                Assert.Empty(sql.Query("select ccode from GL_accvouch", "ufdata").Rows);
             }
         }
     }

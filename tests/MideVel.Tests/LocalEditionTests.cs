@@ -24,29 +24,9 @@ namespace MideVel.Tests
 
         T C<T>(string name) where T : class { return app.Get<T>(name); }
 
-        /// <summary>Chooses the sheet type for 2026-12-01 as a user does: the dates, then the type.</summary>
-        void Choose(string sheetType)
-        {
-            var day = new DateTime(2026, 12, 1);
-            C<DateTimePicker>("dtp_from").Value = day;
-            C<DateTimePicker>("dtp_to").Value = day;
-            C<DateTimePicker>("dateTimePicker3").Value = day;
-            var sheet = C<ComboBox>("cbx_sheet");
-            sheet.SelectedValue = sheetType == "JH" ? "PA" : "JH";
-            sheet.SelectedValue = sheetType;
-        }
+        void Choose(string sheetType) { app.Choose(sheetType); }
 
-        /// <summary>Clicks a button and waits until the window is enabled again after its worker thread.</summary>
-        System.Collections.Generic.List<string> Click(string button, Action<Form> onDialog = null)
-        {
-            return Ui.Run(() =>
-            {
-                C<Button>(button).PerformClick();
-                AppHost.Pump(200);
-                var end = DateTime.Now.AddSeconds(30);
-                while (!C<Button>("btn_close").Enabled && DateTime.Now < end) AppHost.Pump(50);
-            }, onDialog);
-        }
+        System.Collections.Generic.List<string> Click(string button, Action<Form> onDialog = null) { return app.Click(button, onDialog); }
 
         string[] SheetList() { return C<DataGridView>("dgv_sheet").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["sheet_no"].Value.ToString()).ToArray(); }
 
