@@ -1254,6 +1254,7 @@ namespace midevel
                     if (type == "delconnet")
                     {
                         conlong.Close();
+                        ib_conn = false;
                     }
                     errormsg = "";
                 }

@@ -395,7 +395,6 @@ namespace midevel
 
 
                 SetNotEnable("timer");
-                autotrans = true;
                 btn_auto.Text = "停止定时转凭证";
                 timer1.Start();
             }

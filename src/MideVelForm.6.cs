@@ -46,6 +46,7 @@ namespace midevel
                 typeof(MideVelParm).GetProperty(key).SetValue(null, ini.ReadString("app_env", key, "").Trim(), null);
             if (MideVelParm.GroupBySubject == "") MideVelParm.GroupBySubject = "NO";
             if (MideVelParm.OneVoucherNum == "") MideVelParm.OneVoucherNum = "NO";
+            checkBox_auto.Checked = MideVelParm.AutoTran == "YES";
             MideVelParm.NextVoucherNum = Km_ConverHelper.StrToLong(ini.ReadString("app_env", "NextVoucherNum", "1"));
             MideVelParm.FNum = Km_ConverHelper.StrToInt(ini.ReadString("app_env", "FNum", "0"));
             MideVelParm.BSBaseIni = MideVelParm.FileDir + "\\" + ini.ReadString("app_env", "BSBaseIni", "BSBase.ini");
@@ -158,7 +159,7 @@ namespace midevel
         }
 
         /// <summary>
-        /// 取勾选单据的明细到 dt_sheettmp
+        /// 取勾选单据的明细到 dt_sheettmp；没有明细时返回 false（定时转凭证跳过该类型）
         /// </summary>
         private bool SearchSheetDetail()
         {
@@ -187,7 +188,7 @@ namespace midevel
             dgv_sale.Visible = false;
             dgv_detail.Visible = true;
             dgv_detail.DataSource = dt_sheettmp;
-            return true;
+            return dt_sheettmp.Rows.Count > 0;
         }
 
         /// <summary>
@@ -206,7 +207,7 @@ namespace midevel
             dgv_detail.Visible = false;
             dgv_sale.Visible = true;
             dgv_sale.DataSource = dt_saletmp;
-            return true;
+            return dt_saletmp.Rows.Count > 0;
         }
 
         private void cbx_sheet_SelectedIndexChanged(object sender, EventArgs e)
@@ -217,6 +218,17 @@ namespace midevel
             }
             MideVelParm.SheetType = cbx_sheet.SelectedValue.ToString().Trim();
             SearchSheet();
+        }
+
+        /// <summary>
+        /// 日期范围改变后重新列出单据（定时转凭证逐日改日期）
+        /// </summary>
+        private void dtp_ValueChanged(object sender, EventArgs e)
+        {
+            if (cbx_sheet.DataSource != null)
+            {
+                SearchSheet();
+            }
         }
 
         private void btn_select_Click(object sender, EventArgs e)

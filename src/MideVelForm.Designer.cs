@@ -91,12 +91,14 @@ namespace midevel
             this.dtp_from.Format = System.Windows.Forms.DateTimePickerFormat.Short;
             this.dtp_from.Location = new System.Drawing.Point(300, 20);
             this.dtp_from.Size = new System.Drawing.Size(120, 22);
+            this.dtp_from.ValueChanged += new System.EventHandler(this.dtp_ValueChanged);
             this.label3.Text = "到";
             this.label3.Location = new System.Drawing.Point(426, 24);
             this.label3.AutoSize = true;
             this.dtp_to.Format = System.Windows.Forms.DateTimePickerFormat.Short;
             this.dtp_to.Location = new System.Drawing.Point(448, 20);
             this.dtp_to.Size = new System.Drawing.Size(120, 22);
+            this.dtp_to.ValueChanged += new System.EventHandler(this.dtp_ValueChanged);
             this.cb_selectbranch.Text = "选择门店";
             this.cb_selectbranch.Location = new System.Drawing.Point(580, 18);
             this.cb_selectbranch.Size = new System.Drawing.Size(80, 26);
@@ -183,7 +185,7 @@ namespace midevel
             this.groupBox4.Location = new System.Drawing.Point(8, 340);
             this.groupBox4.Size = new System.Drawing.Size(700, 80);
             this.groupBox4.Controls.AddRange(new System.Windows.Forms.Control[] {
-                this.label5, this.dateTimePicker3, this.label6, this.nud_fperiod, this.btn__tran, this.btn_transall, this.btn_auto, this.label_autotips });
+                this.label5, this.dateTimePicker3, this.label6, this.nud_fperiod, this.btn__tran, this.btn_transall });
             this.label5.Text = "凭证日期";
             this.label5.Location = new System.Drawing.Point(10, 22);
             this.label5.AutoSize = true;
@@ -207,11 +209,12 @@ namespace midevel
             this.btn_transall.Size = new System.Drawing.Size(110, 28);
             this.btn_transall.Click += new System.EventHandler(this.btn_transall_Click);
             this.btn_auto.Text = "自动定时转凭证";
-            this.btn_auto.Location = new System.Drawing.Point(410, 43);
+            // 定时转凭证运行时各分组被锁定，停止按钮直接放在窗体上
+            this.btn_auto.Location = new System.Drawing.Point(8, 720);
             this.btn_auto.Size = new System.Drawing.Size(120, 28);
             this.btn_auto.Click += new System.EventHandler(this.btn_auto_Click);
             this.label_autotips.Text = "定时转凭证运行中";
-            this.label_autotips.Location = new System.Drawing.Point(540, 50);
+            this.label_autotips.Location = new System.Drawing.Point(140, 727);
             this.label_autotips.AutoSize = true;
             this.label_autotips.Visible = false;
             // 
@@ -304,7 +307,7 @@ namespace midevel
             // 
             this.ClientSize = new System.Drawing.Size(1196, 756);
             this.Controls.AddRange(new System.Windows.Forms.Control[] {
-                this.groupBox1, this.groupBox2, this.groupBox3, this.groupBox4, this.groupBox5, this.groupBox6, this.btn_set, this.btn_close });
+                this.groupBox1, this.groupBox2, this.groupBox3, this.groupBox4, this.groupBox5, this.groupBox6, this.btn_auto, this.label_autotips, this.btn_set, this.btn_close });
             this.Text = "财务接口";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Load += new System.EventHandler(this.MideVelForm_Load);

@@ -495,6 +495,7 @@ namespace midevel
 
 		private void checkBox_auto_CheckedChanged(object sender, EventArgs e)
 		{
+			MideVelParm.AutoTran = checkBox_auto.Checked ? "YES" : "NO";
 			if (checkBox_auto.Checked)
 			{
 				// When auto mode is on, the convert button is moved to x=1000. It is presumably

@@ -22,7 +22,9 @@ namespace MideVel.Tests
             Directory.CreateDirectory(Dir);
             File.WriteAllText(Path.Combine(Dir, "MideVel.ini"), ini, Encoding.GetEncoding("GB2312"));
             Environment.CurrentDirectory = Dir;
+            // Process-wide state that one program run keeps: the exporter and the long connection.
             MideVel_Factory.finance = null;
+            Km_SqlHelper.ib_conn = false;
         }
 
         public static string Ini(string port, string interfaceType = "金蝶K3 V10.x", string extra = "")

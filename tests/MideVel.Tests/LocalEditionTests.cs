@@ -73,7 +73,11 @@ namespace MideVel.Tests
             Assert.Empty(SheetList());
 
             string preview = null;
-            Click("btn_print", f => { preview = f.GetType().Name; f.Close(); });
+            // The preview is closed once its pages are drawn (the "Printing" status box has gone).
+            Click("btn_print", f =>
+            {
+                if (f is PrintPreviewDialog && !Application.OpenForms.Cast<Form>().Any(o => o.Text == "Printing")) { preview = f.GetType().Name; f.Close(); }
+            });
             Assert.Equal("PrintPreviewDialog", preview);
             string[] listed = null;
             Click("btn_Liulan", f => { listed = Ui.Field<ListView>(f, "lv_files").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); f.Close(); });

@@ -8,7 +8,7 @@ namespace MideVel.Tests
     /// <summary>
     /// Runs an action on this thread while a timer answers every message box it opens with its first button
     /// (OK/Yes; under Mono a MessageBox is a Form in Application.OpenForms) and records their texts. Any other
-    /// dialog is handed once to onDialog, which must close it.
+    /// modal dialog is handed to onDialog at each tick until it closes it.
     /// </summary>
     public static class Ui
     {
@@ -28,9 +28,10 @@ namespace MideVel.Tests
                         var button = AllControls(f).OfType<Button>().OrderBy(b => b.Left).FirstOrDefault();
                         if (button != null) button.PerformClick(); else f.Close();
                     }
-                    else if (f.Modal && onDialog != null && seen.Add(f))
+                    else if (f.Modal && onDialog != null && !seen.Contains(f))
                     {
                         onDialog(f);
+                        if (!f.Visible) seen.Add(f);
                     }
                 }
             };
