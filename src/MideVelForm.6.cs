@@ -80,15 +80,7 @@ namespace midevel
             int fileType = cbx_datatype.Items.IndexOf(MideVelParm.InterfaceFileType.ToUpper());
             cbx_datatype.SelectedIndex = fileType < 0 ? 0 : fileType;
 
-            MideVel_Class finance = MideVel_Factory.GetInstance(MideVelParm.InterfaceType);
-            if (finance != null)
-            {
-                finance.CreateGridView(ref dgv_export);
-                dt_export = new DataTable();
-                foreach (DataGridViewColumn col in dgv_export.Columns)
-                    dt_export.Columns.Add(col.Name, typeof(string));
-                dt_export.Columns.Add("numorder", typeof(int));
-            }
+            InitFinanceType();
 
             DataTable sheetTypes = MideVelDao.GetSheetTypeList(ref err);
             if (err != "")
@@ -103,6 +95,37 @@ namespace midevel
             cbx_sheet.DisplayMember = "description";
             cbx_sheet.ValueMember = "Sheet_id";
             cbx_sheet.DataSource = sheetTypes;
+        }
+
+        /// <summary>
+        /// 按财务软件类型建立凭证列和 dt_export（各列依表格顺序，最后是 numorder）
+        /// </summary>
+        private void InitFinanceType()
+        {
+            MideVel_Class finance = MideVel_Factory.GetInstance(MideVelParm.InterfaceType);
+            if (finance != null)
+            {
+                dgv_export.Rows.Clear();
+                finance.CreateGridView(ref dgv_export);
+                dt_export = new DataTable();
+                foreach (DataGridViewColumn col in dgv_export.Columns)
+                    dt_export.Columns.Add(col.Name, typeof(string));
+                dt_export.Columns.Add("numorder", typeof(int));
+            }
+        }
+
+        /// <summary>
+        /// 设置窗口关闭后重新载入单据类型和凭证列
+        /// </summary>
+        private void btn_set_Click(object sender, EventArgs e)
+        {
+            string err = "";
+            using (MideVelSetForm setForm = new MideVelSetForm())
+            {
+                setForm.ShowDialog();
+            }
+            InitFinanceType();
+            cbx_sheet.DataSource = MideVelDao.GetSheetTypeList(ref err);
         }
 
         private void SetProgressBar(int ipos)

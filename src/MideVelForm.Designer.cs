@@ -296,6 +296,7 @@ namespace midevel
             this.btn_set.Text = "设置";
             this.btn_set.Location = new System.Drawing.Point(1000, 720);
             this.btn_set.Size = new System.Drawing.Size(90, 28);
+            this.btn_set.Click += new System.EventHandler(this.btn_set_Click);
             this.btn_close.Text = "退出";
             this.btn_close.Location = new System.Drawing.Point(1098, 720);
             this.btn_close.Size = new System.Drawing.Size(90, 28);

@@ -752,7 +752,7 @@ namespace midevel
 							// causes no update.
 							if (drfilter[0]["jxc_name"].ToString().ToLower() != dtnew.Rows[n]["jxc_name"].ToString().ToLower())
 							{
-								DataRow[] drfilter2 = dtold.Select("jxc_id='" + dtnew.Rows[n]["jxc_id"].ToString() + "'");
+								DataRow[] drfilter2 = dtold.Select(filter);
 								rowindex = dtold.Rows.IndexOf(drfilter2[0]);
 								dtold.Rows[rowindex]["jxc_name"] = dtnew.Rows[n]["jxc_name"].ToString();
 								// An empty project_id defaults to the jxc_id.

@@ -331,7 +331,7 @@ namespace midevel
                                 // jxc_id.
                                 if (rows[0]["jxc_name"].ToString().ToLower() != dtAllProjs.Rows[i]["jxc_name"].ToString().ToLower())
                                 {
-                                    DataRow[] drAllow = myprojs.Select("jxc_id='" + dtAllProjs.Rows[i]["jxc_id"].ToString() + "'");
+                                    DataRow[] drAllow = myprojs.Select(strWhere);
                                     index = myprojs.Rows.IndexOf(drAllow[0]);
                                     myprojs.Rows[index]["jxc_name"] = dtAllProjs.Rows[i]["jxc_name"].ToString();
                                     myprojs.Rows[index]["project_id"] = dtAllProjs.Rows[i]["jxc_id"].ToString();
@@ -458,7 +458,7 @@ namespace midevel
         {
             MideVelSynFrom r = new MideVelSynFrom();
             r.ShowDialog();
-            bool b = (r.returns == "1");
+            if (r.returns == "1") RefreshData();
         }
 
     }

@@ -61,6 +61,7 @@ namespace midevel
                 // Link codes are compared as upper-case letters such as "P" or "T" throughout the
                 // form.
                 dtSubJect.Rows[i]["subject_about"] = dtSubJect.Rows[i]["subject_about"].ToString().ToUpper();
+                dtSubJect.Rows[i].AcceptChanges();
 
                 string Subject_Id = SqlText(dtSubJect.Rows[i]["Subject_Id"].ToString().Trim());
                 string Subject_About = dtSubJect.Rows[i]["subject_about"].ToString().ToUpper().Trim();
@@ -786,7 +787,7 @@ namespace midevel
             {
                 if (dgv_subject.RowCount > 0)
                 {
-                    if (dgv_subject.RowCount > rowIndex)
+                    if (dgv_subject.RowCount > rowIndex + 1)
                     {
                         ClikedRow = rowIndex;
                     }

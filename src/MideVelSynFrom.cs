@@ -146,7 +146,7 @@ namespace midevel
                                 // in other1 or other2 alone produces no SQL.
                                 if (dr[0]["jxc_name"].ToString().ToLower() != dtProject.Rows[i]["jxc_name"].ToString().ToLower())
                                 {
-                                    DataRow[] rows = dtTbProject.Select("jxc_id='" + dtProject.Rows[i]["jxc_id"].ToString() + "'");
+                                    DataRow[] rows = dtTbProject.Select(strWhere);
                                     index = dtTbProject.Rows.IndexOf(rows[0]);
                                     dtTbProject.Rows[index]["jxc_name"] = dtProject.Rows[i]["jxc_name"].ToString();
                                     dtTbProject.Rows[index]["project_id"] = dtProject.Rows[i]["jxc_id"].ToString();

@@ -16,6 +16,7 @@ namespace MideVel.Tests
         {
             var texts = new List<string>();
             var seen = new HashSet<Form>();
+            Form busy = null;
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
@@ -28,10 +29,15 @@ namespace MideVel.Tests
                         var button = AllControls(f).OfType<Button>().OrderBy(b => b.Left).FirstOrDefault();
                         if (button != null) button.PerformClick(); else f.Close();
                     }
-                    else if (f.Modal && onDialog != null && !seen.Contains(f))
+                    else if (f.Modal && f.TopLevel && onDialog != null && !seen.Contains(f) && busy == null)
                     {
-                        onDialog(f);
-                        if (!f.Visible) seen.Add(f);
+                        // Run outside this tick, so that message boxes the handler opens are answered too.
+                        busy = f;
+                        f.BeginInvoke(new Action(() =>
+                        {
+                            try { onDialog(f); }
+                            finally { if (!f.Visible) seen.Add(f); busy = null; }
+                        }));
                     }
                 }
             };
@@ -48,6 +54,12 @@ namespace MideVel.Tests
                 yield return child;
                 foreach (var d in AllControls(child)) yield return d;
             }
+        }
+
+        /// <summary>A mouse click on a button: its Click handlers run (PerformClick refuses buttons on embedded forms under Mono).</summary>
+        public static void Click(Button button)
+        {
+            typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
         }
 
         public static T Field<T>(object o, string name)

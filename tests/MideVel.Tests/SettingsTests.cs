@@ -1,0 +1,91 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using midevel;
+using Xunit;
+
+namespace MideVel.Tests
+{
+    /// <summary>The settings window that 设置 opens, on the SQL Server stand-in.</summary>
+    public class SettingsTests : IDisposable
+    {
+        readonly StandIn sql = new StandIn();
+        readonly AppHost app;
+
+        public SettingsTests()
+        {
+            app = new AppHost(AppHost.Ini(sql.Port.ToString()));
+            app.Start();
+        }
+
+        public void Dispose() { app.Dispose(); sql.Dispose(); }
+
+        /// <summary>Opens the settings window from 设置 and runs the steps on it; the last step must close it.</summary>
+        void Settings(params Action<MideVelSetForm>[] steps)
+        {
+            int step = 0;
+            Exception failed = null;
+            app.Click("btn_set", f =>
+            {
+                var set = f as MideVelSetForm;
+                if (set == null || step >= steps.Length) return;
+                try { steps[step++](set); }
+                catch (Exception e) { failed = e; set.Close(); }
+            });
+            if (failed != null) throw new Exception("settings step " + step + " failed", failed);
+            Assert.Equal(steps.Length, step);
+        }
+
+        static void Press(object page, string button) { Ui.Click(Ui.Field<Button>(page, button)); }
+
+        string ProjectName(string type, string id)
+        {
+            return (string)sql.Query("select jxc_name from Finance_t_Project where project_type = '" + type + "' and jxc_id = '" + id + "'").Rows[0][0];
+        }
+
+        [Fact]
+        public void Project_codes_are_listed_edited_saved_and_the_window_closes_from_the_page()
+        {
+            Settings(set =>
+            {
+                var grid = Ui.Field<DataGridView>(set.page1, "dgv_project");
+                var row = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["jxc_id"].Value == "02" && (string)r.Cells["project_type"].Value == "03");
+                Assert.Equal("东门店", row.Cells["jxc_name"].Value);
+                row.Cells["project_id"].Value = "B02";
+                Press(set.page1, "btnSave");
+                Press(set.page1, "btnClose");
+
+            });
+            Assert.Equal("B02", sql.Query("select project_id from Finance_t_Project where project_type = '03' and jxc_id = '02'").Rows[0][0]);
+        }
+
+        [Fact]
+        public void A_renamed_department_changes_its_own_record_not_the_branch_with_the_same_id()
+        {
+            sql.Query("insert into Finance_t_Project (jxc_id,jxc_name,project_type,project_id) values ('01','总店','03','01'); insert into Finance_t_Project (jxc_id,jxc_name,project_type,project_id) values ('01','生鲜部','04','D01')");
+            sql.Query("update pos_department set dept_name = '熟食部' where dept_no = '01'");
+            Settings(set => Press(set.page1, "btnClose"));
+            Assert.Equal("总店", ProjectName("03", "01"));
+            Assert.Equal("熟食部", ProjectName("04", "01"));
+        }
+
+        [Fact]
+        public void Archive_sync_adds_new_pos_records_and_the_page_shows_them()
+        {
+            Settings(set =>
+            {
+                sql.Query("insert into pos_branch values ('03', '西门店')");
+                Press(set.page1, "btn_syn");
+                var end = DateTime.Now.AddSeconds(20);
+                while (Application.OpenForms.OfType<Form>().Any(f => f.GetType().Name == "MideVelSynFrom") && DateTime.Now < end) AppHost.Pump(50);
+            }, set =>
+            {
+                var grid = Ui.Field<DataGridView>(set.page1, "dgv_project");
+                Assert.Contains(grid.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["jxc_name"].Value == "西门店");
+                Press(set.page1, "btnClose");
+            });
+            Assert.Equal("西门店", ProjectName("03", "03"));
+        }
+    }
+}
