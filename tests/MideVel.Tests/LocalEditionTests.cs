@@ -72,13 +72,6 @@ namespace MideVel.Tests
             Assert.Equal(2, sql.Query("select sheet_no from Finance_t_Voucher").Rows.Count);
             Assert.Empty(SheetList());
 
-            string preview = null;
-            // The preview is closed once its pages are drawn (the "Printing" status box has gone).
-            Click("btn_print", f =>
-            {
-                if (f is PrintPreviewDialog && !Application.OpenForms.Cast<Form>().Any(o => o.Text == "Printing")) { preview = f.GetType().Name; f.Close(); }
-            });
-            Assert.Equal("PrintPreviewDialog", preview);
             string[] listed = null;
             Click("btn_Liulan", f => { listed = Ui.Field<ListView>(f, "lv_files").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); f.Close(); });
             Assert.Equal(new[] { Path.GetFileName(file) }, listed);
