@@ -92,9 +92,7 @@ namespace midevel.GalreBex {
                 #endregion
                 //创建界面交互组件
                 Excel.Application excelApp = null;
-                // Excel is started from its COM class id instead of through a typed reference to
-                // the interop class.
-                excelApp = (Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+                excelApp = new Microsoft.Office.Interop.Excel.Application();
                 excelApp.Visible = false;
                 excelApp.DisplayAlerts = false; //消息提示关闭，在重写文件的时候如果有存在文件 会出现 要不要重写的提示
                 excelApp.AlertBeforeOverwriting = false;

@@ -124,8 +124,7 @@ namespace midevel.GalreBex
                 Excel.Application app = null;
 
                 //创建EXCEL对象
-                app = (Excel.Application)Activator.CreateInstance
-                    (System.Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+                app = new Microsoft.Office.Interop.Excel.Application();
 
                 app.Visible = false;
                 app.DisplayAlerts = false;

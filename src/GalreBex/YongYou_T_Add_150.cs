@@ -153,7 +153,7 @@ namespace midevel.GalreBex
 
                 Excel.Application objExp = null;
 
-                objExp = (Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+                objExp = new Microsoft.Office.Interop.Excel.Application();
                 objExp.Visible = false;
                 objExp.DisplayAlerts = false;
                 objExp.AlertBeforeOverwriting = false;

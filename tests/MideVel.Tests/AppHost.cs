@@ -21,6 +21,9 @@ namespace MideVel.Tests
         {
             Directory.CreateDirectory(Dir);
             File.WriteAllText(Path.Combine(Dir, "MideVel.ini"), ini, Encoding.GetEncoding("GB2312"));
+            // The Excel templates the program ships beside MideVel.exe.
+            foreach (var template in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.xls"))
+                File.Copy(template, Path.Combine(Dir, Path.GetFileName(template)));
             Environment.CurrentDirectory = Dir;
             // Process-wide state that one program run keeps: the exporter and the long connection.
             MideVel_Factory.finance = null;

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using midevel;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using Xunit;
+
+namespace MideVel.Tests
+{
+    /// <summary>The exporters that fill an Excel template, through the Excel stand-in of stubs/.</summary>
+    public class ExcelTemplateTests
+    {
+        [Theory]
+        [InlineData("金蝶云专业版V16.0", "page1", 1, false)]
+        [InlineData("金蝶EAS 8.2.0", "凭证", 1, false)]
+        [InlineData("金蝶K3Cloud_V6.0使用", "凭证#单据头(FBillHead)", 2, true)]
+        [InlineData("金蝶K3_V15.0", "page1", 1, false)]
+        [InlineData("用友畅捷通T+12.1", "凭证导入导出", 1, true)]
+        [InlineData("用友畅捷通T+15.0", "凭证导入导出", 1, true)]
+        public void Converted_voucher_fills_the_template(string financeType, string sheetName, int headerRows, bool advancesNumber)
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), financeType, "InterfaceFileType=.XLS\r\n")))
+            {
+                app.Start();
+                app.Convert("PA");
+                var msgs = app.Click("btn__createfile");
+                Assert.Contains(msgs, m => m.Contains("成功"));
+                var file = Directory.GetFiles(Path.Combine(app.Dir, "ACDATA"), "*.xls").Single();
+                using (var fs = File.OpenRead(file))
+                {
+                    var sheet = new HSSFWorkbook(fs).GetSheet(sheetName);
+                    var cells = Enumerable.Range(headerRows, sheet.LastRowNum - headerRows + 1).Select(sheet.GetRow).Where(r => r != null)
+                        .SelectMany(r => r.Cells).Select(c => c.CellType == CellType.Numeric ? c.NumericCellValue.ToString() : c.StringCellValue).ToList();
+                    Assert.Contains("1002", cells);
+                    Assert.Contains(cells, c => Km_ConverHelper.StrToDecimal(c) == 500m);
+                }
+                Assert.Equal(advancesNumber ? "2" : "1", new MideVelIniFile(Path.Combine(app.Dir, "MideVel.ini")).ReadString("app_env", "NextVoucherNum", ""));
+            }
+        }
+
+        [Fact]
+        public void Tplus_without_its_template_still_exports_the_voucher_table()
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "用友畅捷通T+12.1", "InterfaceFileType=.XLS\r\n")))
+            {
+                File.Delete(Path.Combine(app.Dir, "凭证导入导出.xls"));
+                app.Start();
+                app.Convert("PA");
+                Assert.Contains(app.Click("btn__createfile"), m => m.Contains("凭证信息写入模版失败"));
+                Assert.Single(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")), f => f.EndsWith(".XLS", StringComparison.OrdinalIgnoreCase));
+                Assert.Equal("2", new MideVelIniFile(Path.Combine(app.Dir, "MideVel.ini")).ReadString("app_env", "NextVoucherNum", ""));
+            }
+        }
+    }
+}
