@@ -79,6 +79,8 @@ namespace midevel
             nud_fperiod.Value = today.Month;
             int fileType = cbx_datatype.Items.IndexOf(MideVelParm.InterfaceFileType.ToUpper());
             cbx_datatype.SelectedIndex = fileType < 0 ? 0 : fileType;
+            // 金蝶云登录设置按钮，按导出提示中的名称显示
+            if (MideVelParm.InterfaceType == "金蝶K3Cloud") btn_kee.Text = "金蝶K3Cloud设置";
 
             InitFinanceType();
 
@@ -126,6 +128,14 @@ namespace midevel
             }
             InitFinanceType();
             cbx_sheet.DataSource = MideVelDao.GetSheetTypeList(ref err);
+        }
+
+        private void btn_kee_Click(object sender, EventArgs e)
+        {
+            using (MideVelKeeForm keeForm = new MideVelKeeForm())
+            {
+                keeForm.ShowDialog();
+            }
         }
 
         private void SetProgressBar(int ipos)

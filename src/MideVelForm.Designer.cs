@@ -56,6 +56,7 @@ namespace midevel
             this.progressBar2 = new System.Windows.Forms.ProgressBar();
             this.btn_set = new System.Windows.Forms.Button();
             this.btn_close = new System.Windows.Forms.Button();
+            this.btn_kee = new System.Windows.Forms.Button();
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.label1 = new System.Windows.Forms.Label();
             this.label2 = new System.Windows.Forms.Label();
@@ -297,6 +298,10 @@ namespace midevel
             this.btn_set.Location = new System.Drawing.Point(1000, 720);
             this.btn_set.Size = new System.Drawing.Size(90, 28);
             this.btn_set.Click += new System.EventHandler(this.btn_set_Click);
+            this.btn_kee.Text = "金蝶云星空设置";
+            this.btn_kee.Location = new System.Drawing.Point(870, 720);
+            this.btn_kee.Size = new System.Drawing.Size(122, 28);
+            this.btn_kee.Click += new System.EventHandler(this.btn_kee_Click);
             this.btn_close.Text = "退出";
             this.btn_close.Location = new System.Drawing.Point(1098, 720);
             this.btn_close.Size = new System.Drawing.Size(90, 28);
@@ -308,7 +313,7 @@ namespace midevel
             // 
             this.ClientSize = new System.Drawing.Size(1196, 756);
             this.Controls.AddRange(new System.Windows.Forms.Control[] {
-                this.groupBox1, this.groupBox2, this.groupBox3, this.groupBox4, this.groupBox5, this.groupBox6, this.btn_auto, this.label_autotips, this.btn_set, this.btn_close });
+                this.groupBox1, this.groupBox2, this.groupBox3, this.groupBox4, this.groupBox5, this.groupBox6, this.btn_auto, this.label_autotips, this.btn_kee, this.btn_set, this.btn_close });
             this.Text = "财务接口";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Load += new System.EventHandler(this.MideVelForm_Load);
@@ -370,6 +375,7 @@ namespace midevel
         private System.Windows.Forms.ProgressBar progressBar2;
         private System.Windows.Forms.Button btn_set;
         private System.Windows.Forms.Button btn_close;
+        private System.Windows.Forms.Button btn_kee;
         private System.Windows.Forms.Timer timer1;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Label label2;

@@ -2,6 +2,7 @@
 // one SQLite database per database name in the data folder. Not the real server.
 //   dotnet SqlServerStandIn.dll --port 14330 --user U --password P --data DIR [--init DB=a.sql,b.sql]...
 // The --init scripts run only when that database does not exist yet.
+//   [--kee PORT --kee-account DBID:USER:PASSWORD:BOOK] also serves the Kingdee cloud Web API stand-in on PORT.
 using System.Net;
 using System.Net.Sockets;
 
@@ -28,6 +29,8 @@ public static class Program
             foreach (string file in init.Substring(db.Length + 1).Split(','))
                 store.RunScript(db, File.ReadAllText(file));
         }
+        if (opts.ContainsKey("--kee"))
+            new KingdeeServer(int.Parse(Opt("--kee", "")), Opt("--kee-account", ""), store);
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         Console.WriteLine("SQL Server stand-in listening on 127.0.0.1:" + port);
