@@ -287,7 +287,8 @@ namespace midevel
                 if (rtn != 0)
                 {
                     returns = "1";
-                    this.Close();
+                    // The window is closed on its own thread, as SetProgressBar does with Invoke.
+                    this.Invoke(new Action(this.Close));
                 }
             }) { IsBackground = true }.Start();
         }
