@@ -37,3 +37,9 @@ insert into Finance_t_VoucherWord (voucher_word, Project_Word, word_name, sequen
 insert into Finance_t_VoucherWord (voucher_word, Project_Word, word_name, sequence) values ('收', '收', '收款凭证', 2);
 insert into Finance_t_VoucherWord (voucher_word, Project_Word, word_name, sequence) values ('付', '付', '付款凭证', 3);
 insert into Finance_t_VoucherWord (voucher_word, Project_Word, word_name, sequence) values ('转', '转', '转账凭证', 4);
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('JH', '记', 'N', '');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('RT', '记', 'N', '');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('PF', '记', 'N', '');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('DB', '记', 'N', '');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('PA', '记', 'N', '');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('ItemSale', '记', 'N', '');

@@ -34,9 +34,8 @@ insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_l
 insert into Finance_t_Sub_Tax (Subject_ID, TaxRate, is_select) values ('222101', '0.13', '1');
 insert into Finance_t_Sub_Tax (Subject_ID, TaxRate, is_select) values ('222102', '0.13', '1');
 insert into Finance_t_Sub_Pay (Subject_ID, pay_way, pay_name, is_select) values ('1001', 'RMB', '人民币', '1');
-insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, other1) values ('JH', '记', '');
-insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, other1) values ('PA', '付', '');
-insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, other1) values ('ItemSale', '收', '');
+update Finance_t_Sheet_BaseConfig set Voucher_Word = '付' where Sheet_ID = 'PA';
+update Finance_t_Sheet_BaseConfig set Voucher_Word = '收' where Sheet_ID = 'ItemSale';
 insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('JH', 1, '1405', '借', 'C', 'W');
 insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('JH', 2, '222101', '借', 'C', 'H');
 insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('JH', 3, '2202', '贷', 'C', 'H');

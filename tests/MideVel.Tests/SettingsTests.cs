@@ -87,5 +87,27 @@ namespace MideVel.Tests
             });
             Assert.Equal("西门店", ProjectName("03", "03"));
         }
+
+        [Fact]
+        public void Sheet_settings_saved_on_the_sheet_page_drive_the_conversion()
+        {
+            Settings(set =>
+            {
+                var tabs = (TabControl)set.Controls[0];
+                tabs.SelectedIndex = 2;
+                var tree = Ui.Field<TreeView>(set.page3, "tv_sheet");
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Name == "JH");
+                Ui.Field<ComboBox>(set.page3, "cBox_voucher_word").SelectedValue = "转";
+                var lines = Ui.Field<DataTable>(set.page3, "dtSheetDetail");
+                lines.Select("Subject_Id = '2202'")[0]["Subject_Id"] = "1002";
+                Press(set.page3, "btnSave");
+                Press(set.page3, "btnClose");
+            });
+            Assert.Equal("转", sql.Query("select Voucher_Word from Finance_t_Sheet_BaseConfig where Sheet_ID = 'JH'").Rows[0][0]);
+            app.Convert("JH");
+            var rows = app.Get<DataGridView>("dgv_export").Rows.Cast<DataGridViewRow>().Where(r => Convert.ToString(r.Cells["flow_no"].Value) != "合计").ToList();
+            Assert.All(rows, r => Assert.Equal("转", r.Cells["fgroup"].Value));
+            Assert.Contains(rows, r => (string)r.Cells["facctid"].Value == "1002" && Km_ConverHelper.StrToDecimal(r.Cells["fcredit"].Value) == 339m);
+        }
     }
 }
