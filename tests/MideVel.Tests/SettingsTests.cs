@@ -22,11 +22,11 @@ namespace MideVel.Tests
         public void Dispose() { app.Dispose(); sql.Dispose(); }
 
         /// <summary>Opens the settings window from 设置 and runs the steps on it; the last step must close it.</summary>
-        void Settings(params Action<MideVelSetForm>[] steps)
+        System.Collections.Generic.List<string> Settings(params Action<MideVelSetForm>[] steps)
         {
             int step = 0;
             Exception failed = null;
-            app.Click("btn_set", f =>
+            var msgs = app.Click("btn_set", f =>
             {
                 var set = f as MideVelSetForm;
                 if (set == null || step >= steps.Length) return;
@@ -35,6 +35,7 @@ namespace MideVel.Tests
             });
             if (failed != null) throw new Exception("settings step " + step + " failed", failed);
             Assert.Equal(steps.Length, step);
+            return msgs;
         }
 
         static void Press(object page, string button) { Ui.Click(Ui.Field<Button>(page, button)); }
@@ -108,6 +109,42 @@ namespace MideVel.Tests
             var rows = app.Get<DataGridView>("dgv_export").Rows.Cast<DataGridViewRow>().Where(r => Convert.ToString(r.Cells["flow_no"].Value) != "合计").ToList();
             Assert.All(rows, r => Assert.Equal("转", r.Cells["fgroup"].Value));
             Assert.Contains(rows, r => (string)r.Cells["facctid"].Value == "1002" && Km_ConverHelper.StrToDecimal(r.Cells["fcredit"].Value) == 339m);
+        }
+
+        [Fact]
+        public void Subjects_are_added_saved_and_deleted_and_the_refusals_show()
+        {
+            var msgs = Settings(set =>
+            {
+                ((TabControl)set.Controls[0]).SelectedIndex = 1;
+                var grid = Ui.Field<DataGridView>(set.page2, "dgv_subject");
+                void Select(string id)
+                {
+                    grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == id).Cells[0];
+                }
+                Select("2221"); Press(set.page2, "btnDelete");
+                Select("1405"); Press(set.page2, "btnDelete");
+                {
+                    Press(set.page2, "btnAdd");
+                    var row = grid.Rows[grid.RowCount - 1];
+                    row.Cells["subject_id"].Value = "222103";
+                    row.Cells["subject_name"].Value = "未交增值税";
+                    row.Cells["subject_type"].Value = "2";
+                    row.Cells["subject_level"].Value = "2";
+                    row.Cells["subject_parentid"].Value = "2221";
+                    Press(set.page2, "btnSave");
+                }
+                // Deleting the last row of the list: the row goes, and the selection stays inside the list.
+                Select("222103"); Press(set.page2, "btnDelete");
+                Assert.DoesNotContain(grid.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["subject_id"].Value == "222103");
+                Press(set.page2, "btnClose");
+            });
+            Assert.Equal(new[] { "该科目存在有子科目，不允许删除！", "该科目在单据设置中已被引用，不允许删除！", "保存成功！", "请确认是否删除当前选中行的数据？" },
+                msgs.Take(4).ToArray());
+            Assert.Equal("2221", sql.Query("select subject_parentid from Finance_t_Subject where subject_id = '222103'").Rows[0][0]);
+            // Saving one subject leaves the links of the others as they were.
+            Assert.Single(sql.Query("select TaxRate from Finance_t_Sub_Tax where Subject_ID = '222101' and is_select = '1'").Rows);
+            Assert.Single(sql.Query("select pay_way from Finance_t_Sub_Pay where Subject_ID = '1001' and is_select = '1'").Rows);
         }
     }
 }

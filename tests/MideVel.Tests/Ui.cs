@@ -26,7 +26,9 @@ namespace MideVel.Tests
                     {
                         if (!seen.Add(f)) continue;
                         texts.Add(MessageText(f));
-                        var button = AllControls(f).OfType<Button>().OrderBy(b => b.Left).FirstOrDefault();
+                        var buttons = AllControls(f).OfType<Button>().OrderBy(b => b.Left).ToList();
+                        var button = buttons.FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.DialogResult == DialogResult.Yes
+                            || new[] { "OK", "Yes", "&Yes" }.Contains(b.Text)) ?? buttons.FirstOrDefault();
                         if (button != null) button.PerformClick(); else f.Close();
                     }
                     else if (f.Modal && f.TopLevel && onDialog != null && !seen.Contains(f) && busy == null)
