@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Windows.Forms;
 using midevel;
 using Xunit;
@@ -12,16 +10,7 @@ namespace MideVel.Tests
     /// <summary>The Kingdee cloud login dialog and posts, against the Kingdee server stand-in of stubs/.</summary>
     public class KingdeeTests : IDisposable
     {
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
-        readonly int keePort = FreePort();
+        readonly int keePort = StandIn.FreePort();
         readonly StandIn sql;
         AppHost app;
 

@@ -29,7 +29,7 @@ namespace MideVel.Tests
             if (!process.StandardOutput.ReadLine().Contains("listening")) throw new InvalidOperationException("stand-in did not start");
         }
 
-        static int FreePort()
+        public static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
