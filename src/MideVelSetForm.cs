@@ -10,9 +10,9 @@ namespace midevel
     public class MideVelSetForm : Form
     {
         private TabControl tabControl1;
-        public MideVelSetForm_Page1 page1;
-        public MideVelSetForm_Page2 page2;
-        public MideVelSetForm_Page3 page3;
+        private MideVelSetForm_Page1 page1;
+        private MideVelSetForm_Page2 page2;
+        private MideVelSetForm_Page3 page3;
 
         public MideVelSetForm()
         {

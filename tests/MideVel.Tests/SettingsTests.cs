@@ -50,12 +50,12 @@ namespace MideVel.Tests
         {
             Settings(set =>
             {
-                var grid = Ui.Field<DataGridView>(set.page1, "dgv_project");
+                var grid = Ui.Field<DataGridView>(Ui.Field<object>(set, "page1"), "dgv_project");
                 var row = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["jxc_id"].Value == "02" && (string)r.Cells["project_type"].Value == "03");
                 Assert.Equal("东门店", row.Cells["jxc_name"].Value);
                 row.Cells["project_id"].Value = "B02";
-                Press(set.page1, "btnSave");
-                Press(set.page1, "btnClose");
+                Press(Ui.Field<object>(set, "page1"), "btnSave");
+                Press(Ui.Field<object>(set, "page1"), "btnClose");
 
             });
             Assert.Equal("B02", sql.Query("select project_id from Finance_t_Project where project_type = '03' and jxc_id = '02'").Rows[0][0]);
@@ -66,7 +66,7 @@ namespace MideVel.Tests
         {
             sql.Query("insert into Finance_t_Project (jxc_id,jxc_name,project_type,project_id) values ('01','总店','03','01'); insert into Finance_t_Project (jxc_id,jxc_name,project_type,project_id) values ('01','生鲜部','04','D01')");
             sql.Query("update pos_department set dept_name = '熟食部' where dept_no = '01'");
-            Settings(set => Press(set.page1, "btnClose"));
+            Settings(set => Press(Ui.Field<object>(set, "page1"), "btnClose"));
             Assert.Equal("总店", ProjectName("03", "01"));
             Assert.Equal("熟食部", ProjectName("04", "01"));
         }
@@ -77,14 +77,14 @@ namespace MideVel.Tests
             Settings(set =>
             {
                 sql.Query("insert into pos_branch values ('03', '西门店')");
-                Press(set.page1, "btn_syn");
+                Press(Ui.Field<object>(set, "page1"), "btn_syn");
                 var end = DateTime.Now.AddSeconds(20);
                 while (Application.OpenForms.OfType<Form>().Any(f => f.GetType().Name == "MideVelSynFrom") && DateTime.Now < end) AppHost.Pump(50);
             }, set =>
             {
-                var grid = Ui.Field<DataGridView>(set.page1, "dgv_project");
+                var grid = Ui.Field<DataGridView>(Ui.Field<object>(set, "page1"), "dgv_project");
                 Assert.Contains(grid.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["jxc_name"].Value == "西门店");
-                Press(set.page1, "btnClose");
+                Press(Ui.Field<object>(set, "page1"), "btnClose");
             });
             Assert.Equal("西门店", ProjectName("03", "03"));
         }
@@ -96,13 +96,13 @@ namespace MideVel.Tests
             {
                 var tabs = (TabControl)set.Controls[0];
                 tabs.SelectedIndex = 2;
-                var tree = Ui.Field<TreeView>(set.page3, "tv_sheet");
+                var tree = Ui.Field<TreeView>(Ui.Field<object>(set, "page3"), "tv_sheet");
                 tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Name == "JH");
-                Ui.Field<ComboBox>(set.page3, "cBox_voucher_word").SelectedValue = "转";
-                var lines = Ui.Field<DataTable>(set.page3, "dtSheetDetail");
+                Ui.Field<ComboBox>(Ui.Field<object>(set, "page3"), "cBox_voucher_word").SelectedValue = "转";
+                var lines = Ui.Field<DataTable>(Ui.Field<object>(set, "page3"), "dtSheetDetail");
                 lines.Select("Subject_Id = '2202'")[0]["Subject_Id"] = "1002";
-                Press(set.page3, "btnSave");
-                Press(set.page3, "btnClose");
+                Press(Ui.Field<object>(set, "page3"), "btnSave");
+                Press(Ui.Field<object>(set, "page3"), "btnClose");
             });
             Assert.Equal("转", sql.Query("select Voucher_Word from Finance_t_Sheet_BaseConfig where Sheet_ID = 'JH'").Rows[0][0]);
             app.Convert("JH");
@@ -117,27 +117,27 @@ namespace MideVel.Tests
             var msgs = Settings(set =>
             {
                 ((TabControl)set.Controls[0]).SelectedIndex = 1;
-                var grid = Ui.Field<DataGridView>(set.page2, "dgv_subject");
+                var grid = Ui.Field<DataGridView>(Ui.Field<object>(set, "page2"), "dgv_subject");
                 void Select(string id)
                 {
                     grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == id).Cells[0];
                 }
-                Select("2221"); Press(set.page2, "btnDelete");
-                Select("1405"); Press(set.page2, "btnDelete");
+                Select("2221"); Press(Ui.Field<object>(set, "page2"), "btnDelete");
+                Select("1405"); Press(Ui.Field<object>(set, "page2"), "btnDelete");
                 {
-                    Press(set.page2, "btnAdd");
+                    Press(Ui.Field<object>(set, "page2"), "btnAdd");
                     var row = grid.Rows[grid.RowCount - 1];
                     row.Cells["subject_id"].Value = "222103";
                     row.Cells["subject_name"].Value = "未交增值税";
                     row.Cells["subject_type"].Value = "2";
                     row.Cells["subject_level"].Value = "2";
                     row.Cells["subject_parentid"].Value = "2221";
-                    Press(set.page2, "btnSave");
+                    Press(Ui.Field<object>(set, "page2"), "btnSave");
                 }
                 // Deleting the last row of the list: the row goes, and the selection stays inside the list.
-                Select("222103"); Press(set.page2, "btnDelete");
+                Select("222103"); Press(Ui.Field<object>(set, "page2"), "btnDelete");
                 Assert.DoesNotContain(grid.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["subject_id"].Value == "222103");
-                Press(set.page2, "btnClose");
+                Press(Ui.Field<object>(set, "page2"), "btnClose");
             });
             Assert.Equal(new[] { "该科目存在有子科目，不允许删除！", "该科目在单据设置中已被引用，不允许删除！", "保存成功！", "请确认是否删除当前选中行的数据？" },
                 msgs.Take(4).ToArray());
