@@ -87,7 +87,7 @@ namespace midevel
                     break;
                 case "06":
                     columns = "Subject_id,is_select,pay_way,pay_name";
-                    sql = "select Subject_ID as Subject_id,is_select,pay_way,pay_name from Finance_t_Sub_Pay where Subject_ID = @arg";
+                    sql = "select Subject_ID as Subject_id,is_select,pay_way,pay_name from Finance_t_Sub_Pay where Subject_ID like @arg";
                     break;
                 case "07":
                     columns = "Subject_ID,ProType_Id,Sequence,other1,other2";
@@ -103,7 +103,7 @@ namespace midevel
                     break;
                 case "14":
                     columns = "is_select,pool_flag";
-                    sql = "select is_select,pool_flag from Finance_t_Sub_Pool where Subject_ID = @arg";
+                    sql = "select is_select,pool_flag from Finance_t_Sub_Pool where Subject_ID like @arg";
                     break;
                 case "15":
                     columns = "protype_id,protype_name,protype_voucher";

@@ -37,7 +37,8 @@ namespace midevel
 					this.dgv_export.Rows.Clear();
 				}
 				sheetType = sheetType.Trim();
-				string sheetCode = sheetType;
+				// XLS 版单据类型为小写的 itemsale，按销售数据（_s 列）处理
+				string sheetCode = sheetType.ToLower() == "itemsale" ? "ItemSale" : sheetType;
 				string sheetName = this.cbx_sheet.Text.ToString();
 				string dateFrom = this.dtp_from.Value.ToString("yyyy-MM-dd ");
 				string dateTo = this.dtp_to.Value.ToString("yyyy-MM-dd ");

@@ -61,6 +61,23 @@ namespace midevel
             }
             MideVelParm.XLSUrl = ini.ReadString("app_env", "url", "");
             MideVelParm.PostUrl = MideVelParm.XLSUrl + "/financeService.svc";
+            if (MideVelParm.VsersionSet == "XLS")
+            {
+                // 没有服务地址时先设置；再为本客户写入固定行（单据类型、核算项目类型等）
+                if (MideVelParm.XLSUrl.Trim() == "")
+                {
+                    using (MideVelUrlSet urlSet = new MideVelUrlSet())
+                    {
+                        urlSet.ShowDialog();
+                    }
+                }
+                err = Km_SqlHelper.BaseInsertData();
+                if (err != "")
+                {
+                    MessageBox.Show(err, "提示信息");
+                    return;
+                }
+            }
             cz_pingzheng = ini.ReadString("app_env", "cz_pingzheng", "");
             branchisdept = ini.ReadString("app_env", "branchisdept", "");
             isbranchall = ini.ReadString("app_env", "isbranchall", "1");

@@ -47,7 +47,7 @@ namespace midevel
 				progressBar2.Maximum = 100;
 			}
 			sheettype = sheettype.Trim();
-			if (sheettype == "ItemSale")
+			if (sheettype.ToLower() == "itemsale")
 			{
 				// Conversion runs on a background thread. Each UI change is marshalled back with
 				// Invoke. Balancing waits until the conversion has finished, and it is skipped

@@ -1,12 +1,12 @@
--- 财务接口自身的表（SQL Server），建在 POS 数据库中
-create table Finance_t_SheetType (Sheet_id varchar(20) primary key, description nvarchar(50), sequence int);
-create table Finance_t_ProjectType (ProType_Id varchar(10) primary key, ProType_Name nvarchar(50), protype_voucher nvarchar(50));
-create table Finance_t_SubjectType (SubType_ID varchar(10) primary key, SubType_Name nvarchar(50));
-create table Finance_t_VoucherWord (voucher_word nvarchar(10) primary key, Project_Word nvarchar(20), word_name nvarchar(50), sequence int, other1 nvarchar(50));
+-- 财务接口自身的表（SQL Server），建在 POS 数据库中；XLS 版各客户的行以 Cust_Id 区分（固定行由 BSBase.ini 的 Add_NN 写入）
+create table Finance_t_SheetType (Sheet_id varchar(20), description nvarchar(50), sequence int, Cust_Id varchar(40));
+create table Finance_t_ProjectType (ProType_Id varchar(10), ProType_Name nvarchar(50), protype_voucher nvarchar(50), Cust_Id varchar(40));
+create table Finance_t_SubjectType (SubType_ID varchar(10), SubType_Name nvarchar(50), Cust_Id varchar(40));
+create table Finance_t_VoucherWord (voucher_word nvarchar(10), Project_Word nvarchar(20), word_name nvarchar(50), sequence int, other1 nvarchar(50), Cust_Id varchar(40));
 create table Finance_t_Connect (host_name nvarchar(100) primary key, login_time varchar(20));
 create table Finance_t_Project (ID int identity(1,1) primary key, jxc_id varchar(40), jxc_name nvarchar(100), project_type varchar(10), project_id varchar(40), other1 nvarchar(100), other2 nvarchar(100), Cust_Id varchar(40));
 create table Finance_t_Voucher (sheet_no varchar(40), voucher_date varchar(20), oper_id nvarchar(50), oper_date varchar(20), Cust_Id varchar(40));
-create table Finance_t_Subject (subject_id varchar(40) primary key, subject_name nvarchar(100), subject_type varchar(10), subject_level int, subject_parentid varchar(40), subject_about varchar(10), other1 nvarchar(100), other2 nvarchar(100), Cust_Id varchar(40));
+create table Finance_t_Subject (subject_id varchar(40), subject_name nvarchar(100), subject_type varchar(10), subject_level int, subject_parentid varchar(40), subject_about varchar(10), other1 nvarchar(100), other2 nvarchar(100), Cust_Id varchar(40));
 create table Finance_t_Sub_Pro (ID int identity(1,1) primary key, Subject_ID varchar(40), ProType_Id varchar(10), Sequence int, other1 nvarchar(50), other2 nvarchar(50), Cust_Id varchar(40));
 create table Finance_t_Sub_Tax (ID int identity(1,1) primary key, Subject_ID varchar(40), TaxRate varchar(20), is_select varchar(1), other1 nvarchar(50), other2 nvarchar(50), Cust_Id varchar(40));
 create table Finance_t_Sub_Pool (ID int identity(1,1) primary key, Subject_ID varchar(40), pool_flag varchar(10), is_select varchar(1), other1 nvarchar(50), other2 nvarchar(50), Cust_Id varchar(40));

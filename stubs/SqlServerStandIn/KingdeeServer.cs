@@ -9,7 +9,6 @@ namespace SqlServerStandIn;
 
 public sealed class KingdeeServer
 {
-    readonly HttpListener listener = new();
     readonly Store store;
     readonly string dbId, user, password, book;
     readonly HashSet<string> sessions = new();
@@ -22,38 +21,26 @@ public sealed class KingdeeServer
         this.store = store;
         if (!store.Exists("kingdee"))
             store.RunScript("kingdee", "create table kee_voucher (number varchar(20), book varchar(40), voucher_date varchar(20), lines int, debit decimal(18,2), model nvarchar(4000))");
-        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        listener.Start();
-        new Thread(Serve) { IsBackground = true }.Start();
+        WebService.Listen(port, Answer);
     }
 
-    void Serve()
+    string Answer(HttpListenerContext ctx)
     {
-        while (true)
+        try
         {
-            var ctx = listener.GetContext();
-            string reply;
-            try
-            {
-                string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                var args = JsonNode.Parse(body)["parameters"].AsArray();
-                string path = ctx.Request.Url.AbsolutePath;
-                if (path.EndsWith("AuthService.ValidateUser.common.kdsvc"))
-                    reply = Login(args, ctx);
-                else if (path.EndsWith("DynamicFormService.BatchSave.common.kdsvc"))
-                    reply = sessions.Contains(ctx.Request.Cookies["kdservice-sessionid"]?.Value ?? "")
-                        ? BatchSave((string)args[0], (string)args[1]) : Failure(new[] { ("", "会话信息已丢失，请重新登录") });
-                else
-                    reply = Failure(new[] { ("", "unknown service " + path) });
-            }
-            catch (Exception e) when (e is System.Text.Json.JsonException || e is InvalidOperationException || e is NullReferenceException)
-            {
-                reply = Failure(new[] { ("", e.Message) });
-            }
-            var bytes = Encoding.UTF8.GetBytes(reply);
-            ctx.Response.ContentType = "application/json; charset=utf-8";
-            ctx.Response.OutputStream.Write(bytes);
-            ctx.Response.Close();
+            string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            var args = JsonNode.Parse(body)["parameters"].AsArray();
+            string path = ctx.Request.Url.AbsolutePath;
+            if (path.EndsWith("AuthService.ValidateUser.common.kdsvc"))
+                return Login(args, ctx);
+            if (path.EndsWith("DynamicFormService.BatchSave.common.kdsvc"))
+                return sessions.Contains(ctx.Request.Cookies["kdservice-sessionid"]?.Value ?? "")
+                    ? BatchSave((string)args[0], (string)args[1]) : Failure(new[] { ("", "会话信息已丢失，请重新登录") });
+            return Failure(new[] { ("", "unknown service " + path) });
+        }
+        catch (Exception e) when (e is System.Text.Json.JsonException || e is InvalidOperationException || e is NullReferenceException)
+        {
+            return Failure(new[] { ("", e.Message) });
         }
     }
 

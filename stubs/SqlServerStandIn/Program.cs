@@ -3,6 +3,7 @@
 //   dotnet SqlServerStandIn.dll --port 14330 --user U --password P --data DIR [--init DB=a.sql,b.sql]...
 // The --init scripts run only when that database does not exist yet.
 //   [--kee PORT --kee-account DBID:USER:PASSWORD:BOOK] also serves the Kingdee cloud Web API stand-in on PORT.
+//   [--web PORT --web-db DB] also serves the POS web service stand-in of the XLS/BLD editions on PORT over database DB.
 using System.Net;
 using System.Net.Sockets;
 
@@ -31,6 +32,8 @@ public static class Program
         }
         if (opts.ContainsKey("--kee"))
             new KingdeeServer(int.Parse(Opt("--kee", "")), Opt("--kee-account", ""), store);
+        if (opts.ContainsKey("--web"))
+            new WebService(int.Parse(Opt("--web", "")), Opt("--web-db", "midevel"), store);
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         Console.WriteLine("SQL Server stand-in listening on 127.0.0.1:" + port);

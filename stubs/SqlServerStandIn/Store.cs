@@ -1,6 +1,6 @@
 // Part of the SQL Server stand-in: runs T-SQL batches on SQLite, rewriting only the forms the program sends:
 // several statements in one batch, "IF [not] EXISTS (...) begin ... end", "delete <table> where" and
-// "int identity(1,1)". Not the real server.
+// "int identity(1,1)"; text columns compare without case, as under SQL Server's default collation. Not the real server.
 using System.Data;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -99,6 +99,8 @@ public sealed class Store
     static string Rewrite(string stmt)
     {
         stmt = Regex.Replace(stmt, @"^\s*delete\s+(?!from\b)", "delete from ", RegexOptions.IgnoreCase);
+        if (Regex.IsMatch(stmt, @"^\s*create\s+table\b", RegexOptions.IgnoreCase))
+            stmt = Regex.Replace(stmt, @"\b(n?var)?char\s*\(\s*\d+\s*\)", "$0 collate nocase", RegexOptions.IgnoreCase);
         stmt = Regex.Replace(stmt, @"\bint\s+identity\s*\(\s*1\s*,\s*1\s*\)\s+primary\s+key", "integer primary key autoincrement", RegexOptions.IgnoreCase);
         return stmt;
     }

@@ -1,0 +1,112 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using midevel;
+using Xunit;
+
+namespace MideVel.Tests
+{
+    /// <summary>
+    /// The XLS edition: no database connection, every list and write goes to the POS web service stand-in
+    /// (BSBase.ini shipped beside the program), the customer C001 owns the sample subjects and sheet settings.
+    /// </summary>
+    public class XlsEditionTests : IDisposable
+    {
+        readonly int webPort = StandIn.FreePort();
+        readonly StandIn sql;
+        readonly AppHost app;
+
+        public XlsEditionTests()
+        {
+            sql = new StandIn(" --web " + webPort);
+            foreach (var table in new[] { "Finance_t_Subject", "Finance_t_Sheet_SubjectConfig", "Finance_t_Sub_Pay", "Finance_t_Sub_Tax" })
+                sql.Query("update " + table + " set Cust_Id = 'C001'");
+            app = new AppHost(Ini("url=http://127.0.0.1:" + webPort + "\r\n"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BSBase.ini"), Path.Combine(app.Dir, "BSBase.ini"));
+        }
+
+        static string Ini(string url)
+        {
+            return "[app_env]\r\nVsersionSet=XLS\r\nXLSCustNo=C001\r\nShopAdminId=9\r\nInterfaceType=金蝶K3 V10.x\r\n" + url;
+        }
+
+        public void Dispose() { app.Dispose(); sql.Dispose(); }
+
+        T C<T>(string name) where T : class { return app.Get<T>(name); }
+
+        string[] SheetList() { return C<DataGridView>("dgv_sheet").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["sheet_no"].Value.ToString()).ToArray(); }
+
+        decimal Debit() { return C<DataGridView>("dgv_export").Rows.Cast<DataGridViewRow>().Last().Cells["fdebit"].Value is object v ? Km_ConverHelper.StrToDecimal(v) : 0; }
+
+        [Fact]
+        public void Start_without_url_asks_for_it_and_writes_the_customer_rows_once()
+        {
+            File.WriteAllText(Path.Combine(app.Dir, "MideVel.ini"), Ini(""), Encoding.GetEncoding("GB2312"));
+            var msgs = Ui.Run(() => { app.Form = new MideVelForm(); app.Form.Show(); AppHost.Pump(300); }, f =>
+            {
+                Ui.Field<TextBox>(f, "txt_url").Text = "http://127.0.0.1:" + webPort + "/index.html#/login";
+                Ui.Field<Button>(f, "button1").PerformClick();
+            });
+            Assert.Empty(msgs);
+            Assert.Contains("url=http://127.0.0.1:" + webPort, File.ReadAllText(Path.Combine(app.Dir, "MideVel.ini"), Encoding.GetEncoding("GB2312")));
+            var types = (DataTable)C<ComboBox>("cbx_sheet").DataSource;
+            Assert.Equal(new[] { "jh", "rt", "pf", "db", "pa", "itemsale" }, types.Rows.Cast<DataRow>().Select(r => r["Sheet_id"].ToString()));
+            // 核算项目 of the POS archives, recorded for the customer
+            Assert.Equal(7, sql.Query("select * from Finance_t_Project where Cust_Id = 'C001'").Rows.Count);
+
+            app.Form.Dispose();
+            Assert.Empty(app.Start());
+            Assert.Equal(6, sql.Query("select * from Finance_t_SheetType where Cust_Id = 'C001'").Rows.Count);
+        }
+
+        [Fact]
+        public void Bld_edition_starts_on_its_own_sql_file_without_customer_rows()
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BSBase_BLD.ini"), Path.Combine(app.Dir, "BSBase_BLD.ini"));
+            File.WriteAllText(Path.Combine(app.Dir, "MideVel.ini"), "[app_env]\r\nVsersionSet=BLD\r\nBSBaseIni=BSBase_BLD.ini\r\nInterfaceType=金蝶K3 V10.x\r\nurl=http://127.0.0.1:" + webPort + "\r\n", Encoding.GetEncoding("GB2312"));
+            Assert.Empty(app.Start());
+            Assert.Equal("JH", C<ComboBox>("cbx_sheet").SelectedValue);
+            app.Choose("JH");
+            Assert.Equal(new[] { "JH202612010001", "JH202612010002" }, SheetList());
+            Assert.Empty(sql.Query("select * from Finance_t_SheetType where Cust_Id is not null").Rows);
+        }
+
+        [Fact]
+        public void Sheet_list_query_convert_and_export_record_the_sheets_under_the_customer()
+        {
+            Assert.Empty(app.Start());
+            app.Choose("jh");
+            Assert.Equal(new[] { "JH202612010001", "JH202612010002" }, SheetList());
+            C<CheckBox>("cbx_all").Checked = true;
+            app.Click("btn_select");
+            Assert.Equal(3, C<DataGridView>("dgv_detail").Rows.Count);
+            app.Click("btn__tran");
+            Assert.Equal(395.50m, Debit());
+
+            C<ComboBox>("cbx_datatype").SelectedItem = ".TXT";
+            Assert.Contains(app.Click("btn__createfile"), m => m.Contains("接口文件生成成功"));
+            Assert.Single(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA"), "*.TXT"));
+            var recorded = sql.Query("select sheet_no, Cust_Id from Finance_t_Voucher");
+            Assert.Equal(2, recorded.Rows.Count);
+            Assert.All(recorded.Rows.Cast<DataRow>(), r => Assert.Equal("c001", r["Cust_Id"].ToString().ToLower()));
+            Assert.Empty(SheetList());
+        }
+
+        [Fact]
+        public void Sales_convert_through_the_sales_path()
+        {
+            // 主营业务收入 by department: the sales lines are split with the filters of the sales columns
+            sql.Query("insert into Finance_t_Sub_Pro (Subject_ID, ProType_Id, Sequence, Cust_Id) values ('6001', '04', 1, 'C001')");
+            Assert.Empty(app.Start());
+            app.Choose("itemsale");
+            app.Click("btn_select");
+            Assert.Equal(2, C<DataGridView>("dgv_sale").Rows.Count);
+            app.Click("btn__tran");
+            Assert.Equal(339m, Debit());
+            Assert.Contains(C<DataGridView>("dgv_export").Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["project_type"].Value == "[部门-01-生鲜部]");
+        }
+    }
+}
