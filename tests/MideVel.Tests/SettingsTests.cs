@@ -21,8 +21,10 @@ namespace MideVel.Tests
 
         public void Dispose() { app.Dispose(); sql.Dispose(); }
 
+        System.Collections.Generic.List<string> Settings(params Action<MideVelSetForm>[] steps) { return Settings(app, steps); }
+
         /// <summary>Opens the settings window from 设置 and runs the steps on it; the last step must close it.</summary>
-        System.Collections.Generic.List<string> Settings(params Action<MideVelSetForm>[] steps)
+        internal static System.Collections.Generic.List<string> Settings(AppHost app, params Action<MideVelSetForm>[] steps)
         {
             int step = 0;
             Exception failed = null;
@@ -38,7 +40,7 @@ namespace MideVel.Tests
             return msgs;
         }
 
-        static void Press(object page, string button) { Ui.Click(Ui.Field<Button>(page, button)); }
+        internal static void Press(object page, string button) { Ui.Click(Ui.Field<Button>(page, button)); }
 
         string ProjectName(string type, string id)
         {
@@ -111,6 +113,76 @@ namespace MideVel.Tests
             Assert.Contains(rows, r => (string)r.Cells["facctid"].Value == "1002" && Km_ConverHelper.StrToDecimal(r.Cells["fcredit"].Value) == 339m);
         }
 
+        static void DoubleClick(Control c)
+        {
+            typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>Double-clicks a link grid and answers the Km_SelectForm it opens.</summary>
+        static void Pick(DataGridView grid, Action<Km_SelectForm> answer)
+        {
+            Ui.Run(() => DoubleClick(grid), f => { if (f is Km_SelectForm k) answer(k); });
+        }
+
+        [Fact]
+        public void Subject_links_header_box_pickers_and_duplicate_id()
+        {
+            sql.Query("insert into Finance_t_Sub_Tax (Subject_ID, TaxRate, is_select) values ('222101', '0.09', '0')");
+            var msgs = Settings(set =>
+            {
+                ((TabControl)set.Controls[0]).SelectedIndex = 1;
+                var page = Ui.Field<object>(set, "page2");
+                var grid = Ui.Field<DataGridView>(page, "dgv_subject");
+                DataGridViewRow Row(string id) { return grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == id); }
+                // 进项税额: the header box ticks every tax rate; renaming the subject saves the list with it
+                grid.CurrentCell = Row("222101").Cells[0];
+                AppHost.Pump(300);
+                var tax = Ui.Field<DataGridView>(page, "dgv_subtax");
+                var header = tax.Columns[1].HeaderCell;
+                var box = Ui.Field<System.Drawing.Rectangle>(header, "checkBoxBounds");
+                header.GetType().GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(header, new object[] { new DataGridViewCellMouseEventArgs(1, -1, box.X + 2, box.Y + 2, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+                Assert.All(tax.Rows.Cast<DataGridViewRow>(), r => Assert.Equal("1", Convert.ToString(r.Cells[1].Value)));
+                Row("222101").Cells["subject_name"].Value = "进项税";
+                Press(page, "btnSave");
+
+                // 库存商品: 核算项目 部门 and, linked to 类别, the class 食品, through the pickers
+                grid.CurrentCell = Row("1405").Cells[0];
+                Pick(Ui.Field<DataGridView>(page, "dgv_subpro"), k =>
+                {
+                    var types = Ui.Field<DataGridView>(k, "dgv_select");
+                    types.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["protype_id"].Value == "04").Cells["choose"].Value = "1";
+                    Ui.Field<Button>(k, "btnOK").PerformClick();
+                });
+                Press(page, "btnSave");
+                Row("1405").Cells["subject_about"].Value = "I";
+                Press(page, "btnSave");
+                Pick(Ui.Field<DataGridView>(page, "dgv_subcls"), k =>
+                {
+                    var tree = Ui.Field<TreeView>(k, "tv_itemcls");
+                    tree.Nodes.Find("01", true).Single().Checked = true;
+                    Ui.Field<Button>(k, "btnOK").PerformClick();
+                });
+                Press(page, "btnSave");
+
+                // A new subject may not take an id in use.
+                Press(page, "btnAdd");
+                grid.CurrentCell = grid.Rows[grid.RowCount - 1].Cells["subject_id"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "1001";
+                grid.CurrentCell = grid.Rows[grid.RowCount - 1].Cells["subject_name"];
+                Assert.Equal("subject_id", grid.CurrentCell.OwningColumn.Name);
+                grid.CancelEdit();
+                Press(page, "btnClose");
+            });
+            Assert.Contains("编码为[1001]的科目已存在!", msgs);
+            Assert.Equal(new[] { "1", "1" }, sql.Query("select is_select from Finance_t_Sub_Tax where Subject_ID = '222101'").Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+            // 销项税额 keeps its own rate: the save wrote the links of the subject on screen only
+            Assert.Single(sql.Query("select TaxRate from Finance_t_Sub_Tax where Subject_ID = '222102'").Rows);
+            Assert.Equal("04", sql.Query("select ProType_Id from Finance_t_Sub_Pro where Subject_ID = '1405'").Rows[0][0]);
+            Assert.Equal("01", sql.Query("select ItemCls_Id from Finance_t_Sub_Cls where Subject_ID = '1405'").Rows[0][0]);
+        }
+
         [Fact]
         public void Subjects_are_added_saved_and_deleted_and_the_refusals_show()
         {
@@ -127,21 +199,22 @@ namespace MideVel.Tests
                 {
                     Press(Ui.Field<object>(set, "page2"), "btnAdd");
                     var row = grid.Rows[grid.RowCount - 1];
-                    row.Cells["subject_id"].Value = "222103";
-                    row.Cells["subject_name"].Value = "未交增值税";
-                    row.Cells["subject_type"].Value = "2";
-                    row.Cells["subject_level"].Value = "2";
-                    row.Cells["subject_parentid"].Value = "2221";
+                    row.Cells["subject_id"].Value = "6601";
+                    row.Cells["subject_name"].Value = "销售费用";
+                    row.Cells["subject_type"].Value = "5";
+                    row.Cells["subject_level"].Value = "1";
+                    row.Cells["subject_parentid"].Value = "";
                     Press(Ui.Field<object>(set, "page2"), "btnSave");
                 }
                 // Deleting the last row of the list: the row goes, and the selection stays inside the list.
-                Select("222103"); Press(Ui.Field<object>(set, "page2"), "btnDelete");
-                Assert.DoesNotContain(grid.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["subject_id"].Value == "222103");
+                Assert.Equal("6601", grid.Rows[grid.RowCount - 1].Cells["subject_id"].Value);
+                Select("6601"); Press(Ui.Field<object>(set, "page2"), "btnDelete");
+                Assert.DoesNotContain(grid.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["subject_id"].Value == "6601");
                 Press(Ui.Field<object>(set, "page2"), "btnClose");
             });
             Assert.Equal(new[] { "该科目存在有子科目，不允许删除！", "该科目在单据设置中已被引用，不允许删除！", "保存成功！", "请确认是否删除当前选中行的数据？" },
                 msgs.Take(4).ToArray());
-            Assert.Equal("2221", sql.Query("select subject_parentid from Finance_t_Subject where subject_id = '222103'").Rows[0][0]);
+            Assert.Equal("销售费用", sql.Query("select subject_name from Finance_t_Subject where subject_id = '6601'").Rows[0][0]);
             // Saving one subject leaves the links of the others as they were.
             Assert.Single(sql.Query("select TaxRate from Finance_t_Sub_Tax where Subject_ID = '222101' and is_select = '1'").Rows);
             Assert.Single(sql.Query("select pay_way from Finance_t_Sub_Pay where Subject_ID = '1001' and is_select = '1'").Rows);

@@ -8,7 +8,7 @@ namespace MideVel.Tests
     /// <summary>
     /// Runs an action on this thread while a timer answers every message box it opens with its first button
     /// (OK/Yes; under Mono a MessageBox is a Form in Application.OpenForms) and records their texts. Any other
-    /// modal dialog is handed to onDialog at each tick until it closes it.
+    /// modal dialog is handed to onDialog at each tick until it closes it, the last opened first.
     /// </summary>
     public static class Ui
     {
@@ -20,7 +20,7 @@ namespace MideVel.Tests
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToList())
                 {
                     if (f.GetType().Name == "MessageBoxForm")
                     {

@@ -96,6 +96,42 @@ namespace MideVel.Tests
         }
 
         [Fact]
+        public void Settings_pages_save_under_the_customer()
+        {
+            Assert.Empty(app.Start());
+            var msgs = SettingsTests.Settings(app, set =>
+            {
+                var tabs = (TabControl)set.Controls[0];
+                var page1 = Ui.Field<object>(set, "page1");
+                Ui.Field<DataGridView>(page1, "dgv_project").Rows.Cast<DataGridViewRow>()
+                    .Single(r => (string)r.Cells["jxc_id"].Value == "02" && (string)r.Cells["project_type"].Value == "03").Cells["project_id"].Value = "B02";
+                SettingsTests.Press(page1, "btnSave");
+
+                tabs.SelectedIndex = 1;
+                var page2 = Ui.Field<object>(set, "page2");
+                var grid = Ui.Field<DataGridView>(page2, "dgv_subject");
+                SettingsTests.Press(page2, "btnAdd");
+                var row = grid.Rows[grid.RowCount - 1];
+                row.Cells["subject_id"].Value = "6601";
+                row.Cells["subject_name"].Value = "销售费用";
+                row.Cells["subject_type"].Value = "5";
+                SettingsTests.Press(page2, "btnSave");
+
+                tabs.SelectedIndex = 2;
+                var page3 = Ui.Field<object>(set, "page3");
+                var tree = Ui.Field<TreeView>(page3, "tv_sheet");
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Name == "jh");
+                Ui.Field<ComboBox>(page3, "cBox_voucher_word").SelectedValue = "转";
+                SettingsTests.Press(page3, "btnSave");
+                SettingsTests.Press(page3, "btnClose");
+            });
+            Assert.Equal(3, msgs.Count(m => m.Contains("成功")));
+            Assert.Equal("B02", sql.Query("select project_id from Finance_t_Project where project_type = '03' and jxc_id = '02' and Cust_Id = 'C001'").Rows[0][0]);
+            Assert.Equal("销售费用", sql.Query("select subject_name from Finance_t_Subject where subject_id = '6601' and Cust_Id = 'C001'").Rows[0][0]);
+            Assert.Equal("转", sql.Query("select Voucher_Word from Finance_t_Sheet_BaseConfig where Sheet_ID = 'JH' and Cust_Id = 'C001'").Rows[0][0]);
+        }
+
+        [Fact]
         public void Sales_convert_through_the_sales_path()
         {
             // 主营业务收入 by department: the sales lines are split with the filters of the sales columns
