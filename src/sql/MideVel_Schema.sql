@@ -18,8 +18,8 @@ create table Finance_t_Sheet_BaseConfig (Sheet_ID varchar(20), Voucher_Word nvar
 create table Finance_t_Sheet_SubjectConfig (flow_id int identity(1,1) primary key, Sheet_Id varchar(20), Sequence int, Subject_Id varchar(40), Direction varchar(10), MoneyType varchar(10), TaxType varchar(10), other1 nvarchar(50), other2 nvarchar(50), Cust_Id varchar(40));
 
 insert into Finance_t_SheetType (Sheet_id, description, sequence) values ('JH', '采购入库单', 1);
-insert into Finance_t_SheetType (Sheet_id, description, sequence) values ('RT', '采购退货单', 2);
-insert into Finance_t_SheetType (Sheet_id, description, sequence) values ('PF', '批发出库单', 3);
+insert into Finance_t_SheetType (Sheet_id, description, sequence) values ('RO', '采购退货单', 2);
+insert into Finance_t_SheetType (Sheet_id, description, sequence) values ('SO', '批发出库单', 3);
 insert into Finance_t_SheetType (Sheet_id, description, sequence) values ('DB', '调拨单', 4);
 insert into Finance_t_SheetType (Sheet_id, description, sequence) values ('PA', '供应商付款单', 5);
 insert into Finance_t_SheetType (Sheet_id, description, sequence) values ('ItemSale', '商品销售', 6);
@@ -38,8 +38,8 @@ insert into Finance_t_VoucherWord (voucher_word, Project_Word, word_name, sequen
 insert into Finance_t_VoucherWord (voucher_word, Project_Word, word_name, sequence) values ('付', '付', '付款凭证', 3);
 insert into Finance_t_VoucherWord (voucher_word, Project_Word, word_name, sequence) values ('转', '转', '转账凭证', 4);
 insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('JH', '记', 'N', '');
-insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('RT', '记', 'N', '');
-insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('PF', '记', 'N', '');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('RO', '记', 'N', '');
+insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('SO', '记', 'N', '');
 insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('DB', '记', 'N', '');
 insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('PA', '记', 'N', '');
 insert into Finance_t_Sheet_BaseConfig (Sheet_ID, Voucher_Word, AllToOne_Code, other1) values ('ItemSale', '记', 'N', '');

@@ -18,6 +18,8 @@ insert into pos_sheet_master values ('JH202612010002', 'JH', '2026-12-01 15:10:0
 insert into pos_sheet_detail values ('JH202612010002', '100003', '01', 6.50, 0, 56.50, 56.50, 0.13, 0.13, 'Y');
 insert into pos_sheet_master values ('PA202612010001', 'PA', '2026-12-01 11:00:00', '01', '', 'S001', '01', 'YHK', 'B01', '', 500.00);
 insert into pos_sheet_detail values ('PA202612010001', '1', '', 0, 0, 0, 500.00, 0, 0, 'Y');
+insert into pos_sheet_master values ('SO202612010001', 'SO', '2026-12-01 14:00:00', '01', '', 'C001', '01', '', '', '', 565.00);
+insert into pos_sheet_detail values ('SO202612010001', '100002', '02', 39.00, 65.00, 339.00, 565.00, 0.13, 0.13, 'Y');
 insert into pos_sale values ('2026-12-01 10:05:00', '01', '100001', '01', '01', 'S001', 113.00, 80.00, 13.00, 9.20, 0.13, 0.13, 'Y', '', '');
 insert into pos_sale values ('2026-12-01 16:40:00', '01', '100002', '02', '01', 'S001', 226.00, 150.00, 26.00, 17.26, 0.13, 0.13, 'Y', '', '');
 insert into pos_payflow values ('2026-12-01 10:05:00', '01', 'RMB', 113.00);
@@ -25,6 +27,7 @@ insert into pos_payflow values ('2026-12-01 16:40:00', '01', 'RMB', 226.00);
 
 insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('1001', '库存现金', '1', 1, '', 'P');
 insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('1002', '银行存款', '1', 1, '', 'N');
+insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('1122', '应收账款', '1', 1, '', 'N');
 insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('1405', '库存商品', '1', 1, '', 'N');
 insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('2202', '应付账款', '2', 1, '', 'N');
 insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about) values ('2221', '应交税费', '2', 1, '', 'N');
@@ -39,6 +42,9 @@ update Finance_t_Sheet_BaseConfig set Voucher_Word = '收' where Sheet_ID = 'Ite
 insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('JH', 1, '1405', '借', 'C', 'W');
 insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('JH', 2, '222101', '借', 'C', 'H');
 insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('JH', 3, '2202', '贷', 'C', 'H');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('SO', 1, '1122', '借', 'D', 'H');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('SO', 2, '6001', '贷', 'D', 'W');
+insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('SO', 3, '222102', '贷', 'D', 'H');
 insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('PA', 1, '2202', '借', 'D', 'H');
 insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('PA', 2, '1002', '贷', 'D', 'H');
 insert into Finance_t_Sheet_SubjectConfig (Sheet_Id, Sequence, Subject_Id, Direction, MoneyType, TaxType) values ('ItemSale', 1, '1001', '借', 'D', 'H');

@@ -98,7 +98,15 @@ namespace MideVel.Tests
             Choose("JH");
             var msgs = Click("btn_transall");
             Assert.Contains(msgs, m => m.Contains("所有业务类型"));
-            AssertBalanced(395.50m + 500m + 339m);
+            AssertBalanced(395.50m + 565m + 500m + 339m);
+        }
+
+        [Fact]
+        public void A_wholesale_sheet_converts_with_its_output_tax_line()
+        {
+            app.Convert("SO");
+            AssertBalanced(565m);
+            Assert.Contains(Lines(), r => (string)r.Cells["facctid"].Value == "222102" && Amount(r, "fcredit") == 65m);
         }
 
         [Fact]

@@ -55,7 +55,7 @@ namespace MideVel.Tests
             });
             Assert.Equal("停止定时转凭证", app.Get<Button>("btn_auto").Text);
             var converted = sql.Query("select sheet_no from Finance_t_Voucher order by sheet_no").Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0]);
-            Assert.Equal(new[] { "JH202612010001", "JH202612010002", "PA202612010001", "PS01" + day.Replace("-", "") }, converted);
+            Assert.Equal(new[] { "JH202612010001", "JH202612010002", "PA202612010001", "PS01" + day.Replace("-", ""), "SO202612010001" }, converted);
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")));
             Assert.Contains(Directory.GetFiles(Path.Combine(app.Dir, "Finance_Log")).SelectMany(f => File.ReadAllLines(f, System.Text.Encoding.GetEncoding("GB2312"))),
                 l => l.Contains(day + "[ItemSale]上传云！"));

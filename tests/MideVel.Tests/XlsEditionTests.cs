@@ -53,7 +53,7 @@ namespace MideVel.Tests
             Assert.Empty(msgs);
             Assert.Contains("url=http://127.0.0.1:" + webPort, File.ReadAllText(Path.Combine(app.Dir, "MideVel.ini"), Encoding.GetEncoding("GB2312")));
             var types = (DataTable)C<ComboBox>("cbx_sheet").DataSource;
-            Assert.Equal(new[] { "jh", "rt", "pf", "db", "pa", "itemsale" }, types.Rows.Cast<DataRow>().Select(r => r["Sheet_id"].ToString()));
+            Assert.Equal(new[] { "jh", "ro", "so", "db", "pa", "itemsale" }, types.Rows.Cast<DataRow>().Select(r => r["Sheet_id"].ToString()));
             // 核算项目 of the POS archives, recorded for the customer
             Assert.Equal(7, sql.Query("select * from Finance_t_Project where Cust_Id = 'C001'").Rows.Count);
 
