@@ -337,21 +337,26 @@ namespace midevel
         #region 单据
         /// <summary>
         /// mode M：未转凭证的单据列表；D：单据明细（err 传入 "branch" 时返回单据的仓库）；
-        /// S：商品销售明细；G：收银付款汇总
+        /// S：未转凭证的商品销售明细；G：收银付款汇总。supcust 非空时 M 只列该供应商/客户的单据
         /// </summary>
-        public static DataTable GetSheetList(string mode, string branch, string sheetType, string sheetNo, string dateFrom, string dateTo, ref string err)
+        public static DataTable GetSheetList(string mode, string branch, string sheetType, string sheetNo, string dateFrom, string dateTo, ref string err, string supcust = "")
         {
             bool branchOnly = err == "branch";
             if (IsWeb)
             {
                 DataTable web = Km_SqlHelper.DetailQueryData(branchOnly ? "B" : mode, branch, sheetType, sheetNo, dateFrom.Trim(), dateTo.Trim());
                 err = Km_SqlHelper.errormsg;
+                // 服务不接受供应商参数：返回了 supcust_no 时在此过滤
+                if (mode == "M" && supcust != "" && web != null && web.Columns.Contains("supcust_no"))
+                    foreach (DataRow row in web.Select())
+                        if (!string.Equals(row["supcust_no"].ToString().Trim(), supcust, StringComparison.OrdinalIgnoreCase))
+                            web.Rows.Remove(row);
                 return Result(web, SheetListColumns(mode, branchOnly), ref err);
             }
             string from = dateFrom.Trim();
             string to = dateTo.Trim() == "" ? "" : Convert.ToDateTime(dateTo.Trim()).AddDays(1).ToString("yyyy-MM-dd");
             string branchSql = BranchFilter(branch, "m.branch_no");
-            SqlParameter[] parms = { P("@type", sheetType), P("@no", sheetNo), P("@from", from), P("@to", to) };
+            SqlParameter[] parms = { P("@type", sheetType), P("@no", sheetNo), P("@from", from), P("@to", to), P("@supcust", supcust) };
             string columns = SheetListColumns(mode, branchOnly);
             DataTable dt;
             switch (branchOnly ? "B" : mode)
@@ -359,7 +364,7 @@ namespace midevel
                 case "M":
                     dt = Sql(columns, ref err,
                         "select '0' as check_mk,m.sheet_no,m.oper_date,m.branch_no,b.branch_name,m.sheet_amount from pos_sheet_master m left join pos_branch b on b.branch_no = m.branch_no"
-                        + " where m.sheet_type = @type and m.oper_date >= @from and m.oper_date < @to" + branchSql
+                        + " where m.sheet_type = @type and m.oper_date >= @from and m.oper_date < @to" + branchSql + " and (@supcust = '' or m.supcust_no = @supcust)"
                         + " and not exists (select 1 from Finance_t_Voucher v where v.sheet_no = m.sheet_no) order by m.sheet_no", parms);
                     break;
                 case "B":
@@ -385,7 +390,9 @@ namespace midevel
                         + "s.item_smrate as item_smrate_s,s.pool_flag as pool_flag_s,s.bank_no as bank_no_s,s.money_no as money_no_s"
                         + " from pos_sale s left join pos_branch b on b.branch_no = s.branch_no left join pos_item_cls c on c.item_clsno = s.item_clsno"
                         + " left join pos_supcust p on p.supcust_no = s.supcust_no"
-                        + " where s.oper_date >= @from and s.oper_date < @to" + BranchFilter(branch, "s.branch_no") + " order by s.oper_date,s.branch_no,s.item_no", parms);
+                        + " where s.oper_date >= @from and s.oper_date < @to" + BranchFilter(branch, "s.branch_no")
+                        + " and not exists (select 1 from Finance_t_Voucher v where v.sheet_no = concat('PS', s.branch_no, replace(substring(s.oper_date,1,10),'-','')))"
+                        + " order by s.oper_date,s.branch_no,s.item_no", parms);
                     dt = FormatRates(dt, "item_pmrate_s", "item_smrate_s");
                     break;
                 case "G":

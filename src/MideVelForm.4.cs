@@ -249,14 +249,14 @@ namespace midevel
                 if (string.IsNullOrWhiteSpace(strSheet_id)) return;
                 strSheet_id = strSheet_id.Trim();
                 // "itemsale" in any letter case goes to the sales path. Any other id containing
-                // "PA" (case-sensitive) goes to the PA path.
+                // "PA" in any letter case goes to the PA path.
                 if (strSheet_id.ToLower() == "itemsale")
                     strSheet_id = "ItemSale";
                 if (strSheet_id == "ItemSale") //销售凭证数据处理
                 {
                     TranVoucher_Sale();
                 }
-                else if (strSheet_id.Contains("PA"))
+                else if (strSheet_id.ToUpper().Contains("PA"))
                 {
                     TranVoucher_PA();
                 }
@@ -506,7 +506,7 @@ namespace midevel
                                 continue;
                             }
                         }
-                        else if (strSheet_id.Contains("PA"))
+                        else if (strSheet_id.ToUpper().Contains("PA"))
                         {
                             if (!TranVoucher_PA())
                             {

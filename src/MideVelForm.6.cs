@@ -111,6 +111,10 @@ namespace midevel
             {
                 InitProject();
             }
+            // 供应商/客户：空项为全部，其后为 "[编码]名称"
+            cbx_supcust.Items.Add("");
+            foreach (DataRow row in MideVelDao.GetAllProjectList(ref err).Select("project_type in ('01','02')"))
+                cbx_supcust.Items.Add("[" + row["jxc_id"].ToString().Trim() + "]" + row["jxc_name"].ToString().Trim());
             cbx_sheet.DisplayMember = "description";
             cbx_sheet.ValueMember = "Sheet_id";
             cbx_sheet.DataSource = sheetTypes;
@@ -195,8 +199,10 @@ namespace midevel
             {
                 return;
             }
+            string supcust = cbx_supcust.SelectedIndex > 0 ? cbx_supcust.SelectedItem.ToString() : "";
+            supcust = supcust == "" ? "" : supcust.Substring(1, supcust.IndexOf("]") - 1);
             DataTable dt = MideVelDao.GetSheetList("M", BranchParm(), cbx_sheet.SelectedValue.ToString().Trim(), "",
-                dtp_from.Value.ToString("yyyy-MM-dd"), dtp_to.Value.ToString("yyyy-MM-dd"), ref msg);
+                dtp_from.Value.ToString("yyyy-MM-dd"), dtp_to.Value.ToString("yyyy-MM-dd"), ref msg, supcust);
             foreach (DataRow row in dt.Rows)
             {
                 int i = dgv_sheet.Rows.Add();
@@ -267,11 +273,16 @@ namespace midevel
                 return;
             }
             MideVelParm.SheetType = cbx_sheet.SelectedValue.ToString().Trim();
+            // 换类型后上一次查询的明细作废，转凭证须重新查询
+            dt_sheettmp = new DataTable();
+            dt_saletmp = new DataTable();
+            dgv_detail.DataSource = dt_sheettmp;
+            dgv_sale.DataSource = dt_saletmp;
             SearchSheet();
         }
 
         /// <summary>
-        /// 日期范围改变后重新列出单据（定时转凭证逐日改日期）
+        /// 日期范围或供应商/客户改变后重新列出单据（定时转凭证逐日改日期）
         /// </summary>
         private void dtp_ValueChanged(object sender, EventArgs e)
         {

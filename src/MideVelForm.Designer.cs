@@ -118,6 +118,7 @@ namespace midevel
             this.cbx_supcust.TextChanged += new System.EventHandler(this.cbx_supcust_TextChanged);
             this.cbx_supcust.MouseClick += new System.Windows.Forms.MouseEventHandler(this.cbx_supcust_MouseClick);
             this.cbx_supcust.MouseLeave += new System.EventHandler(this.cbx_supcust_MouseLeave);
+            this.cbx_supcust.SelectedIndexChanged += new System.EventHandler(this.dtp_ValueChanged);
             this.btn_select.Text = "查询";
             this.btn_select.Location = new System.Drawing.Point(870, 18);
             this.btn_select.Size = new System.Drawing.Size(80, 26);

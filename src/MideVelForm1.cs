@@ -73,7 +73,7 @@ namespace midevel
 				thread2.IsBackground = true;
 				thread2.Start();
 			}
-			else if (sheettype.Contains("PA"))
+			else if (sheettype.ToUpper().Contains("PA"))
 			{
 				Thread thread = new Thread((ThreadStart)delegate
 				{

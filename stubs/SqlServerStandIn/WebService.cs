@@ -21,7 +21,7 @@ public sealed class WebService
     // The rows of each mode, columns named as the program reads them; @from/@to are whole days.
     static readonly Dictionary<string, string> Modes = new()
     {
-        ["M"] = "select '0' as check_mk,m.sheet_no,m.oper_date,m.branch_no,b.branch_name,m.sheet_amount from pos_sheet_master m left join pos_branch b on b.branch_no = m.branch_no"
+        ["M"] = "select '0' as check_mk,m.sheet_no,m.oper_date,m.branch_no,b.branch_name,m.sheet_amount,m.supcust_no from pos_sheet_master m left join pos_branch b on b.branch_no = m.branch_no"
               + " where m.sheet_type = @type and m.oper_date >= @from and m.oper_date < @to and (@branch = '' or instr(',' || @branch || ',', ',' || m.branch_no || ',') > 0)"
               + " and not exists (select 1 from Finance_t_Voucher v where v.sheet_no = m.sheet_no) order by m.sheet_no",
         ["B"] = "select m.branch_no,b.branch_name,m.sheet_no from pos_sheet_master m left join pos_branch b on b.branch_no = m.branch_no where m.sheet_no = @no",
@@ -36,7 +36,8 @@ public sealed class WebService
               + "s.sale_amt as sale_amt_s,s.sale_cost as sale_cost_s,s.tax_sale as tax_sale_s,s.tax_cost as tax_cost_s,printf('%.2f%%', s.item_pmrate * 100) as item_pmrate_s,"
               + "printf('%.2f%%', s.item_smrate * 100) as item_smrate_s,s.pool_flag as pool_flag_s,s.bank_no as bank_no_s,s.money_no as money_no_s"
               + " from pos_sale s left join pos_branch b on b.branch_no = s.branch_no left join pos_item_cls c on c.item_clsno = s.item_clsno left join pos_supcust p on p.supcust_no = s.supcust_no"
-              + " where s.oper_date >= @from and s.oper_date < @to and (@branch = '' or instr(',' || @branch || ',', ',' || s.branch_no || ',') > 0) order by s.oper_date,s.branch_no,s.item_no",
+              + " where s.oper_date >= @from and s.oper_date < @to and (@branch = '' or instr(',' || @branch || ',', ',' || s.branch_no || ',') > 0)"
+              + " and not exists (select 1 from Finance_t_Voucher v where v.sheet_no = 'PS' || s.branch_no || replace(substr(s.oper_date,1,10),'-','')) order by s.oper_date,s.branch_no,s.item_no",
         ["G"] = "select pay_way,substr(oper_date,1,10) as oper_date,sum(pay_amount) as pay_amount,branch_no from pos_payflow"
               + " where oper_date >= @from and oper_date < @to and (@branch = '' or instr(',' || @branch || ',', ',' || branch_no || ',') > 0)"
               + " group by pay_way,substr(oper_date,1,10),branch_no order by 2,4,1",

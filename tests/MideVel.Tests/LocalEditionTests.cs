@@ -78,6 +78,36 @@ namespace MideVel.Tests
         }
 
         [Fact]
+        public void The_supplier_or_customer_box_limits_the_sheet_list()
+        {
+            var box = C<ComboBox>("cbx_supcust");
+            Assert.Equal(new[] { "", "[C001]城西超市", "[S001]华南食品公司" }, box.Items.Cast<string>());
+            Choose("JH");
+            box.SelectedItem = "[C001]城西超市";
+            Assert.Empty(SheetList());
+            box.SelectedItem = "[S001]华南食品公司";
+            Assert.Equal(new[] { "JH202612010001", "JH202612010002" }, SheetList());
+            Choose("SO");
+            Assert.Empty(SheetList());
+            box.SelectedIndex = 0;
+            Assert.Equal(new[] { "SO202612010001" }, SheetList());
+        }
+
+        [Fact]
+        public void A_type_change_drops_the_previous_query()
+        {
+            Choose("SO");
+            C<CheckBox>("cbx_all").Checked = true;
+            Click("btn_select");
+            Assert.Equal(1, C<DataGridView>("dgv_detail").Rows.Count);
+            C<CheckBox>("cbx_all").Checked = false;
+            Choose("JH");
+            Assert.Equal(0, C<DataGridView>("dgv_detail").Rows.Count);
+            Assert.Contains("单据信息没有数据！", Click("btn__tran"));
+            Assert.Empty(Lines());
+        }
+
+        [Fact]
         public void Choosing_a_branch_limits_the_sheet_list()
         {
             Choose("JH");
@@ -134,6 +164,11 @@ namespace MideVel.Tests
             Assert.Equal(2, C<DataGridView>("dgv_sale").Rows.Count);
             Click("btn__tran");
             AssertBalanced(339m);
+            // The exported branch-day is recorded and not queried again.
+            Assert.Contains(Click("btn__createfile"), m => m.Contains("接口文件生成成功"));
+            Assert.Equal("PS0120261201", sql.Query("select sheet_no from Finance_t_Voucher").Rows[0][0]);
+            Click("btn_select");
+            Assert.Equal(0, C<DataGridView>("dgv_sale").Rows.Count);
         }
     }
 }

@@ -96,6 +96,23 @@ namespace MideVel.Tests
         }
 
         [Fact]
+        public void A_payment_sheet_takes_the_payment_path_and_the_supplier_box_filters_the_service_list()
+        {
+            Assert.Empty(app.Start());
+            app.Choose("pa");
+            var box = C<ComboBox>("cbx_supcust");
+            box.SelectedItem = "[C001]城西超市";
+            Assert.Empty(SheetList());
+            box.SelectedItem = "[S001]华南食品公司";
+            Assert.Equal(new[] { "PA202612010001" }, SheetList());
+            C<CheckBox>("cbx_all").Checked = true;
+            app.Click("btn_select");
+            app.Click("btn__tran");
+            Assert.Equal(500m, Debit());
+            Assert.Contains(C<DataGridView>("dgv_export").Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["fexp"].Value == "供应商付款单--PA202612010001--01");
+        }
+
+        [Fact]
         public void Settings_pages_save_under_the_customer()
         {
             Assert.Empty(app.Start());
