@@ -410,9 +410,9 @@ namespace midevel
             {
                 try
                 {
-                    // A time-only string converts to today's date at that time. Both sides are
-                    // then normally equal, and the decision falls to the string check below.
-                    if (Convert.ToDateTime(MideVelParm.AutoTimer) >= Convert.ToDateTime(DateTime.Now.ToString("yyyy-MM-dd") + " " + MideVelParm.AutoTimer))
+                    // One pass a day: the last pass (timerexec) must be earlier than today's
+                    // AutoTimer, and the time must be at or past AutoTimer (string check below).
+                    if (Convert.ToDateTime(strimeteexec) < Convert.ToDateTime(DateTime.Now.ToString("yyyy-MM-dd") + " " + MideVelParm.AutoTimer))
                     {
                         // This compares strings, so AutoTimer must be a zero-padded 24-hour
                         // "HH:mm". Against "9:30", every "HH:mm" from "00:00" to "23:59" sorts
@@ -455,10 +455,7 @@ namespace midevel
                     dtp_from.Value = dt;
                     dtp_to.Value = dt;
                     dateTimePicker3.Value = dt;
-                    // The month is taken from characters 5-6 of the short date. This holds only
-                    // for year-first formats with a two-digit month, such as yyyy/MM/dd. Other
-                    // regional settings give a wrong period or an exception.
-                    nud_fperiod.Value = Km_ConverHelper.StrToInt(dt.ToShortDateString().Substring(5, 2));
+                    nud_fperiod.Value = dt.Month;
 
                     for (int k = 0; k < cbx_sheet.Items.Count; k++)
                     {

@@ -177,18 +177,21 @@ namespace midevel.GalreBex
                 }
                 if (ret == 1)
                 {
-                    MessageBox.Show("接口文件名为：" + filepath + "\n\n接口文件生成成功！", "提示信息");
+                    if (!msgnoshow)
+                        MessageBox.Show("接口文件名为：" + filepath + "\n\n接口文件生成成功！", "提示信息");
                     return true;
                 }
                 else
                 {
-                    MessageBox.Show("接口文件生成失败！", "提示信息");
+                    if (!msgnoshow)
+                        MessageBox.Show("接口文件生成失败！", "提示信息");
                     return false;
                 }
             }
             catch (Exception e)
             {
-                MessageBox.Show("生成文件异常：" + e.Message, "提示信息");
+                if (!msgnoshow)
+                    MessageBox.Show("生成文件异常：" + e.Message, "提示信息");
                 return false;
             }
         }

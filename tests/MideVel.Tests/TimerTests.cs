@@ -13,14 +13,8 @@ namespace MideVel.Tests
         readonly StandIn sql = new StandIn();
         readonly AppHost app;
 
-        readonly System.Globalization.CultureInfo oldCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
-
         public TimerTests()
         {
-            // The tick reads the period from the short date as "yyyy/MM/dd" gives it, as on the users' machines.
-            var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.GetCultureInfo("zh-CN").Clone();
-            culture.DateTimeFormat.ShortDatePattern = "yyyy/MM/dd";
-            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             app = new AppHost(AppHost.Ini(sql.Port.ToString(), "金蝶K3 V10.x", "AutoTimer=00:00\r\nAutoDay=1\r\n"));
             app.Start();
         }
@@ -29,7 +23,6 @@ namespace MideVel.Tests
         {
             app.Dispose();
             sql.Dispose();
-            System.Threading.Thread.CurrentThread.CurrentCulture = oldCulture;
         }
 
         void Pump(Func<bool> until)
@@ -39,26 +32,34 @@ namespace MideVel.Tests
         }
 
         [Fact]
-        public void Timed_run_converts_the_covered_day_records_it_and_restarts_after_a_stop()
+        public void Timed_run_converts_the_covered_day_once_without_message_boxes_and_restarts_after_a_stop()
         {
             // AutoDay 1 covers the day before yesterday: move the sample sheets there.
-            string day = DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd");
+            var covered = DateTime.Today.AddDays(-2);
+            string day = covered.ToString("yyyy-MM-dd");
             foreach (var table in new[] { "pos_sheet_master", "pos_sale", "pos_payflow" })
                 sql.Query("update " + table + " set oper_date = '" + day + " 10:00:00'");
             var ini = Path.Combine(app.Dir, "MideVel.ini");
-            Ui.Run(() =>
+            string timerexec = "";
+            Func<int> passes = () => Directory.GetFiles(Path.Combine(app.Dir, "Finance_Log")).SelectMany(f => File.ReadAllLines(f, System.Text.Encoding.GetEncoding("GB2312")))
+                .Count(l => l.Contains(day + "[ItemSale]上传云！"));
+            var msgs = Ui.Run(() =>
             {
                 app.Get<Button>("btn_auto").PerformClick();
                 app.Get<Timer>("timer1").Interval = 100;
-                Pump(() => new MideVelIniFile(ini).ReadString("app_env", "timerexec", "") != "");
+                Pump(() => (timerexec = new MideVelIniFile(ini).ReadString("app_env", "timerexec", "")) != "");
+                // Later ticks of the same day do nothing.
+                AppHost.Pump(1500);
                 app.Get<Timer>("timer1").Interval = 60000;
             });
+            Assert.Empty(msgs);
             Assert.Equal("停止定时转凭证", app.Get<Button>("btn_auto").Text);
+            Assert.Equal(covered.Month, app.Get<NumericUpDown>("nud_fperiod").Value);
             var converted = sql.Query("select sheet_no from Finance_t_Voucher order by sheet_no").Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0]);
             Assert.Equal(new[] { "JH202612010001", "JH202612010002", "PA202612010001", "PS01" + day.Replace("-", ""), "SO202612010001" }, converted);
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")));
-            Assert.Contains(Directory.GetFiles(Path.Combine(app.Dir, "Finance_Log")).SelectMany(f => File.ReadAllLines(f, System.Text.Encoding.GetEncoding("GB2312"))),
-                l => l.Contains(day + "[ItemSale]上传云！"));
+            Assert.Equal(1, passes());
+            Assert.Equal(timerexec, new MideVelIniFile(ini).ReadString("app_env", "timerexec", ""));
             Assert.Single(sql.Query("select host_name from Finance_t_Connect").Rows);
 
             Ui.Run(() => app.Get<Button>("btn_auto").PerformClick());
