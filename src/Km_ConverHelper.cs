@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace midevel
@@ -41,6 +43,31 @@ namespace midevel
                 control.Invoke(new Action(() => control.Enabled = enabled));
             else
                 control.Enabled = enabled;
+        }
+
+        /// <summary>
+        /// 表格下拉单元格编辑结束：Mono 提交的是所选项的显示文本，换回显示文本相同的项的 ValueMember（.NET 已是值，不变）
+        /// </summary>
+        public static void ComboCellEndEdit(object sender, DataGridViewCellEventArgs e)
+        {
+            DataGridView dgv = (DataGridView)sender;
+            DataGridViewComboBoxColumn column = dgv.Columns[e.ColumnIndex] as DataGridViewComboBoxColumn;
+            if (column == null || e.RowIndex < 0 || dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value == null)
+                return;
+            IListSource listSource = column.DataSource as IListSource;
+            IEnumerable items = listSource != null ? listSource.GetList() : column.DataSource as IEnumerable;
+            if (items == null) return;
+            DataGridViewCell cell = dgv.Rows[e.RowIndex].Cells[e.ColumnIndex];
+            foreach (object item in items)
+            {
+                PropertyDescriptorCollection props = TypeDescriptor.GetProperties(item);
+                PropertyDescriptor display = props.Find(column.DisplayMember, true), value = props.Find(column.ValueMember, true);
+                if (display != null && value != null && Convert.ToString(display.GetValue(item)) == cell.Value.ToString())
+                {
+                    cell.Value = value.GetValue(item);
+                    return;
+                }
+            }
         }
     }
 }

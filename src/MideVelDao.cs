@@ -283,18 +283,26 @@ namespace midevel
             return Sql(columns, ref err, "select SubType_ID,SubType_Name from Finance_t_SubjectType order by SubType_ID");
         }
 
+        /// <summary>
+        /// 科目关联的候选：POS 单据行和销售中出现的税率（经营方式、门店、往来单位同理），
+        /// is_select 取该科目已存的行，没有时为 '0'；列序即表格按位置读取的顺序
+        /// </summary>
         public static DataTable GetSubTaxList(string subId, ref string err)
         {
             const string columns = "ID,is_select,Subject_ID,TaxRate,other1,other2";
             if (IsWeb) return Web(subId, "54", columns, ref err);
-            return Sql(columns, ref err, "select ID,is_select,Subject_ID,TaxRate,other1,other2 from Finance_t_Sub_Tax where Subject_ID = @id order by TaxRate", P("@id", subId));
+            return Sql(columns, ref err, "select coalesce(s.ID,0) as ID,coalesce(s.is_select,'0') as is_select,@id as Subject_ID,r.TaxRate,coalesce(s.other1,'') as other1,coalesce(s.other2,'') as other2"
+                + " from (select in_tax_rate as TaxRate from pos_sheet_detail union select sale_tax_rate from pos_sheet_detail union select item_pmrate from pos_sale union select item_smrate from pos_sale) r"
+                + " left join Finance_t_Sub_Tax s on s.Subject_ID = @id and cast(s.TaxRate as decimal(6,4)) = r.TaxRate order by r.TaxRate", P("@id", subId));
         }
 
         public static DataTable GetSubPoolList(string subId, ref string err)
         {
             const string columns = "ID,is_select,Subject_ID,pool_flag,other1,other2";
             if (IsWeb) return Web(subId, "55", columns, ref err);
-            return Sql(columns, ref err, "select ID,is_select,Subject_ID,pool_flag,other1,other2 from Finance_t_Sub_Pool where Subject_ID = @id order by pool_flag", P("@id", subId));
+            return Sql(columns, ref err, "select coalesce(s.ID,0) as ID,coalesce(s.is_select,'0') as is_select,@id as Subject_ID,r.pool_flag,coalesce(s.other1,'') as other1,coalesce(s.other2,'') as other2"
+                + " from (select pool_flag from pos_sheet_detail union select pool_flag from pos_sale) r"
+                + " left join Finance_t_Sub_Pool s on s.Subject_ID = @id and s.pool_flag = r.pool_flag order by r.pool_flag", P("@id", subId));
         }
 
         public static DataTable GetSubPayList(string subId, ref string err)
@@ -306,16 +314,24 @@ namespace midevel
 
         public static DataTable GetSubStockList(string subId, ref string err)
         {
-            const string columns = "ID,is_select,Subject_ID,Branch_NO,Branch_Name,Branch_Type,other1";
-            if (IsWeb) return Web(subId, "57", columns, ref err);
-            return Sql(columns, ref err, "select ID,is_select,Subject_ID,Branch_NO,Branch_Name,Branch_Type,other1 from Finance_t_Sub_Branch where Subject_ID = @id order by Branch_Type,Branch_NO", P("@id", subId));
+            const string columns = "ID,is_select,Subject_ID,Branch_NO,Branch_Name,display_name,other1";
+            DataTable dt = IsWeb ? Web(subId, "57", columns, ref err)
+                : Sql(columns, ref err, "select coalesce(s.ID,0) as ID,coalesce(s.is_select,'0') as is_select,@id as Subject_ID,b.branch_no as Branch_NO,b.branch_name as Branch_Name,b.branch_name as display_name,coalesce(s.other1,'') as other1"
+                    + " from pos_branch b left join Finance_t_Sub_Branch s on s.Subject_ID = @id and s.Branch_Type = 'stock' and s.Branch_NO = b.branch_no order by b.branch_no", P("@id", subId));
+            foreach (DataRow row in dt.Rows)
+                row["display_name"] = "[" + row["Branch_NO"].ToString().Trim() + "]" + row["Branch_Name"].ToString().Trim();
+            return dt;
         }
 
         public static DataTable GetSubSupList(string subId, ref string err)
         {
-            const string columns = "ID,is_select,Subject_ID,SupCust_no,SupCust_Name,other1,other2";
-            if (IsWeb) return Web(subId, "58", columns, ref err);
-            return Sql(columns, ref err, "select ID,is_select,Subject_ID,SupCust_no,SupCust_Name,other1,other2 from Finance_t_Sub_SupCust where Subject_ID = @id order by SupCust_no", P("@id", subId));
+            const string columns = "ID,is_select,Subject_ID,SupCust_no,SupCust_Name,display_name,other1";
+            DataTable dt = IsWeb ? Web(subId, "58", columns, ref err)
+                : Sql(columns, ref err, "select coalesce(s.ID,0) as ID,coalesce(s.is_select,'0') as is_select,@id as Subject_ID,p.supcust_no as SupCust_no,p.supcust_name as SupCust_Name,p.supcust_name as display_name,coalesce(s.other1,'') as other1"
+                    + " from pos_supcust p left join Finance_t_Sub_SupCust s on s.Subject_ID = @id and s.SupCust_no = p.supcust_no order by p.supcust_no", P("@id", subId));
+            foreach (DataRow row in dt.Rows)
+                row["display_name"] = "[" + row["SupCust_no"].ToString().Trim() + "]" + row["SupCust_Name"].ToString().Trim();
+            return dt;
         }
 
         public static DataTable GetSubClsList(string subId, ref string err)

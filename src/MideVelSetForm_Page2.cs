@@ -118,6 +118,8 @@ namespace midevel
             dgv_subpay.CellValueChanged += new DataGridViewCellEventHandler(dgv_CellValueChanged);
             dgv_substock.CellValueChanged += new DataGridViewCellEventHandler(dgv_CellValueChanged);
             dgv_subsup.CellValueChanged += new DataGridViewCellEventHandler(dgv_CellValueChanged);
+            foreach (DataGridView dgv in new DataGridView[] { dgv_subject, dgv_subpro, dgv_subcls, dgv_subpool, dgv_subpay })
+                dgv.CellEndEdit += new DataGridViewCellEventHandler(Km_ConverHelper.ComboCellEndEdit);
             DVGCheckBoxHeder();
         }
 
@@ -804,15 +806,15 @@ namespace midevel
                 DataGridViewRow row = dgv_subject.Rows[rowIndex];
                 if (row.Cells["subject_id"].Value.ToString() == "")//新增未保存就删除
                 {
-                    // Removing a bound row deletes its DataRow. A row still in Added state leaves
-                    // the table at once; others stay as Deleted for SaveData to turn into DELETE
-                    // statements.
-                    dgv_subject.Rows.Remove(row);
+                    // The bound DataRow is deleted (the grid row goes with it). A row still in
+                    // Added state leaves the table at once; others stay as Deleted for SaveData
+                    // to turn into DELETE statements.
+                    ((DataRowView)row.DataBoundItem).Row.Delete();
                     NeedUpdateList = true;
                 }
                 else
                 {
-                    dgv_subject.Rows.Remove(row);
+                    ((DataRowView)row.DataBoundItem).Row.Delete();
                     NeedUpdateList = true;
                     // An existing subject is deleted in the database at once, together with its
                     // link rows.

@@ -127,6 +127,7 @@ namespace midevel
             this.dgv_sheet.TabIndex = 0;
             this.dgv_sheet.CellFormatting += new System.Windows.Forms.DataGridViewCellFormattingEventHandler(this.DGV_CellFormatting);
             this.dgv_sheet.DataError += new System.Windows.Forms.DataGridViewDataErrorEventHandler(this.dgv_sheet_DataError);
+            this.dgv_sheet.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(Km_ConverHelper.ComboCellEndEdit);
             this.dgv_sheet.RowStateChanged += new System.Windows.Forms.DataGridViewRowStateChangedEventHandler(this.DGV_RowStateChanged);
             // 
             // Column1

@@ -419,8 +419,8 @@ namespace midevel
 
             DataGridViewRow Dgrow = dgv_sheet.Rows[dgv_sheet.CurrentCell.RowIndex];
 
-            //删除这行
-            dgv_sheet.Rows.Remove(Dgrow);
+            //删除这行（删除绑定的数据行，保存时生成 delete）
+            ((DataRowView)Dgrow.DataBoundItem).Row.Delete();
         }
 
 

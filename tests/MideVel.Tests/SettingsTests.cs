@@ -127,14 +127,13 @@ namespace MideVel.Tests
         [Fact]
         public void Subject_links_header_box_pickers_and_duplicate_id()
         {
-            sql.Query("insert into Finance_t_Sub_Tax (Subject_ID, TaxRate, is_select) values ('222101', '0.09', '0')");
             var msgs = Settings(set =>
             {
                 ((TabControl)set.Controls[0]).SelectedIndex = 1;
                 var page = Ui.Field<object>(set, "page2");
                 var grid = Ui.Field<DataGridView>(page, "dgv_subject");
                 DataGridViewRow Row(string id) { return grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == id); }
-                // 进项税额: the header box ticks every tax rate; renaming the subject saves the list with it
+                // 进项税额: the header box ticks every tax rate of the POS (0 and 13 %); renaming the subject saves the list with it
                 grid.CurrentCell = Row("222101").Cells[0];
                 AppHost.Pump(300);
                 var tax = Ui.Field<DataGridView>(page, "dgv_subtax");
@@ -183,6 +182,82 @@ namespace MideVel.Tests
             Assert.Equal("01", sql.Query("select ItemCls_Id from Finance_t_Sub_Cls where Subject_ID = '1405'").Rows[0][0]);
         }
 
+        /// <summary>Chooses an item of a combo cell through its editing control, as a user does.</summary>
+        internal static void Choose(DataGridView grid, DataGridViewCell cell, string display)
+        {
+            grid.CurrentCell = cell;
+            grid.BeginEdit(true);
+            var box = (ComboBox)grid.EditingControl;
+            box.SelectedIndex = box.FindStringExact(display);
+            grid.EndEdit();
+        }
+
+        [Fact]
+        public void Link_lists_offer_the_pos_records_and_combo_choices_store_their_codes()
+        {
+            sql.Query("delete from Finance_t_Sub_Tax");
+            Settings(set =>
+            {
+                ((TabControl)set.Controls[0]).SelectedIndex = 1;
+                var page = Ui.Field<object>(set, "page2");
+                var grid = Ui.Field<DataGridView>(page, "dgv_subject");
+                DataGridViewRow Row(string id) { return grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == id); }
+                Press(page, "btnAdd");
+                var row = grid.Rows[grid.RowCount - 1];
+                row.Cells["subject_id"].Value = "222103";
+                row.Cells["subject_name"].Value = "进项税额(外购)";
+                Choose(grid, row.Cells["subject_type"], "负债");
+                Press(page, "btnSave");
+
+                // 进项税: the rates of the POS lines and sales are offered; 13 % is ticked
+                Choose(grid, Row("222103").Cells["subject_about"], "进项税");
+                var tax = Ui.Field<DataGridView>(page, "dgv_subtax");
+                Assert.Equal(new[] { "0", "0.13" }, tax.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells["TaxRate"].Value)));
+                tax.Rows[1].Cells["is_select"].Value = "1";
+                Press(page, "btnSave");
+
+                // 供应商: the POS suppliers and customers, shown in the visible column
+                Choose(grid, Row("2202").Cells["subject_about"], "供应商");
+                var sup = Ui.Field<DataGridView>(page, "dgv_subsup");
+                Assert.Equal(new[] { "[C001]城西超市", "[S001]华南食品公司" }, sup.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[5].Value)));
+                Assert.True(sup.Columns[5].Visible);
+                sup.Rows[1].Cells["is_select"].Value = "1";
+                Press(page, "btnSave");
+                Choose(grid, Row("1405").Cells["subject_about"], "仓库");
+                var stock = Ui.Field<DataGridView>(page, "dgv_substock");
+                Assert.Equal(new[] { "[01]总店", "[02]东门店" }, stock.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[5].Value)));
+                Assert.True(stock.Columns[5].Visible);
+                Choose(grid, Row("1405").Cells["subject_about"], "不关联");
+                Press(page, "btnClose");
+            });
+            Assert.Equal(new object[] { "2", "T" }, sql.Query("select subject_type, subject_about from Finance_t_Subject where subject_id = '222103'").Rows[0].ItemArray);
+            Assert.Equal(new object[] { "0.13" }, sql.Query("select TaxRate from Finance_t_Sub_Tax where Subject_ID = '222103' and is_select = '1'").Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
+            Assert.Equal("G", sql.Query("select subject_about from Finance_t_Subject where subject_id = '2202'").Rows[0][0]);
+            Assert.Equal("S001", sql.Query("select SupCust_no from Finance_t_Sub_SupCust where Subject_ID = '2202' and is_select = '1'").Rows[0][0]);
+        }
+
+        [Fact]
+        public void Sheet_lines_deleted_and_chosen_in_combo_cells_reach_the_database()
+        {
+            Settings(set =>
+            {
+                ((TabControl)set.Controls[0]).SelectedIndex = 2;
+                var page = Ui.Field<object>(set, "page3");
+                var tree = Ui.Field<TreeView>(page, "tv_sheet");
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Name == "JH");
+                var grid = Ui.Field<DataGridView>(page, "dgv_sheet");
+                DataGridViewRow Row(string id) { return grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Subject_Id"].Value == id); }
+                grid.CurrentCell = Row("222101").Cells["Sequence"];
+                Press(page, "btnDelete");
+                Choose(grid, Row("1405").Cells["MoneyType"], "单据金额");
+                Choose(grid, Row("1405").Cells["TaxType"], "含税");
+                Press(page, "btnSave");
+                Press(page, "btnClose");
+            });
+            var lines = sql.Query("select Subject_Id, MoneyType, TaxType from Finance_t_Sheet_SubjectConfig where Sheet_Id = 'JH' order by Sequence");
+            Assert.Equal(new[] { "1405|D|H", "2202|C|H" }, lines.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
+        }
+
         [Fact]
         public void Subjects_are_added_saved_and_deleted_and_the_refusals_show()
         {
@@ -214,7 +289,8 @@ namespace MideVel.Tests
             });
             Assert.Equal(new[] { "该科目存在有子科目，不允许删除！", "该科目在单据设置中已被引用，不允许删除！", "保存成功！", "请确认是否删除当前选中行的数据？" },
                 msgs.Take(4).ToArray());
-            Assert.Equal("销售费用", sql.Query("select subject_name from Finance_t_Subject where subject_id = '6601'").Rows[0][0]);
+            Assert.Contains("删除成功！", msgs);
+            Assert.Empty(sql.Query("select subject_name from Finance_t_Subject where subject_id = '6601'").Rows);
             // Saving one subject leaves the links of the others as they were.
             Assert.Single(sql.Query("select TaxRate from Finance_t_Sub_Tax where Subject_ID = '222101' and is_select = '1'").Rows);
             Assert.Single(sql.Query("select pay_way from Finance_t_Sub_Pay where Subject_ID = '1001' and is_select = '1'").Rows);

@@ -133,6 +133,14 @@ namespace MideVel.Tests
                 row.Cells["subject_name"].Value = "销售费用";
                 row.Cells["subject_type"].Value = "5";
                 SettingsTests.Press(page2, "btnSave");
+                // The link lists come from the service: the POS candidates, the customer's choice ticked
+                grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == "222101").Cells[0];
+                AppHost.Pump(300);
+                Assert.Equal(new[] { "0|0", "0.13|1" }, Ui.Field<DataGridView>(page2, "dgv_subtax").Rows.Cast<DataGridViewRow>()
+                    .Select(r => r.Cells["TaxRate"].Value + "|" + r.Cells["is_select"].Value));
+                SettingsTests.Choose(grid, grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == "1405").Cells["subject_about"], "仓库");
+                Assert.Equal(new[] { "[01]总店", "[02]东门店" }, Ui.Field<DataGridView>(page2, "dgv_substock").Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[5].Value)));
+                SettingsTests.Choose(grid, grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == "1405").Cells["subject_about"], "不关联");
 
                 tabs.SelectedIndex = 2;
                 var page3 = Ui.Field<object>(set, "page3");
