@@ -1177,7 +1177,14 @@ namespace midevel
         {
             bool isOK;
             SqlTransaction transaction = null;
-            using (SqlConnection sqlConn = Km_SqlHelper.Connect_Other(MideVelParm.SeverName_Yongy, MideVelParm.Database_Yongy, MideVelParm.Port_Yongy, MideVelParm.Uid_Yongy, MideVelParm.PassWord_Yongy ))
+            SqlConnection other = Km_SqlHelper.Connect_Other(MideVelParm.SeverName_Yongy, MideVelParm.Database_Yongy, MideVelParm.Port_Yongy, MideVelParm.Uid_Yongy, MideVelParm.PassWord_Yongy);
+            // 没有打开的连接时不再执行，返回连接的错误
+            if (other == null || other.State != ConnectionState.Open)
+            {
+                if (other == null) errormsg = "用友数据库连接设置不完整（服务器、数据库）！";
+                return false;
+            }
+            using (SqlConnection sqlConn = other)
             {
                 try
                 {

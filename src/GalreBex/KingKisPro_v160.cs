@@ -169,7 +169,7 @@ namespace midevel.GalreBex
 					rows["fprepared"] = "";
 					rows["fdate"] = MideVelParm.VoucherDate;  //凭证日期
 					rows["fperiod"] = dr["fperiod"];           //会计期间
-					rows["fgroup"] = dr["fgroup"];         //凭证字号
+					rows["fgroup"] = dr["fgroup"] + "-" + dr["fnum"];         //凭证字号
 					rows["fexp"] = dr["fexp"];
 
 					Code = dr["facctid"].ToString().Trim();

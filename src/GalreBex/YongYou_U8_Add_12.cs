@@ -30,9 +30,9 @@ namespace midevel.GalreBex
         /// <param name="dt"></param>
         public void Interface_File_u8_add_12(DataTable dt)
         {
-            // The header row is added as a data row below, so the file itself is written without a
-            // header.
-            headflag = "0";//0-文件不带表头,1-文件带表头
+            // The caption row is added as a data row below, so those files are written without a
+            // header; a DBF file takes the column names as its field names.
+            headflag = MideVelParm.FileType == ".DBF" ? "1" : "0";//0-文件不带表头,1-文件带表头
             xlstablename = "Sheet1";
             //字段名称,数据类型,长度
             clo = new string[,] { { "fid", "String", "20" }, 

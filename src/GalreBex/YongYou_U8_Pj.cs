@@ -104,9 +104,8 @@ namespace midevel.GalreBex
                         CUSID = "";
                     }
                     temStr = temStr + "\"" + CUSID + "\"" + ",";
-                    // ftransid must have at least two characters; a shorter value throws and stops
-                    // the export.
-                    temStr = temStr + (dt.Rows[i]["ftransid"].ToString().Substring(0, 2)) + ",";
+                    // At most the first two characters of ftransid (debit lines have none).
+                    temStr = temStr + (dt.Rows[i]["ftransid"].ToString().Substring(0, Math.Min(2, dt.Rows[i]["ftransid"].ToString().Length))) + ",";
                     // Uses a two-digit year; the voucher year column further on uses four digits
                     // from VoucherDate.
                     temStr = temStr + Convert.ToDateTime(dt.Rows[i]["fdate"].ToString()).ToString("yy-MM-dd") + ",";
@@ -136,7 +135,7 @@ namespace midevel.GalreBex
                     temStr += "" + ",";
                     temStr += "" + ",";
                     temStr += "" + ",";
-                    temStr = temStr + (dt.Rows[i]["ftransid"].ToString().Substring(0, 2)) + ",";
+                    temStr = temStr + (dt.Rows[i]["ftransid"].ToString().Substring(0, Math.Min(2, dt.Rows[i]["ftransid"].ToString().Length))) + ",";
                     temStr = temStr + Convert.ToDateTime(dt.Rows[i]["fdate"].ToString()).ToString("yy-MM-dd") + ",";
                     temStr = temStr + dt.Rows[i]["ftransid"].ToString() + ",";
                     temStr = temStr + "1" + ",";//ftale

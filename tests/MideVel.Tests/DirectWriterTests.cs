@@ -48,15 +48,17 @@ namespace MideVel.Tests
             }
         }
 
-        [Fact]
-        public void YongYou_V8_with_the_finance_database_unreachable_shows_the_error_and_writes_nothing()
+        [Theory]
+        [InlineData("1", "Database_Yongy=ufdata", "接口文件生成失败！查询数据异常")]
+        [InlineData(null, "Database_Yongy=", "接口文件生成失败！用友数据库连接设置不完整")]
+        public void YongYou_V8_without_a_finance_connection_shows_why_and_writes_nothing(string financePort, string database, string message)
         {
             using (var sql = new StandIn(" --init \"ufdata=" + Path.Combine(StandIn.Root, "stubs", "SqlServerStandIn", "yongyou.sql") + "\""))
-            using (var app = new AppHost(YongYouIni(sql.Port, "1")))
+            using (var app = new AppHost(YongYouIni(sql.Port, financePort ?? sql.Port.ToString()).Replace("Database_Yongy=ufdata", database)))
             {
                 app.Start();
                 app.Convert("PA");
-                Assert.Contains(app.Click("btn__createfile"), m => m.StartsWith("接口文件生成失败！") && m.Length > "接口文件生成失败！".Length);
+                Assert.Contains(app.Click("btn__createfile"), m => m.StartsWith(message));
                 Assert.Empty(sql.Query("select ccode from GL_accvouch", "ufdata").Rows);
             }
         }

@@ -40,6 +40,30 @@ namespace MideVel.Tests
             }
         }
 
+        /// <summary>The caption above a value the exporter writes names it (cloud professional: rate 1, second entry number 1; T+: the 部门 item of 主营业务收入).</summary>
+        [Theory]
+        [InlineData("金蝶云专业版V16.0", "page1", 31, "汇率", "1")]
+        [InlineData("金蝶云专业版V16.0", "page1", 32, "分录序号", "1")]
+        [InlineData("用友畅捷通T+12.1", "凭证导入导出", 28, "部门编码", "D01")]
+        [InlineData("用友畅捷通T+15.0", "凭证导入导出", 27, "部门编码", "D01")]
+        public void Template_captions_name_what_the_exporter_writes(string financeType, string sheetName, int column, string caption, string value)
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), financeType, "InterfaceFileType=.XLS\r\n")))
+            {
+                sql.Query("insert into Finance_t_Sub_Pro (Subject_ID, ProType_Id, Sequence) values ('6001', '04', 1); insert into Finance_t_Project (jxc_id, jxc_name, project_type, project_id) values ('01', '生鲜部', '04', 'D01')");
+                app.Start();
+                app.Convert("ItemSale");
+                app.Click("btn__createfile");
+                using (var fs = File.OpenRead(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA"), "*.xls").Single()))
+                {
+                    var sheet = new HSSFWorkbook(fs).GetSheet(sheetName);
+                    Assert.Equal(caption, sheet.GetRow(0).GetCell(column - 1).StringCellValue);
+                    Assert.Contains(value, Enumerable.Range(1, sheet.LastRowNum).Select(r => Convert.ToString(sheet.GetRow(r).GetCell(column - 1))));
+                }
+            }
+        }
+
         [Fact]
         public void Tplus_without_its_template_still_exports_the_voucher_table()
         {

@@ -30,6 +30,51 @@ namespace MideVel.Tests
             return dgv;
         }
 
+        /// <summary>Converts the two 采购入库单 of the sample and exports them as the finance program of the ini; returns the file.</summary>
+        static string ExportPurchases(StandIn sql, AppHost app)
+        {
+            app.Start();
+            app.Convert("JH");
+            Assert.Contains(app.Click("btn__createfile"), m => m.Contains("成功"));
+            return Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")).Single();
+        }
+
+        [Fact]
+        public void YongYou_U8_add_12_dbf_names_its_fields_and_keeps_every_line()
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "用友U8+V12.0", "InterfaceFileType=.DBF\r\n")))
+            {
+                byte[] b = File.ReadAllBytes(ExportPurchases(sql, app));
+                Assert.Equal(6, BitConverter.ToInt32(b, 4));
+                Assert.Equal("FID", Encoding.ASCII.GetString(b, 32, 11).TrimEnd('\0'));
+            }
+        }
+
+        [Fact]
+        public void YongYou_U8_Pj_exports_debit_lines_without_a_transfer_id()
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "用友U8普及版", "InterfaceFileType=.TXT\r\n")))
+            {
+                var lines = File.ReadAllLines(ExportPurchases(sql, app), Encoding.Default);
+                Assert.Equal(7, lines.Length);
+                Assert.Contains(lines, l => l.Contains("1405") && l.Contains("300.00"));
+            }
+        }
+
+        [Fact]
+        public void Kis_pro_v16_voucher_word_column_holds_word_and_number()
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "金蝶KIS专业版V16.0", "InterfaceFileType=.TXT\r\n")))
+            {
+                var rows = File.ReadAllLines(ExportPurchases(sql, app), Encoding.Default).Select(l => l.Split('\t')).ToList();
+                int captions = rows.FindIndex(r => r.Any(c => c.Trim() == "凭证字号")), word = Array.FindIndex(rows[captions], c => c.Trim() == "凭证字号");
+                Assert.Equal(new[] { "记-2", "记-3" }, rows.Skip(captions + 1).Select(r => r[word].Trim()).Distinct());
+            }
+        }
+
         [Fact]
         public void Set_vouch_entry_drops_debit_lines_whose_debit_is_zero_and_keeps_the_others()
         {
