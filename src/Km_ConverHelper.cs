@@ -52,12 +52,11 @@ namespace midevel
         {
             DataGridView dgv = (DataGridView)sender;
             DataGridViewComboBoxColumn column = dgv.Columns[e.ColumnIndex] as DataGridViewComboBoxColumn;
-            if (column == null || e.RowIndex < 0 || dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value == null)
-                return;
+            if (column == null || e.RowIndex < 0) return;
+            DataGridViewCell cell = dgv.Rows[e.RowIndex].Cells[e.ColumnIndex];
             IListSource listSource = column.DataSource as IListSource;
             IEnumerable items = listSource != null ? listSource.GetList() : column.DataSource as IEnumerable;
-            if (items == null) return;
-            DataGridViewCell cell = dgv.Rows[e.RowIndex].Cells[e.ColumnIndex];
+            if (cell.Value == null || items == null) return;
             foreach (object item in items)
             {
                 PropertyDescriptorCollection props = TypeDescriptor.GetProperties(item);

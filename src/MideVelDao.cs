@@ -61,6 +61,16 @@ namespace midevel
             return Result(dt, columns, ref err);
         }
 
+        /// <summary>
+        /// 显示名称 "[编码]名称" 写入 target 列
+        /// </summary>
+        private static DataTable Display(DataTable dt, string target, string no, string name)
+        {
+            foreach (DataRow row in dt.Rows)
+                row[target] = "[" + row[no].ToString().Trim() + "]" + row[name].ToString().Trim();
+            return dt;
+        }
+
         private static SqlParameter P(string name, object value)
         {
             return new SqlParameter(name, value ?? "");
@@ -154,10 +164,7 @@ namespace midevel
                     return Empty("id");
             }
             DataTable dt = IsWeb ? Web(arg, code, columns, ref err) : Sql(columns, ref err, sql, P("@arg", arg));
-            if (code == "05")
-                foreach (DataRow row in dt.Rows)
-                    row["display_name"] = "[" + row["subject_id"].ToString().Trim() + "]" + row["subject_name"].ToString().Trim();
-            return dt;
+            return code == "05" ? Display(dt, "display_name", "subject_id", "subject_name") : dt;
         }
 
         public static DataTable GetSheetTypeList(ref string err)
@@ -218,9 +225,7 @@ namespace midevel
             DataTable dt = IsWeb ? Web("%", "46", columns, ref err)
                 : Sql(columns, ref err, "select branch_no as jxc_id,branch_name as jxc_name from pos_branch order by branch_no");
             // 门店选择框显示 "[编码]名称"，主窗口从中取出编码和名称
-            foreach (DataRow row in dt.Rows)
-                row["jxc_name"] = "[" + row["jxc_id"].ToString().Trim() + "]" + row["jxc_name"].ToString().Trim();
-            return dt;
+            return Display(dt, "jxc_name", "jxc_id", "jxc_name");
         }
 
         public static DataTable GetItemClasslList(ref string err)
@@ -228,9 +233,7 @@ namespace midevel
             const string columns = "item_clsno,item_clsname,display_name,is_select";
             DataTable dt = IsWeb ? Web("%", "47", columns, ref err)
                 : Sql(columns, ref err, "select item_clsno,item_clsname,item_clsno as display_name,'0' as is_select from pos_item_cls order by item_clsno");
-            foreach (DataRow row in dt.Rows)
-                row["display_name"] = "[" + row["item_clsno"].ToString().Trim() + "]" + row["item_clsname"].ToString().Trim();
-            return dt;
+            return Display(dt, "display_name", "item_clsno", "item_clsname");
         }
 
         public static DataTable GetBasePayList(ref string err)
@@ -318,9 +321,7 @@ namespace midevel
             DataTable dt = IsWeb ? Web(subId, "57", columns, ref err)
                 : Sql(columns, ref err, "select coalesce(s.ID,0) as ID,coalesce(s.is_select,'0') as is_select,@id as Subject_ID,b.branch_no as Branch_NO,b.branch_name as Branch_Name,b.branch_name as display_name,coalesce(s.other1,'') as other1"
                     + " from pos_branch b left join Finance_t_Sub_Branch s on s.Subject_ID = @id and s.Branch_Type = 'stock' and s.Branch_NO = b.branch_no order by b.branch_no", P("@id", subId));
-            foreach (DataRow row in dt.Rows)
-                row["display_name"] = "[" + row["Branch_NO"].ToString().Trim() + "]" + row["Branch_Name"].ToString().Trim();
-            return dt;
+            return Display(dt, "display_name", "Branch_NO", "Branch_Name");
         }
 
         public static DataTable GetSubSupList(string subId, ref string err)
@@ -329,9 +330,7 @@ namespace midevel
             DataTable dt = IsWeb ? Web(subId, "58", columns, ref err)
                 : Sql(columns, ref err, "select coalesce(s.ID,0) as ID,coalesce(s.is_select,'0') as is_select,@id as Subject_ID,p.supcust_no as SupCust_no,p.supcust_name as SupCust_Name,p.supcust_name as display_name,coalesce(s.other1,'') as other1"
                     + " from pos_supcust p left join Finance_t_Sub_SupCust s on s.Subject_ID = @id and s.SupCust_no = p.supcust_no order by p.supcust_no", P("@id", subId));
-            foreach (DataRow row in dt.Rows)
-                row["display_name"] = "[" + row["SupCust_no"].ToString().Trim() + "]" + row["SupCust_Name"].ToString().Trim();
-            return dt;
+            return Display(dt, "display_name", "SupCust_no", "SupCust_Name");
         }
 
         public static DataTable GetSubClsList(string subId, ref string err)
