@@ -897,9 +897,11 @@ namespace midevel
             DirectoryInfo dirinfo = Directory.CreateDirectory(MideVelParm.FilePath);
             if (!dirinfo.Exists) dirinfo.Create();
             this.lb_filetips.Visible = true;
-            // The file name uses a time stamp to the second, so two exports within the same second
-            // would get the same name.
+            // The file name is a time stamp to the second; an export in the same second as an earlier
+            // file gets _2, _3, ... so that it does not overwrite that file.
             MideVelParm.FileName = DateTime.Now.ToString("yyyyMMdd_HHmmss");
+            for (int n = 2; Directory.GetFiles(MideVelParm.FilePath, MideVelParm.FileName + ".*").Length > 0; n++)
+                MideVelParm.FileName = MideVelParm.FileName.Substring(0, 15) + "_" + n;
             // The voucher date must be set before Set_vouch_entry, which uses it for rows without
             // a date.
             MideVelParm.VoucherDate = dateTimePicker3.Value.ToString("yyyy-MM-dd");

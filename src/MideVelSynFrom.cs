@@ -280,6 +280,7 @@ namespace midevel
             this.progressBar1.Maximum = 100;
             // The sync runs off the UI thread so the window stays responsive. IsBackground keeps
             // the thread from holding the process open.
+            SynchronizationContext ui = SynchronizationContext.Current;
             new Thread(() =>
             {
                 rtn = InitProject();
@@ -287,8 +288,9 @@ namespace midevel
                 if (rtn != 0)
                 {
                     returns = "1";
-                    // The window is closed on its own thread, as SetProgressBar does with Invoke.
-                    this.Invoke(new Action(this.Close));
+                    // The window is closed on the UI thread through its synchronization context, which
+                    // needs no handle of this window: Close does nothing harmful if it is already gone.
+                    ui.Post(s => this.Close(), null);
                 }
             }) { IsBackground = true }.Start();
         }

@@ -92,6 +92,26 @@ namespace MideVel.Tests
         }
 
         [Fact]
+        public void Sync_window_gone_before_the_sync_ends_does_not_end_the_program()
+        {
+            // The window is hidden while 核算项目同步成功！ holds the sync, so its handle is gone when the sync ends.
+            var sync = new MideVelSynFrom();
+            Form box = null;
+            var timer = new Timer { Interval = 20 };
+            timer.Tick += (s, e) =>
+            {
+                box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                if (box != null) { timer.Stop(); sync.Hide(); }
+            };
+            timer.Start();
+            sync.ShowDialog();
+            Ui.AllControls(box).OfType<Button>().First().PerformClick();
+            AppHost.Pump(500);
+            Assert.Equal("1", sync.returns);
+            Assert.True(sync.IsDisposed);
+        }
+
+        [Fact]
         public void Sheet_settings_saved_on_the_sheet_page_drive_the_conversion()
         {
             Settings(set =>

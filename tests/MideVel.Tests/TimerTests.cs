@@ -15,7 +15,7 @@ namespace MideVel.Tests
 
         public TimerTests()
         {
-            app = new AppHost(AppHost.Ini(sql.Port.ToString(), "金蝶K3 V10.x", "AutoTimer=00:00\r\nAutoDay=1\r\n"));
+            app = new AppHost(AppHost.Ini(sql.Port.ToString(), "金蝶K3 V10.x", "AutoTimer=00:00\r\nAutoDay=1\r\nInterfaceFileType=.TXT\r\n"));
             app.Start();
         }
 
@@ -57,7 +57,14 @@ namespace MideVel.Tests
             Assert.Equal(covered.Month, app.Get<NumericUpDown>("nud_fperiod").Value);
             var converted = sql.Query("select sheet_no from Finance_t_Voucher order by sheet_no").Rows.Cast<System.Data.DataRow>().Select(r => (string)r[0]);
             Assert.Equal(new[] { "JH202612010001", "JH202612010002", "PA202612010001", "PS01" + day.Replace("-", ""), "SO202612010001" }, converted);
-            Assert.NotEmpty(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")));
+            // A file of its own for each converted sheet type, with that type's voucher lines.
+            var files = Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")).Select(f =>
+            {
+                var lines = File.ReadAllLines(f, System.Text.Encoding.Default);
+                int acct = Array.IndexOf(lines[0].Split('\t'), "facctid");
+                return string.Join(" ", lines.Skip(1).Select(l => l.Split('\t')[acct].Trim()).Distinct().OrderBy(a => a, StringComparer.Ordinal));
+            }).OrderBy(s => s, StringComparer.Ordinal);
+            Assert.Equal(new[] { "1001 222102 6001", "1002 2202", "1122 222102 6001", "1405 2202 222101" }, files);
             Assert.Equal(1, passes());
             Assert.Equal(timerexec, new MideVelIniFile(ini).ReadString("app_env", "timerexec", ""));
             Assert.Single(sql.Query("select host_name from Finance_t_Connect").Rows);
