@@ -511,7 +511,7 @@ namespace midevel
             {
                 return;
             }
-            if (dgv_select.Columns[e.ColumnIndex].Name == "choose")
+            if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && dgv_select.Columns[e.ColumnIndex].Name == "choose")
             {
                 for (int i = 0; i < dgv_select.RowCount; i++)
                 {

@@ -130,7 +130,7 @@ namespace midevel
                 }
                 finally
                 {
-                    sqlConn.Close();
+                    if (sqlConn != null) sqlConn.Close();
                 }
             }
             return isOK;
@@ -207,6 +207,7 @@ namespace midevel
                 using (SqlConnection scon = Km_SqlHelper.Connect())
                 {
                     SqlCommand scom = new SqlCommand(sqlStr, scon);
+                    scom.Parameters.AddRange(parameter);
                     scom.ExecuteNonQuery();
                     scon.Close();
                     errormsg = "";
@@ -611,7 +612,7 @@ namespace midevel
 
 
                     }
-                    inParamesName = "[" + bdataitem.Substring(0, bdataitem.Length - 1)+ "]";
+                    inParamesName = bdataitem == "" ? "[[]]" : "[" + bdataitem.Substring(0, bdataitem.Length - 1)+ "]";
                     inParamesName = inParamesName.Replace(" ", "");
 
                 }
@@ -723,7 +724,7 @@ namespace midevel
 
                     while (w6.IndexOf(",") > 0)
                     {
-                        if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w6.Substring(0, w6.IndexOf("=")).Trim() + "/") > 0)
+                        if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w6.Substring(0, w6.IndexOf("=")).Trim() + "/") >= 0)
                         {
                             w2 = w2 + "\"long\",";
                         }
@@ -747,7 +748,7 @@ namespace midevel
                         w6 = w6.Substring(w6.IndexOf(",") + 1, w6.Length - (w6.IndexOf(",") + 1)).Trim();
                     }
 
-                    if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w6.Substring(0, w6.IndexOf("=")).Trim() + "/") > 0)
+                    if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w6.Substring(0, w6.IndexOf("=")).Trim() + "/") >= 0)
                     {
                         w2 = w2 + "\"long\"";
                     }
@@ -757,7 +758,7 @@ namespace midevel
                     }
 
                     w5 = w5 + "\"" + w6.Substring(0, w6.IndexOf("=")).Trim() + "\"";
-                    w10 = w10 + "\"" + SQL_Xsubs(w6, '\'', 2) + "\"";
+                    w10 = w10 + "\"" + w6.Substring(w6.IndexOf("=") + 1).Trim().Replace("'", "").Trim() + "\"";
 
 
                     w7 = a.Substring(a.IndexOf("where") + 5, a.Length - (a.IndexOf("where") + 5) - 1).Trim();
@@ -765,7 +766,7 @@ namespace midevel
 
                     while (w7.IndexOf("and") > 0)
                     {
-                        if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w7.Substring(0, w7.IndexOf("=")).Trim() + "/") > 0)
+                        if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w7.Substring(0, w7.IndexOf("=")).Trim() + "/") >= 0)
                         {
                             w4 = w4 + "\"long\",";
                         }
@@ -929,7 +930,7 @@ namespace midevel
 
 
                     //last one name
-                    if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w7.Substring(0, w7.IndexOf("=")) + "/") > 0)
+                    if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w7.Substring(0, w7.IndexOf("=")) + "/") >= 0)
                     {
                         w4 = w4 + "\"long\"";
                     }
@@ -1138,7 +1139,7 @@ namespace midevel
                 DataRow dr = tb.NewRow();
                 for (int r = 0; r < strRows.Length; r++)
                 {
-                    dr[r] = strRows[r].Split('#')[1].Trim().Replace("，", ",").Replace("：", ":").Replace("\"", "");  //处理每一行的末尾和特殊符号
+                    dr[r] = strRows[r].Split(new char[] { '#' }, 2)[1].Trim().Replace("，", ",").Replace("：", ":").Replace("\"", "");  //处理每一行的末尾和特殊符号
                 }
                 tb.Rows.Add(dr);
                 tb.AcceptChanges();

@@ -23,7 +23,7 @@ namespace midevel
 		{
 			string msg = "";
 			this.itemcls_fliter = "";
-			string sheetType = this.cbx_sheet.SelectedValue.ToString();
+			string sheetType = Convert.ToString(this.cbx_sheet.SelectedValue);
 			bool result;
 			if (string.IsNullOrWhiteSpace(sheetType))
 			{
@@ -296,6 +296,10 @@ namespace midevel
 									{
 										bool hasPoolPay = false;
 										filterConfig = MideVelDao.GetSheetBaseConfig(subjectId, "06", ref msg);
+										if (filterConfig == null || filterConfig.Select("is_select ='1'").Length == 0)
+										{
+											continue;
+										}
 										if (filterConfig != null)
 										{
 											DataRow[] payWays = filterConfig.Select("is_select ='1'");
@@ -322,10 +326,9 @@ namespace midevel
 												{
 													payFilter += "  or (len(TRIM(pay_way))=2 and (SUBSTRING(pay_way,1,1)='X'or SUBSTRING(pay_way,1,1)='T') and (pay_way not in ('TG','TA')))";
 												}
-												// payRows is a method-level variable. It is set only
-												// here and stays in place for later subjects whose
-												// filters select nothing; until then it holds every
-												// row of sheetList.
+												// payRows is a method-level variable, set here for
+												// each payment subject; a subject with no pay way
+												// selected is skipped above.
 												payRows = sheetList.Select(payFilter, "pay_way asc ");
 											}
 										}
@@ -417,10 +420,10 @@ namespace midevel
 										for (int m = 0; m < saleRows.Count<DataRow>(); m++)
 										{
 											sheetDate = saleRows[m]["sheet_date"].ToString();
-											// Amounts add up over rows on the same date only when
-											// the subject has no auxiliary types. With auxiliary
-											// types, each row starts a fresh total.
-											if (lastDate == sheetDate && subjectProtypes.Rows.Count == 0)
+											// Amounts add up over rows on the same date when the
+											// subject has no auxiliary types. With auxiliary types,
+											// a row after one that wrote a line starts a fresh total.
+											if (lastDate == sheetDate && (subjectProtypes.Rows.Count == 0 || saleRows[m - 1]["item_no_s"].ToString().Trim() == ""))
 											{
 												saleAmt += Km_ConverHelper.StrToDouble(saleRows[m]["sale_amt_s"]);
 												taxCost += Km_ConverHelper.StrToDouble(saleRows[m]["tax_cost_s"]);
@@ -466,10 +469,11 @@ namespace midevel
 													// NextVoucherNum seeds the count only while
 													// dt_export is empty. lastVoucherNum is never
 													// increased here, so every line of this call gets
-													// the same number, lastVoucherNum + 1.
+													// the same number, lastVoucherNum + 1, which is
+													// NextVoucherNum on an empty export.
 													if (MideVelParm.NextVoucherNum != 0L && this.dt_export.Rows.Count <= 0)
 													{
-														lastVoucherNum = MideVelParm.NextVoucherNum;
+														lastVoucherNum = MideVelParm.NextVoucherNum - 1L;
 													}
 													voucherNum = lastVoucherNum + 1L;
 												}
@@ -709,6 +713,7 @@ namespace midevel
 															{
 																this.dt_export.Rows[r]["fcredit"] = Math.Round(Km_ConverHelper.StrToDouble(amount) + Km_ConverHelper.StrToDouble(this.dt_export.Rows[r]["fcredit"]), 2);
 															}
+															this.dt_export.Rows[r]["ffcyamt"] = (Km_ConverHelper.StrToDouble(amount) + Km_ConverHelper.StrToDouble(this.dt_export.Rows[r]["ffcyamt"])).ToString("0.00");
 															this.dt_export.Rows.Remove(entry);
 															break;
 														}

@@ -29,7 +29,7 @@ namespace midevel
 
             string sheettype = "";
             itemcls_fliter = ""; // 于是否根据模块生成凭证，则指定过滤模块
-            string sheetword = cbx_sheet.SelectedValue.ToString();
+            string sheetword = Convert.ToString(cbx_sheet.SelectedValue);
             if (string.IsNullOrWhiteSpace(sheetword)) return false;
 
             // In a batch conversion of all document types, rows from earlier types are kept so
@@ -136,7 +136,8 @@ namespace midevel
                     }
                 }
             }
-            // The order by sheetno, then item_no, is required by the per-sheet totalling below.
+            // The order by sheetno, then item_no, is required by the per-sheet totalling below;
+            // each condition row selects its own rows in that order.
             drSheets = dt_sheettmpcopy.Select("1=1", "sheetno asc,item_no asc");
             #endregion
             string jxcId, projectType;
@@ -343,6 +344,8 @@ namespace midevel
                         {
                             filter1 = dr2["condition"].ToString();
                         }
+                        // Only the sheet rows that meet this condition are totalled for it.
+                        drSheets = dt_sheettmpcopy.Select(filter1, "sheetno asc,item_no asc");
                         string sheetnobak = "";
                         string strSheetNo = "";
                         string branch_no1 = "";
@@ -384,7 +387,7 @@ namespace midevel
                                 sheetnobak = strSheetNo;
                                 // This is the last line of the current sheet number when it is the
                                 // final row or the next row has another sheet number. It relies on
-                                // drSheets being sorted by sheetno (line 131), so that all lines
+                                // drSheets being sorted by sheetno, so that all lines
                                 // of one sheet are next to each other; without that sort one sheet
                                 // would produce several voucher lines.
                                 if ((j + 1) >= drSheets.Count() || (strSheetNo != drSheets[j + 1]["sheetno"].ToString()))//同一单号循环结束
@@ -412,10 +415,11 @@ namespace midevel
                                         for (int i = 0; i < dt_export.Rows.Count; i++)
                                         {
                                             // When vouchers are numbered per sheet, a sheet/branch
-                                            // pair that already has a row in dt_export reuses that
-                                            // voucher number. A new pair takes the next number
-                                            // after the highest existing one.
-                                            if (dt_export.Rows[i]["fexp"].ToString() == sheetword_inf + "--" + strSheetNo + "--" + branch_no1)
+                                            // pair (a branch when grouped by subject) that already
+                                            // has a row in dt_export reuses that voucher number. A
+                                            // new pair takes the next number after the highest
+                                            // existing one.
+                                            if (dt_export.Rows[i]["fexp"].ToString() == (ClsGroup ? sheetword_inf + "--" + branch_no1 : sheetword_inf + "--" + strSheetNo + "--" + branch_no1))
                                             {
                                                 isExist = true;
                                                 fnum = Km_ConverHelper.StrToInt(dt_export.Rows[i]["fnum"]);
@@ -648,7 +652,7 @@ namespace midevel
                                         // key.
                                         for (int f = 1; f <= examount; f++)
                                         {
-                                            if (dt_export.Columns.Contains("fobjid" + examount.ToString()) && drw1x["fobjid" + f.ToString()] != null &&
+                                            if (dt_export.Columns.Contains("fobjid" + f.ToString()) && drw1x["fobjid" + f.ToString()] != null &&
                                                 drw1x["fobjid" + f.ToString()].ToString() != "")
                                             {
                                                 strfzx.Append("[" + drw1x["fclsname" + f.ToString()].ToString().TrimEnd(new char[] { })
@@ -691,6 +695,7 @@ namespace midevel
                                                 {
                                                     dt_export.Rows[f]["fcredit"] = Km_ConverHelper.StrToDecimal(strAmount) + Km_ConverHelper.StrToDecimal(dt_export.Rows[f]["fcredit"]);
                                                 }
+                                                dt_export.Rows[f]["ffcyamt"] = (Km_ConverHelper.StrToDecimal(strAmount) + Km_ConverHelper.StrToDecimal(dt_export.Rows[f]["ffcyamt"])).ToString("0.00");
                                                 dt_export.Rows.Remove(drw1x);
                                                 break;
                                             }
@@ -734,12 +739,8 @@ namespace midevel
             for (int i = 0; i < drs2.Length; i++)
             {
                 DataRow dr = drs2[i];
-                // In a restart pass, the first row's id becomes the subject being checked. Because
-                // subjectid is not reset, only that first row is checked in the pass.
-                if (subjectid == "")
-                {
-                    subjectid = dr["subject_id"].ToString();
-                }
+                // Each row of the pass is checked for children in turn.
+                subjectid = dr["subject_id"].ToString();
                 drs = dt.Select("subject_parentid = '" + subjectid + "'");
                 // A subject that has children is replaced by all of them. The scan then starts
                 // again from scratch with an empty subjectid, because dt2 has changed. This

@@ -42,7 +42,7 @@ namespace midevel
             // into this one. It is rebuilt below from the valid rows.
             itemcls_fliter = "";
             #region 获取参数
-            string sheetno = cbx_sheet.SelectedValue.ToString();
+            string sheetno = Convert.ToString(cbx_sheet.SelectedValue);
             if (string.IsNullOrWhiteSpace(sheetno))
             {
                 return false;
@@ -585,7 +585,8 @@ namespace midevel
                                                 //判断单号是否已经生成，如果已经生成的话，否则累加记录数量
                                                 if (MideVelParm.NextVoucherNum != 0 && dt_export.Rows.Count <= 0)
                                                 {
-                                                    fnum = MideVelParm.NextVoucherNum;
+                                                    // The +1 below gives the first document this number.
+                                                    fnum = MideVelParm.NextVoucherNum - 1;
                                                 }
                                                 for (int tmpi = 0; tmpi < dt_export.Rows.Count; tmpi++)
                                                 {
@@ -1014,6 +1015,7 @@ namespace midevel
                                                         {
                                                             dt_export.Rows[k]["fcredit"] = Km_ConverHelper.StrToDecimal(dh) + Km_ConverHelper.StrToDecimal(dt_export.Rows[k]["fcredit"]);
                                                         }
+                                                        dt_export.Rows[k]["ffcyamt"] = (Km_ConverHelper.StrToDecimal(dh) + Km_ConverHelper.StrToDecimal(dt_export.Rows[k]["ffcyamt"])).ToString("0.00");
                                                         dt_export.Rows.Remove(newrow);
                                                         break;
                                                     }

@@ -54,9 +54,9 @@ namespace midevel
 				// during a batch run.
 				Thread thread2 = new Thread((ThreadStart)delegate
 				{
-					dgv_export.DataSource = null;
 					this.Invoke(new Action(delegate
 					{
+						dgv_export.DataSource = null;
 						SetNotEnable("");
 					}));
 					TranVoucher_Sale();
@@ -158,11 +158,11 @@ namespace midevel
 				// nothing was collected, subwhere stays empty.
 				subwhere = sb.ToString().Substring(0, sb.ToString().Length - 1);
 			}
-			if (dtsubsPoolPay.Rows.Count > 0 && dtsubsPoolPay.Select(" (Subject_id in (" + subwhere + ") and is_select <> '1') ").Length != 0)
+			if (subwhere != "" && dtsubsPoolPay.Rows.Count > 0 && dtsubsPoolPay.Select(" (Subject_id in (" + subwhere + ") and is_select <> '1') ").Length != 0)
 			{
 				MessageBox.Show("您设置的会计科目没有关联所有的付款方式，可能会导致借贷不平衡！", "提示信息");
 			}
-			if (dtsubsCashCard.Rows.Count > 0 && dtsubsCashCard.Select(" (Subject_id in (" + subwhere + ") and is_select <> '1') ").Length != 0)
+			if (subwhere != "" && dtsubsCashCard.Rows.Count > 0 && dtsubsCashCard.Select(" (Subject_id in (" + subwhere + ") and is_select <> '1') ").Length != 0)
 			{
 				MessageBox.Show("您设置的会计科目没有关联所有的经营方式，可能会导致借贷不平衡", "提示信息");
 			}
@@ -238,9 +238,10 @@ namespace midevel
 								decimal debtamt = Km_ConverHelper.StrToDecimal(dgv_export.Rows[m].Cells["fdebit"].Value);
 								if (Math.Abs(debtamt % 1) > 0)
 								{
-									// This edits the grid cell only. The totals below are re-read
-									// from the grid.
+									// The grid cell and its dt_export line take the same value.
+									// The totals below are re-read from the grid.
 									dgv_export.Rows[m].Cells["fdebit"].Value = debtamt - (total_debitamt - total_creditamt);
+									dt_export.Rows[m]["fdebit"] = dgv_export.Rows[m].Cells["fdebit"].Value.ToString();
 									break;
 								}
 							}
@@ -266,6 +267,7 @@ namespace midevel
 								if (Math.Abs(creditamt % 1) > 0)
 								{
 									dgv_export.Rows[j2].Cells["fcredit"].Value = creditamt + (total_debitamt - total_creditamt);
+									dt_export.Rows[j2]["fcredit"] = dgv_export.Rows[j2].Cells["fcredit"].Value.ToString();
 									break;
 								}
 							}

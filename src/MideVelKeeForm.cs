@@ -62,14 +62,16 @@ namespace midevel
 			else
 			{
 				int num = 0;
+				// A port that is not a number, an unreachable server or a reply that is not JSON
+				// leaves num at 0, which reports a failed login below.
+				try
+				{
 				// Only this exact interface-type text selects the ApiClient path; any other value,
 				// including null, uses K3CloudApiClient.
 				if (MideVelParm.InterfaceType == "金蝶K3Cloud_V6.0使用")
 				{
 					ApiClient apiClient = new ApiClient(this.textBox_url.Text.Trim());
 					// The arguments are positional: data center ID, user, password, then port.
-					// Non-numeric port text makes Convert.ToInt32 throw out of this handler before
-					// anything is saved.
 					object[] parameter = new object[]
 					{
 						this.textBox_date.Text.Trim(),
@@ -89,6 +91,11 @@ namespace midevel
 					string text = k3CloudApiClient.ValidateLogin(this.textBox_date.Text.Trim(), this.textBox_user.Text.Trim(), this.textBox_pwd.Text.Trim(), Convert.ToInt32(this.textBox_port.Text.Trim()));
 					MideVelLog.WriteLog("登录返回值:" + text.ToString(), "", null);
 					num = JObject.Parse(text)["LoginResultType"].Value<int>();
+				}
+				}
+				catch (Exception ex)
+				{
+					MideVelLog.WriteLog("验证登录异常:" + ex.Message, "", null);
 				}
 				// On failure the settings, the INI file and the form stay as they were, so the
 				// user can correct the fields and retry.

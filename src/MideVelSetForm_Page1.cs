@@ -202,11 +202,13 @@ namespace midevel
                 string pid1 = dtShow.Rows[i]["project_id"].ToString();
                 string jxcname1 = dtShow.Rows[i]["jxc_name"].ToString();
                 // The grid is bound to the projected copy made in FillData, not to dtShow. Edits
-                // are copied back here by row position, and only when both sides carry the same
-                // ID.
-                string id2 = dgv_project.Rows[i].Cells["ID"].Value.ToString();
-                string pid2 = dgv_project.Rows[i].Cells["project_id"].Value.ToString();
-                string jxcname2 = dgv_project.Rows[i].Cells["jxc_name"].Value.ToString();
+                // are copied back here from the grid row that carries the same ID, wherever a
+                // sort has put it.
+                DataGridViewRow row2 = dgv_project.Rows[i];
+                foreach (DataGridViewRow r in dgv_project.Rows) if (Convert.ToString(r.Cells["ID"].Value) == id1) row2 = r;
+                string id2 = row2.Cells["ID"].Value.ToString();
+                string pid2 = row2.Cells["project_id"].Value.ToString();
+                string jxcname2 = row2.Cells["jxc_name"].Value.ToString();
                 if (id1 == id2 && (pid1 != pid2 || jxcname1 != jxcname2))
                 {
                     dtShow.Rows[i]["project_id"] = pid2;

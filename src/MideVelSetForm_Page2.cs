@@ -69,10 +69,13 @@ namespace midevel
                 string strSql = "";
                 // Each subject linked to payment methods gets every base payment method as a link
                 // row. Outside XLS the insert is guarded by IF NOT EXISTS on subject, pay_way and
-                // pay_name, so opening the form again adds only methods not yet linked.
+                // pay_name, and under XLS by the customer's links read first, so opening the form
+                // again adds only methods not yet linked.
                 if (Subject_About == "P")
                 {
                     DataTable dtPayWay = MideVelDao.GetBasePayList(ref err);
+                    // Under XLS the links the customer already has are left out of the inserts.
+                    DataTable dtLinked = MideVelParm.VsersionSet == "XLS" ? MideVelDao.GetSheetBaseConfig(Subject_Id, "06", ref err) : null;
                     if (dtPayWay.Rows.Count > 0)
                     {
                         //插入Finance_t_Sub_Pay
@@ -85,10 +88,10 @@ namespace midevel
                                               + "  INSERT INTO Finance_t_Sub_Pay (is_select,Subject_Id,pay_way,pay_name) values('" + SqlText(dtPayWay.Rows[j]["is_select"].ToString().Trim()) + "','" + Subject_Id.Trim() + "','" + SqlText(dtPayWay.Rows[j]["pay_way"].ToString().Trim())
                                               + "','" + SqlText(dtPayWay.Rows[j]["pay_name"].ToString().Trim()) + "'); end  ";
                             }
-                            else
+                            else if (dtLinked.Select("pay_way = '" + SqlText(dtPayWay.Rows[j]["pay_way"].ToString().Trim()) + "'").Length == 0)
                             {
-                                strSql = strSql + "INSERT INTO Finance_t_Sub_Pay (is_select,Subject_Id,pay_way,pay_name) values('" + SqlText(dtPayWay.Rows[j]["is_select"].ToString().Trim()) + "','" + Subject_Id.Trim() + "','" + SqlText(dtPayWay.Rows[j]["pay_way"].ToString().Trim())
-                                              + "','" + SqlText(dtPayWay.Rows[j]["pay_name"].ToString().Trim()) + "');";
+                                strSql = strSql + "INSERT INTO Finance_t_Sub_Pay (is_select,Subject_Id,pay_way,pay_name,Cust_Id) values('" + SqlText(dtPayWay.Rows[j]["is_select"].ToString().Trim()) + "','" + Subject_Id.Trim() + "','" + SqlText(dtPayWay.Rows[j]["pay_way"].ToString().Trim())
+                                              + "','" + SqlText(dtPayWay.Rows[j]["pay_name"].ToString().Trim()) + "','" + SqlText(MideVelParm.XLSCustNo) + "');";
                             }
                         }
 
@@ -899,7 +902,7 @@ namespace midevel
                     {
                         subID = SqlText(dtSubDetail.Rows[i]["subject_id", DataRowVersion.Original].ToString().Trim());
                         subAbout = dtSubDetail.Rows[i]["subject_About", DataRowVersion.Original].ToString().Trim();
-                        strSql = "delete Finance_t_Subject where subject_id='" + subID + "';";
+                        strSql = "delete Finance_t_Subject where subject_id='" + subID + "'" + (MideVelParm.VsersionSet == "XLS" ? " and Cust_Id='" + MideVelParm.XLSCustNo + "'" : "") + ";";
                         sbSql.Append(strSql);
 
                         strSql = "delete from Finance_t_Sub_Pro where subject_id='" + subID + "'";
@@ -1060,11 +1063,13 @@ namespace midevel
                                 strSql += ";";
                             }
                             sbSql.Append(strSql);
-                            // These read the grids of the subject currently shown, not of row i.
-                            // Whether they produce anything depends on the dirty flags, not on
-                            // this row.
+                            // These read the grids of the subject currently shown, so they are
+                            // written only for that subject's row.
+                            if (subID == ShownSubjectId())
+                            {
                             sbSql.Append(GetUpdateSubSql(i));
                             sbSql.Append(GetUpdateAboutSql(i));
+                            }
 
                         }
                         else if (dtSubDetail.Rows[i].RowState == DataRowState.Added)
@@ -1080,8 +1085,11 @@ namespace midevel
                                        + "values ('" + subID + "','" + subName + "','" + subType + "','" + subLvl + "','" + ParentID + "','" + subAbout + "');";
                             }
                             sbSql.Append(strSql);
+                            if (subID == ShownSubjectId())
+                            {
                             sbSql.Append(GetUpdateSubSql(i));
                             sbSql.Append(GetUpdateAboutSql(i));
+                            }
                         }
 
                     }
@@ -1108,6 +1116,7 @@ namespace midevel
                     // Only the flat subject list is reloaded. The tree and the grid keep what they
                     // show until the tree selection changes or RefreshData runs.
                     dtSubJect = MideVelDao.GetSubProjectList("%", ref err); //刷新科目列表
+                    XlsSubjectColumns();
 
                     if (type == "del")
                     {
@@ -1249,7 +1258,8 @@ namespace midevel
 
                 // The grid reuses one ComboBox as the editing control for every cell of the
                 // column. So the handler is detached again in combox_Leave to keep it from firing
-                // for other cells.
+                // for other cells, and before it is attached, so that it is attached once.
+                cBox.SelectedIndexChanged -= new EventHandler(cBox_SelectedIndexChanged);
                 cBox.SelectedIndexChanged += new EventHandler(cBox_SelectedIndexChanged);//监视当前正在编辑的单元格下拉选项改变事件
             }
         }
@@ -1268,6 +1278,7 @@ namespace midevel
                 cBox.SelectedIndex = 0;
 
             }
+            cBox.Leave -= new EventHandler(combox_Leave);
             cBox.Leave += new EventHandler(combox_Leave);
 
             if (cBox.SelectedValue != null)
@@ -1835,12 +1846,34 @@ namespace midevel
             IniTreeView();
 
             dtSubJect = MideVelDao.GetSubProjectList("%", ref err);
+            XlsSubjectColumns();
             dtSubDetail = dtSubJect.Copy();
             FillData(dgv_subject, dtSubDetail, true);
 
             if (dtSubDetail.Rows.Count > 0)
             {
                 Subject_Selection(0, "");
+            }
+        }
+
+        /// <summary>
+        /// The ID of the subject whose items and links the grids show (row ClikedRow).
+        /// </summary>
+        private string ShownSubjectId()
+        {
+            return ClikedRow >= 0 && ClikedRow < dgv_subject.RowCount ? SqlText(Convert.ToString(dgv_subject.Rows[ClikedRow].Cells["subject_id"].Value).Trim()) : "";
+        }
+
+        /// <summary>
+        /// Under XLS only the six columns this form uses are kept, as at load, and the rows are
+        /// marked unchanged.
+        /// </summary>
+        private void XlsSubjectColumns()
+        {
+            if (MideVelParm.VsersionSet == "XLS")
+            {
+                dtSubJect = dtSubJect.DefaultView.ToTable(false, "subject_id", "subject_name", "subject_type", "subject_level", "subject_parentid", "subject_About");
+                dtSubJect.AcceptChanges();
             }
         }
 

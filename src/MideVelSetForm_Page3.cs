@@ -261,9 +261,9 @@ namespace midevel
             }
             else
             {
-                // No config row exists yet, so the fifth voucher word is preselected. The list
-                // needs at least five entries.
-                cBox_voucher_word.SelectedIndex = 4;
+                // No config row exists yet, so the fifth voucher word is preselected, or the last
+                // one of a shorter list.
+                cBox_voucher_word.SelectedIndex = Math.Min(4, cBox_voucher_word.Items.Count - 1);
             }
         }
 
@@ -640,6 +640,8 @@ namespace midevel
                     if (MideVelDao.Updata(strSQLStore, ref err))
                     {
                         dtSheetDetail.AcceptChanges();
+                        // The sheet is read again, so new rows get their Flow_ID for later edits.
+                        tv_sheet_AfterSelect(tv_sheet, null);
                         MessageBox.Show("保存成功！", "提示信息");
                     }
                     else//执行失败

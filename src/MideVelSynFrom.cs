@@ -22,6 +22,8 @@ namespace midevel
         /// </summary>
         public string returns = "0";
         private DataTable dtProject = new DataTable();
+        /// <summary>The UI thread's context, through which the sync worker changes the window.</summary>
+        private SynchronizationContext ui;
 
         public MideVelSynFrom()
         {
@@ -115,7 +117,7 @@ namespace midevel
 
                         // Shows the zero-based index, so it reads 0/N up to (N-1)/N. It becomes
                         // N/N after the loop.
-                        this.lb_num.Text = (i).ToString() + "/" + dtProject.Rows.Count;
+                        ui.Send(s => this.lb_num.Text = (i).ToString() + "/" + dtProject.Rows.Count, null);
 
                         sql = "";
                         //根据ID、项目类型、内码管控
@@ -242,29 +244,29 @@ namespace midevel
                     {
                         // TopMost is dropped so the message box is not hidden behind this form,
                         // then restored.
-                        this.TopMost = false;
+                        ui.Send(s => this.TopMost = false, null);
                         MessageBox.Show("核算项目同步保存失败！", "提示信息");
-                        this.TopMost = true;
+                        ui.Send(s => this.TopMost = true, null);
                         return -1;
                     }
                 }
                 catch (Exception ex)
                 {
-                    this.TopMost = false;
+                    ui.Send(s => this.TopMost = false, null);
                     MessageBox.Show("核算项目同步异常！" + ex.Message, "提示信息");
-                    this.TopMost = true;
+                    ui.Send(s => this.TopMost = true, null);
                     return -1;
                 }
             }
-            lb_num.Text = dtProject.Rows.Count.ToString() + "/" + dtProject.Rows.Count.ToString();
+            ui.Send(s => lb_num.Text = dtProject.Rows.Count.ToString() + "/" + dtProject.Rows.Count.ToString(), null);
             // Skipped when there are no rows, which avoids a division by zero.
             if (dtProject.Rows.Count > 0)
             {
                 SetProgressBar((100 * (jj) / dtProject.Rows.Count));
             }
-            this.TopMost = false;
+            ui.Send(s => this.TopMost = false, null);
             MessageBox.Show("核算项目同步成功！", "提示信息");
-            this.TopMost = true;
+            ui.Send(s => this.TopMost = true, null);
             return 1;
         }
 
@@ -280,7 +282,7 @@ namespace midevel
             this.progressBar1.Maximum = 100;
             // The sync runs off the UI thread so the window stays responsive. IsBackground keeps
             // the thread from holding the process open.
-            SynchronizationContext ui = SynchronizationContext.Current;
+            ui = SynchronizationContext.Current;
             new Thread(() =>
             {
                 rtn = InitProject();

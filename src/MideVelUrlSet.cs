@@ -26,7 +26,7 @@ namespace midevel
         {
             string url = "";
             url = txt_url.Text.ToString();
-            if (url.IndexOf("index") > 1)
+            if (url.IndexOf("/index") > 1)
             {
                 MideVelParm.XLSUrl = url.Substring(0, url.IndexOf("/index"));
                 MideVelParm.PostUrl = MideVelParm.XLSUrl + "/financeService.svc";

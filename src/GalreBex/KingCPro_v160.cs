@@ -160,6 +160,8 @@ namespace midevel.GalreBex
                 Microsoft.Office.Interop.Excel.Workbook xWorkBook = null;
                 Microsoft.Office.Interop.Excel.Worksheet xWorkSheet = null;
 
+                try
+                {
                 xWorkBook = xApplication.Workbooks.Open(v_filename);
                 xWorkSheet = xWorkBook.Sheets["page1"] as Microsoft.Office.Interop.Excel.Worksheet;
 
@@ -182,7 +184,7 @@ namespace midevel.GalreBex
 
                     // Assumes every account exists in the subject list. An unknown facctid gives
                     // an empty Select result, and indexing [0] throws.
-                    scoin_id = dt_subject.Select("Subject_ID='" + sacctid + "'")[0]["Subject_Name"].ToString().Trim();
+                    scoin_id = dt_subject.Select("Subject_ID='" + sacctid.Replace("'", "''") + "'").Select(r => r["Subject_Name"].ToString().Trim()).FirstOrDefault() ?? "";
 
                     // The leading apostrophe makes Excel store the account code as text, so
                     // leading zeros are kept.
@@ -294,9 +296,12 @@ namespace midevel.GalreBex
                 xWorkBook.SaveAs(sfile);
                 xWorkBook.Close();
 
-                // The Interop objects are not released and there is no finally block. Any
-                // exception before this line leaves the hidden Excel process running.
-                xApplication.Quit();
+                // Quit runs in the finally block, also when an exception is thrown earlier.
+                }
+                finally
+                {
+                    xApplication.Quit();
+                }
 
             }
 

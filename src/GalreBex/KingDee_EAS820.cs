@@ -153,6 +153,8 @@ namespace midevel.GalreBex
                 Microsoft.Office.Interop.Excel.Workbook xWorkBook = null;
                 Microsoft.Office.Interop.Excel.Worksheet xWorkSheet = null;
 
+                try
+                {
                 xWorkBook = xApplication.Workbooks.Open(v_filename);
                 xWorkSheet = xWorkBook.Sheets["凭证"] as Microsoft.Office.Interop.Excel.Worksheet;
 
@@ -395,12 +397,16 @@ namespace midevel.GalreBex
                 }
                 #endregion
 
-                // Saves under the target name. The Interop objects are not released, and an
-                // exception before Quit leaves Excel running.
+                // Saves under the target name. Quit runs in the finally block, also when an
+                // exception is thrown earlier.
                 xWorkBook.SaveAs(sfile);
                 xWorkBook.Close();
 
-                xApplication.Quit();
+                }
+                finally
+                {
+                    xApplication.Quit();
+                }
             }
 
             return 1;

@@ -70,11 +70,11 @@ namespace midevel.GalreBex
                 ls_msg = "凭证信息写入模版失败,错误信息为:" + ls_msg;
                 System.Windows.Forms.MessageBox.Show(ls_msg, "提示信息");
             }
-            // The voucher number advances by exactly one per successful export, even when the file
-            // holds several vouchers. Every voucher in one run is stamped with the same number.
+            // The voucher number advances by the number of vouchers in the file after a
+            // successful export.
             if (li_ret == 1)
             {
-                MideVelParm.NextVoucherNum++;
+                MideVelParm.NextVoucherNum += li_voucher_count;
                 // The new number is saved to MideVel.ini in the current directory, so it
                 // carries over to the next session. A failed export leaves both the memory value
                 // and the file unchanged.
@@ -87,6 +87,7 @@ namespace midevel.GalreBex
         ///<param name="dt">凭证数据集</param>
         ///<param name="as_file_name">接口文件名</param>
         ///<param name="as_msg">错误信息</param>
+        private int li_voucher_count;
         private int WriteExcel_K3Cloud(System.Data.DataTable dt, string as_file_name, ref string as_msg)
         {
             string ls_excel_name, ls_account_code, ls_account_name, ls_fnum;
@@ -96,6 +97,7 @@ namespace midevel.GalreBex
             // li_count_row starts at 2 and is incremented before each write, so data begins at
             // sheet row 3. Rows 1 and 2 of the template are kept.
             int li_row_index = 1, li_count_row = 2;
+            li_voucher_count = 0;
 
             if (MideVelParm.InterfaceType == "金蝶K3Cloud_V6.0使用")
             {
@@ -155,6 +157,8 @@ namespace midevel.GalreBex
                 }
                 Workbook workbook = null;
                 Worksheet sheet = null;
+                try
+                {
                 workbook = excel.Workbooks.Open(ls_excel_name, Type.Missing, false, Type.Missing, Type.Missing, Type.Missing
                 , Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
@@ -191,9 +195,10 @@ namespace midevel.GalreBex
                     ls_flag_combine = ls_fnum;
                     if (li_row_index == 1)
                     {
-                        // The number is zero-padded to six digits, so 42 becomes 000042. Every
-                        // header in this run gets the same value.
-                        sheet.Cells[li_count_row, 1] = MideVelParm.NextVoucherNum.ToString("000000");
+                        // The number is zero-padded to six digits, so 42 becomes 000042. Each
+                        // header in this run takes the next number.
+                        sheet.Cells[li_count_row, 1] = (MideVelParm.NextVoucherNum + li_voucher_count).ToString("000000");
+                        li_voucher_count++;
                         sheet.Cells[li_count_row, 2] = MideVelParm.KeeZp;
                         sheet.Cells[li_count_row, 3] = "";
                         sheet.Cells[li_count_row, 4] = Convert.ToDateTime(dt.Rows[i]["fdate"]).ToString("yyyy-MM-dd");
@@ -217,8 +222,8 @@ namespace midevel.GalreBex
                     sheet.Cells[li_count_row, 20] = li_row_index;
 
                     // When more than one of the three dimensions is a cost or project type, the
-                    // last one wins. ls_fexp is not reset between rows, so a row without such a
-                    // dimension reuses the previous row's text.
+                    // last one wins. ls_fexp starts empty on each row.
+                    ls_fexp = "";
                     for (int k = 1; k <= 3; k++)
                     {
                         ls_cls_name = dt.Rows[i]["fclsname" + k.ToString()].ToString().Trim();
@@ -250,10 +255,9 @@ namespace midevel.GalreBex
                         ls_cls_name = dt.Rows[i]["fclsname" + k.ToString()].ToString().Trim();
                         ls_obj_id = dt.Rows[i]["fobjid" + k.ToString()].ToString().Trim();
                         ls_obj_name = dt.Rows[i]["fobjname" + k.ToString()].ToString().Trim();
-                        // A so-type match is caught by this first branch and goes to columns
-                        // 34-35. Because of that, the second branch, which writes columns 36-37,
-                        // never runs.
-                        if (ls_cls_name == ls_so_protype || ls_cls_name == ls_emp_protype)
+                        // An employee match goes to columns 34-35 and a department (so-type)
+                        // match to columns 36-37.
+                        if (ls_cls_name == ls_emp_protype)
                         {
                             sheet.Cells[li_count_row, 34] = ls_obj_id;
                             sheet.Cells[li_count_row, 35] = ls_obj_name;
@@ -294,9 +298,12 @@ namespace midevel.GalreBex
                 // settings.
                 workbook.SaveAs(as_file_name, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                 workbook.Close(Type.Missing, Type.Missing, Type.Missing);
-                // If an exception is thrown earlier, Quit is never reached and the hidden Excel
-                // process stays running.
-                excel.Quit();
+                // Quit runs in the finally block, also when an exception is thrown earlier.
+                }
+                finally
+                {
+                    excel.Quit();
+                }
                 #endregion
             }
             return 1;

@@ -103,6 +103,8 @@ namespace midevel.GalreBex {
                 //创建 Excel 对象组件
                 Excel.Workbook excelBook = null;
                 Excel.Worksheet excelSheet = null;
+                try
+                {
                 excelBook = excelApp.Workbooks.Open(ls_exlfile, Type.Missing, false, Type.Missing,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
@@ -122,9 +124,8 @@ namespace midevel.GalreBex {
                     excelSheet.Cells[li_line, 5] = ls_fnum_t;
                     ls_acctid = dt.Rows[i]["facctid"].ToString().Trim();
                     // Looks up the account name from the account id. An id that is not in the
-                    // configuration leaves Select empty, and indexing [0] then throws. A quote
-                    // character in the id breaks the filter expression.
-                    ls_acctname = dtExportBaseId.Select("Subject_ID='" + ls_acctid + "'")[0]["Subject_Name"].ToString().Trim();
+                    // configuration gives an empty name; quotes in the id are doubled.
+                    ls_acctname = dtExportBaseId.Select("Subject_ID='" + ls_acctid.Replace("'", "''") + "'").Select(r => r["Subject_Name"].ToString().Trim()).FirstOrDefault() ?? "";
                     // The leading apostrophe makes Excel store the id as text, so leading zeros
                     // survive.
                     excelSheet.Cells[li_line, 6] = "'" + ls_acctid; //科目号,防止0被丢失
@@ -216,9 +217,12 @@ namespace midevel.GalreBex {
                     Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing,
                     Type.Missing, Type.Missing, Type.Missing);
                 excelBook.Close(Type.Missing, Type.Missing, Type.Missing);
-                // Quit runs only after a successful save. If an exception is thrown earlier in the
-                // loop, it is not reached.
-                excelApp.Quit();
+                // Quit runs in the finally block, also when an exception is thrown earlier.
+                }
+                finally
+                {
+                    excelApp.Quit();
+                }
             }
             return 1;
         }

@@ -10,15 +10,15 @@ namespace midevel.GalreBex {
         public static string FinanceType = "金蝶KIS标准版V8.0*KingKisDee_v8";
 
         public override bool Export(DataGridView dgv) {
-            // Several numeric fields use Int32 here where other editions use Decimal, including
-            // fexchrate. A fractional exchange rate therefore does not fit this type.
+            // Several numeric fields use Int32 here where other editions use Decimal; fexchrate
+            // is Decimal, so a fractional exchange rate fits.
             clo = new string[,] {   {"fdate","DateTime",""}, {"fperiod","Int32",""}, {"fgroup","String","4"}, {"fnum","Int32",""},
                                     {"fentryid","Int32",""},{"fexp","String","40"}, {"facctid","String","15"}, 
                                     {"fclsname1","String","20"}, {"fobjid1","String","10"}, {"fobjname1","String","40"},
                                     {"fclsname2","String","20"}, {"fobjid2","String","10"}, {"fobjname2","String","20"},
                                     {"fclsname3","String","20"}, {"fobjid3","String","10"}, {"fobjname3","String","20"}, 
                                     {"fclsname4","String","20"}, {"fobjid4","String","10"}, {"fobjname4","String","20"},
-                                    {"ftransid","String","10"}, {"fcyid","String","3"}, {"fexchrate","Int32",""}, {"fdc","String","1"}, 
+                                    {"ftransid","String","10"}, {"fcyid","String","3"}, {"fexchrate","Decimal",""}, {"fdc","String","1"}, 
                                     {"ffcyamt","Decimal",""}, {"fqty","Decimal",""},  {"fprice","Decimal",""}, 
                                     {"fdebit","Decimal",""}, {"fcredit","Decimal",""}, {"fsettlcode","String","8"}, {"fsettleno","String","8"}, 
                                     {"fprepare","String","8"},{"fpay","String","8"}, {"fcash","String","8"},  {"fposter","String","8"}, 

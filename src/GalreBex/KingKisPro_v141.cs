@@ -82,7 +82,7 @@ namespace midevel.GalreBex
             DataTable dtTable = MideVelDao.GetProjectTypeList(ref Saccttypeparent);
 
             // These four lookups read the class names of project types 01 to 04. If a type is
-            // missing, its ID stays empty and then matches lines whose fclsname is empty.
+            // missing, its ID stays empty; empty slots are passed over below.
             DataRow[] row = dtTable.Select("ProType_id = '01'");
             if (row.ToList().Count > 0)
                 FItemClassTypeID1 = row[0]["protype_voucher"].ToString();
@@ -105,7 +105,7 @@ namespace midevel.GalreBex
                 index++;
                 DataRow mydr = mydt.NewRow();
                 mydr["fdate"] = MideVelParm.VoucherDate;
-                mydr["fyear"] = DateTime.Now.Year;
+                mydr["fyear"] = Convert.ToDateTime(MideVelParm.VoucherDate).Year;
                 mydr["fperiod"] = dr["fperiod"];
                 mydr["fgroupid"] = dr["fgroup"];
                 t = dr["fnum"].ToString();
@@ -135,7 +135,7 @@ namespace midevel.GalreBex
                 mydr["fserialnum"] = index;
                 mydr["fobjectname"] = "";
                 mydr["FParameter"] = "";
-                mydr["fexchangerate"] = "";
+                mydr["fexchangerate"] = 1;
                 // FEntryID counts from 0 within each voucher. With fnum values 7, 7, 8 the rows
                 // get 0, 1, 0. This relies on each voucher's lines coming one after another.
                 if (tt == "" || tt != t)
@@ -152,6 +152,7 @@ namespace midevel.GalreBex
                 // the last matching slot decides the value. If none match, fitem is left unset.
                 for (Int32 i = 1; i <= 3; i++)
                 {
+                    if (dr["fclsname" + i.ToString()].ToString() == "") continue;
                     if (dr["fclsname" + i.ToString()].ToString() == FItemClassTypeID1)
                     {
                         mydr["fitem"] = dr["fobjid" + i.ToString()];

@@ -206,6 +206,7 @@ namespace midevel.GalreBex
                     sitem = dr["fclsname" + i.ToString()].ToString().Trim();
                     sgroup = dr["fobjid" + i.ToString()].ToString().Trim();
                     sbranchname = dr["fobjname" + i.ToString()].ToString().Trim();
+                    if (sitem == "") continue;
                     // A slot counts as free when IndexOf returns 0 or -1, which happens when the
                     // slot text is empty or not found in the list. A filled category name is found
                     // at a position greater than 0, so the code moves on to the next slot. A

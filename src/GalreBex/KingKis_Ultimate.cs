@@ -127,9 +127,8 @@ namespace midevel.GalreBex
 				rows["FNumber"] = fnum;
 				code = dt.Rows[i]["facctid"].ToString().Trim();
 
-				// This throws when the account code has no match in the subject table, aborting
-				// the whole export.
-				name = dtSubBase.Select("Subject_ID='" + code + "'")[0]["Subject_Name"].ToString().Trim();
+				// An account code with no match in the subject table exports with an empty name.
+				name = dtSubBase.Select("Subject_ID='" + code.Replace("'", "''") + "'").Select(r => r["Subject_Name"].ToString().Trim()).FirstOrDefault() ?? "";
 
 				rows["FAccountNum"] = code;
 				rows["FAccountName"] = name;
@@ -181,14 +180,14 @@ namespace midevel.GalreBex
 				rows["FEntryID"] = ID;
 				item = "";
 
-				// The three class slots are matched in order; a slot matching none of the four
-				// types adds nothing. An empty class name matches any type whose mapping is also
-				// empty.
+				// The three class slots are matched in order; an empty slot, or one matching none
+				// of the four types, adds nothing.
 				for (int j = 1; j <= 3; j++)
 				{
 					sall = dt.Rows[i]["fclsname" + j.ToString()].ToString().Trim();
 					sclsid = dt.Rows[i]["fobjid" + j.ToString()].ToString().Trim();
 					sclsname = dt.Rows[i]["fobjname" + j.ToString()].ToString().Trim();
+					if (sall == "") continue;
 
 					if (sall == scus)
 					{

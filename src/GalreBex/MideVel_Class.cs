@@ -321,8 +321,10 @@ namespace midevel.GalreBex
                     for (; i <= dt.Columns.Count - 1; i++)
                     {
                         // A leading tab is put in each value, which keeps spreadsheet programs
-                        // from turning codes into numbers. Values holding commas are not quoted.
-                        row.Append("\t" + r[i].ToString() + "");
+                        // from turning codes into numbers. Values holding commas, quotes or line
+                        // breaks are quoted, with their quotes doubled.
+                        string value = "\t" + r[i].ToString();
+                        row.Append(value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0 ? "\"" + value.Replace("\"", "\"\"") + "\"" : value);
                         row.Append(",");
                     }
                     row.Remove(row.Length - 1, 1);
@@ -410,8 +412,8 @@ namespace midevel.GalreBex
                 // kept too.
                 if ("|flow_no|fperiod|fgroup|fnum|fexp|facctid|fdebit|fcredit|project_type".IndexOf(dgv.Columns[i].Name) <= 0)
                 {
-                    // Restarts the scan after each removal, because the indexes shift.
-                    dgv.Columns.RemoveAt(i); i = 0; j = dgv.Columns.Count;
+                    // Restarts the scan from index 0 after each removal, because the indexes shift.
+                    dgv.Columns.RemoveAt(i); i = -1; j = dgv.Columns.Count;
                 }
             }
 

@@ -93,10 +93,10 @@ namespace midevel.GalreBex
                         crcode = dt.Rows[i]["fdate"].ToString();
                     }
                     temStr = temStr + "\"" + crcode + "\"" + ",";
+                    crcode = "";
 
 
-                    // With no project match, crcode still holds the date value from the previous
-                    // step, so that is written in the project column.
+                    // With no project match, the project column stays empty.
                     for (int k = 1; k <= 3; k++)
                     {
                         if (dt.Rows[i]["fclsname" + k].ToString() == sFS)
@@ -112,8 +112,9 @@ namespace midevel.GalreBex
                     crcode = "";
 
                     temStr = temStr + ",";
-                    // For sheet types SO, RI and PS the customer code is looked up; for all other
-                    // types the supplier code is. Only one of them is emitted, in the last column.
+                    // For sheet types SO, RI and PS the customer code is looked up and written in
+                    // the customer column; for all other types the supplier code is, in the last
+                    // column.
                     if (MideVelParm.SheetType == "SO" || MideVelParm.SheetType == "RI" || MideVelParm.SheetType == "PS")
                     {
                         for (int k = 1; k <= 3; k++)
@@ -128,7 +129,8 @@ namespace midevel.GalreBex
                             crcode = "";
                         }
                     }
-                    temStr = temStr + ",";
+                    temStr = temStr + crcode + ",";
+                    crcode = "";
                     if (MideVelParm.SheetType != "SO" && MideVelParm.SheetType != "RI" && MideVelParm.SheetType != "PS")
                     {
                         for (int k = 1; k <= 3; k++)

@@ -90,10 +90,11 @@ namespace midevel.GalreBex
                         CUSID = dt.Rows[i]["fdate"].ToString();
                     }
                     temStr = temStr + "\"" + CUSID + "\"" + ",";
+                    CUSID = "";
 
 
                     // Category 04 is checked after 03, so a department match overrides a project
-                    // match on the same line. With neither, the date value from above remains.
+                    // match on the same line. With neither, the column stays empty.
                     for (int k = 1; k <= 3; k++)
                     {
                         if (dt.Rows[i]["fclsname" + k].ToString().Trim() == sFS)
@@ -131,6 +132,7 @@ namespace midevel.GalreBex
                         }
                     }
                     temStr = temStr + CUSID + ",";
+                    CUSID = "";
                     if (MideVelParm.SheetType != "SO" && MideVelParm.SheetType != "RI" && MideVelParm.SheetType != "PS")
                     {
                         for (int k = 1; k <= 3; k++)

@@ -122,7 +122,8 @@ namespace midevel.GalreBex
                 prtypevalue4 = dlist[0]["protype_voucher"].ToString().Trim();
             }
 
-            // fnums is not reset at the top of each iteration. It is cleared after partno is set.
+            // fnums is not reset at the top of each iteration. It is cleared after partno and
+            // after supno are set.
             string fnums = "", strAux = "";
             string fdate = "";
             fdate = DateTime.Today.ToString("yyyy-MM-dd");
@@ -134,7 +135,7 @@ namespace midevel.GalreBex
                 dr0["fnum"] = dr1["fnum"].ToString();
                 // The caption row sits at index 0, so the first voucher line gets 1, the second
                 // gets 2, and so on.
-                dr0["rowno"] = dtt.Rows.Count-1;
+                dr0["rowno"] = dtt.Rows.Count;
                 dr0["zddate"] = fdate;
                 strAux = dr1["fattchment"].ToString();
                 // A blank attachment count becomes "0".
@@ -190,6 +191,7 @@ namespace midevel.GalreBex
                 }
 
                 dr0["supno"] = fnums;
+                fnums = "";
 
                 dtt.Rows.Add(dr0);
             }

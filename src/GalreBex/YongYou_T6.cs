@@ -216,9 +216,9 @@ namespace midevel.GalreBex
 
                     TextStr = TextStr + "\"" + dt.Rows[i]["fdate"].ToString() + "\",";
 
-                    // The personal code field gets fobjid1 only when the row's first class matches
-                    // the employee type name. If that type name is empty, it also matches rows
-                    // whose first class is empty.
+                    // The personal code field (F17, after an empty F16) gets fobjid1 only when the
+                    // row's first class matches the employee type name. If that type name is
+                    // empty, it also matches rows whose first class is empty.
                     if (dt.Rows[i]["fclsname1"].ToString() == ls_projecttype_emp)
                     {
                         iStr = dt.Rows[i]["fobjid1"].ToString().Trim();
@@ -227,9 +227,7 @@ namespace midevel.GalreBex
                     {
                         iStr = "";
                     }
-                    TextStr = TextStr + "\"" + iStr + "\",";
-
-                    TextStr = TextStr + ",";
+                    TextStr = TextStr + ",\"" + iStr + "\",";
                     
                     // The customer code is filled only for customer-class rows, and only when the
                     // sheet type contains SO, RI or PS.
@@ -254,8 +252,9 @@ namespace midevel.GalreBex
 
                     TextStr = TextStr + "\"" + iStr + "\",";
 
-                    // The project code uses the opposite rule: it is filled for project-class rows
-                    // only when the sheet type contains none of SO, RI or PS.
+                    // The project code (F21, after empty F19 and F20) uses the opposite rule: it is
+                    // filled for project-class rows only when the sheet type contains none of SO,
+                    // RI or PS.
                     if (dt.Rows[i]["fclsname1"].ToString() == ls_projecttype_pro)
                     {
                         if (MideVelParm.SheetType.Contains("SO") ||
@@ -275,9 +274,7 @@ namespace midevel.GalreBex
                         iStr = "";
                     }
 
-                    TextStr = TextStr + "\"" + iStr + "\",";
-                    TextStr = TextStr + ",";
-                    TextStr = TextStr + ",";
+                    TextStr = TextStr + ",,\"" + iStr + "\",";
                     TextStr = TextStr + ",";
                     TextStr = TextStr + ",";
                     TextStr = TextStr + ",";

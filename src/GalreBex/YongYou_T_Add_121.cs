@@ -141,6 +141,8 @@ namespace midevel.GalreBex
                 Excel.Workbook wbk = null;
                 Excel.Worksheet sht = null;
 
+                try
+                {
                 wbk = app.Workbooks.Open(ls_module, Type.Missing, false, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
                 // The template must contain a sheet with exactly this name.
@@ -153,9 +155,8 @@ namespace midevel.GalreBex
                     // code, as in the T6 file.
                     ls_voucherno = "0000" + dt.Rows[i]["fnum"].ToString().Trim();
                     ls_account = dt.Rows[i]["facctid"].ToString().Trim();
-                    // Takes [0] directly, so an account with no row in the account table throws
-                    // IndexOutOfRangeException.
-                    ls_AccountName = ldt_account.Select("Subject_ID='"+ls_account+"'")[0]["Subject_Name"].ToString().Trim();
+                    // An account with no row in the account table gets an empty name.
+                    ls_AccountName = ldt_account.Select("Subject_ID='" + ls_account.Replace("'", "''") + "'").Select(r => r["Subject_Name"].ToString().Trim()).FirstOrDefault() ?? "";
                     // Rows with fdc other than "D" or "C" keep the direction and amounts from the
                     // previous row. Amounts are rounded to 2 decimals.
                     if (dt.Rows[i]["fdc"].ToString().Trim() == "D")
@@ -227,10 +228,14 @@ namespace midevel.GalreBex
                 wbk.SaveAs(as_file_name, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                         Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
-                // Workbook and app are closed only on this path. An exception earlier leaves the
-                // Excel process running.
+                // The workbook is closed on this path; the app quits in the finally block, also
+                // when an exception is thrown earlier.
                 wbk.Close(Type.Missing, Type.Missing, Type.Missing);
-                app.Quit();
+                }
+                finally
+                {
+                    app.Quit();
+                }
             }
 
             return 1;
@@ -411,17 +416,16 @@ namespace midevel.GalreBex
             {
                 ls_voucherno = "0000" + dt.Rows[i]["fnum"].ToString().Trim();
                 ls_account = dt.Rows[i]["facctid"].ToString().Trim();
-                // Throws when the account id has no match, the same as in the template path.
-                ls_AccountName = ldt_account.Select("Subject_ID='" + ls_account + "'")[0]["Subject_Name"].ToString().Trim();
-                // fdc is not trimmed here, unlike the template path, so "D " falls through and the
-                // previous row's values are reused.
-                if (dt.Rows[i]["fdc"].ToString() == "D")
+                // An account id with no match gets an empty name, as in the template path.
+                ls_AccountName = ldt_account.Select("Subject_ID='" + ls_account.Replace("'", "''") + "'").Select(r => r["Subject_Name"].ToString().Trim()).FirstOrDefault() ?? "";
+                // fdc is trimmed, as in the template path.
+                if (dt.Rows[i]["fdc"].ToString().Trim() == "D")
                 {
                     ls_Direction = "借方";
                     ls_OrigAmount = Math.Round(Convert.ToDecimal(dt.Rows[i]["fdebit"]), 2).ToString().Trim();
                     ls_Amount = Math.Round(Convert.ToDecimal(dt.Rows[i]["fdebit"]), 2).ToString().Trim();
                 }
-                else if (dt.Rows[i]["fdc"].ToString() == "C")
+                else if (dt.Rows[i]["fdc"].ToString().Trim() == "C")
                 {
                     ls_Direction = "贷方";
                     ls_OrigAmount = Math.Round(Convert.ToDecimal(dt.Rows[i]["fcredit"]), 2).ToString().Trim();

@@ -167,6 +167,8 @@ namespace midevel.GalreBex
                 Excel.Workbook objWK = null;
                 Excel.Worksheet obj_WS = null;
 
+                try
+                {
                 objWK = objExp.Workbooks.Open(lsExcelFile, Type.Missing, false, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                 obj_WS = objWK.Sheets["凭证导入导出"] as Excel.Worksheet;
 
@@ -181,7 +183,7 @@ namespace midevel.GalreBex
                     // keep only their last four digits.
                     lsNum = "0000" + dt.Rows[i]["fnum"].ToString().Trim();
                     lsKmCode = dt.Rows[i]["facctid"].ToString().Trim();
-                    lsSubjectName = SubjectTable.Select("Subject_ID='" + lsKmCode + "'")[0]["Subject_Name"].ToString().Trim();
+                    lsSubjectName = SubjectTable.Select("Subject_ID='" + lsKmCode.Replace("'", "''") + "'").Select(r => r["Subject_Name"].ToString().Trim()).FirstOrDefault() ?? "";
 
                     // A row whose fdc is neither D nor C keeps the direction and amounts of the
                     // previous row, or empty strings on the first row.
@@ -263,9 +265,12 @@ namespace midevel.GalreBex
                 objWK.SaveAs(as_file_name, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Excel.XlSaveAsAccessMode.xlNoChange,
                                      Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                 objWK.Close(Type.Missing, Type.Missing, Type.Missing);
-                // Quit runs only on the success path; an exception thrown earlier leaves the
-                // hidden Excel process running.
-                objExp.Quit();
+                // Quit runs in the finally block, also when an exception is thrown earlier.
+                }
+                finally
+                {
+                    objExp.Quit();
+                }
             }
 
 
@@ -411,18 +416,17 @@ namespace midevel.GalreBex
             {
                 lsNum = "0000" + dt.Rows[i]["fnum"].ToString().Trim();
                 lsKmCode = dt.Rows[i]["facctid"].ToString().Trim();
-                lsSubjectName = SubjectTable.Select("Subject_ID='" + lsKmCode + "'")[0]["Subject_Name"].ToString().Trim();
+                lsSubjectName = SubjectTable.Select("Subject_ID='" + lsKmCode.Replace("'", "''") + "'").Select(r => r["Subject_Name"].ToString().Trim()).FirstOrDefault() ?? "";
 
-                // Unlike the template path, fdc is not trimmed here, so "D " with padding matches
-                // neither branch.
-                if (dt.Rows[i]["fdc"].ToString() == "D")
+                // fdc is trimmed, as in the template path.
+                if (dt.Rows[i]["fdc"].ToString().Trim() == "D")
                 {
                     lsDC = "借方";
                     lsPrice = System.Math.Round(Convert.ToDecimal(dt.Rows[i]["fdebit"]), 2).ToString().Trim();
                     lsVou_Amount = System.Math.Round(Convert.ToDecimal(dt.Rows[i]["fdebit"]), 2).ToString().Trim();
 
                }
-                else if (dt.Rows[i]["fdc"].ToString() == "C")
+                else if (dt.Rows[i]["fdc"].ToString().Trim() == "C")
                 {
 
                     lsDC = "贷方";

@@ -123,7 +123,7 @@ namespace midevel.GalreBex
                     lineText += "\"" + dt.Rows[i]["fprepare"].ToString() + "\",";
                     lineText += ",";
                     lineText += ",";
-                    lineText += "\"" + dt.Rows[i]["ftransid"].ToString() + "\",";
+                    lineText += "\"" + dt.Rows[i]["fdate"].ToString() + "\",";
 
                     //部门编码
                     fnums = "";
@@ -135,8 +135,8 @@ namespace midevel.GalreBex
                         strTD = dt.Rows[i]["fobjid" + m.ToString()].ToString().Trim();
                         string ftd = dt.Rows[i]["fobjname" + m.ToString()].ToString().Trim();
 
-                        // This compares against the '03' label.
-                        if (ftypes == prtypevalue3)
+                        // This compares against the department ('04') label.
+                        if (ftypes == prtypevalue1)
                         {
                             fnums = strTD;
                         }

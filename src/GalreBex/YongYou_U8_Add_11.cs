@@ -96,7 +96,7 @@ namespace midevel.GalreBex
                     str = "0000" + dt.Rows[i]["fnum"].ToString();
                     strLine = strLine + "" + (str.Substring(str.Length - 4)) + ",";
                     strLine = strLine + "" + dt.Rows[i]["fattchment"].ToString() + ",";
-                    strLine = strLine + "" + dt.Rows[i]["fexp"].ToString() + ",";
+                    strLine = strLine + "\"" + dt.Rows[i]["fexp"].ToString().Replace("\"", "\"\"") + "\",";
                     strLine = strLine + "" + dt.Rows[i]["facctid"].ToString().Trim() + ",";
                     strLine = strLine + "" + dt.Rows[i]["fdebit"].ToString() + ",";
                     strLine = strLine + "" + dt.Rows[i]["fcredit"].ToString() + ",";
@@ -148,9 +148,9 @@ namespace midevel.GalreBex
                     if (dt.Rows[i]["fclsname1"].ToString().Trim() == ls_item_cls_id2)
                     {
 
-                        // This condition is true unless SheetType contains all three of SO, RI and
-                        // PS, so the supplier code is written for nearly any sheet type.
-                        if (!MideVelParm.SheetType.Contains("SO") || !MideVelParm.SheetType.Contains("RI") || !MideVelParm.SheetType.Contains("PS"))
+                        // The supplier code is written only when SheetType contains none of SO, RI
+                        // and PS.
+                        if (!MideVelParm.SheetType.Contains("SO") && !MideVelParm.SheetType.Contains("RI") && !MideVelParm.SheetType.Contains("PS"))
                         {
                             str = dt.Rows[i]["fobjid1"].ToString().Trim();
                         }
@@ -201,7 +201,7 @@ namespace midevel.GalreBex
 
                     strLine = strLine + "\"" + MideVelParm.SubBranchName + "\",";//F50核算单位
 
-                    strLine = strLine + "" + DateTime.Now.Year + ",";//F51会计年度
+                    strLine = strLine + "" + Convert.ToDateTime(MideVelParm.VoucherDate).Year + ",";//F51会计年度
 
                     strLine = strLine + "" + dt.Rows[i]["fperiod"] + ",";//F52会计期间
 
@@ -245,9 +245,8 @@ namespace midevel.GalreBex
                     strLine += ",";   //F80凭证标识
                     strLine = strLine + "" + (i + 1).ToString() + ",";//F81分录自动编号
                     strLine = strLine + "" + MideVelParm.gs_ac_u8_id + ",";//F82唯一标识
-                    // A row is skipped only when "批准后" appears after position 0. At the very start
-                    // IndexOf returns 0 and the row is still written.
-                    if (dt.Rows[i]["fexp"].ToString().IndexOf("批准后") <= 0)
+                    // A row is skipped when "批准后" appears anywhere in its summary.
+                    if (dt.Rows[i]["fexp"].ToString().IndexOf("批准后") < 0)
                     {
                         // The line break goes before each record, so the header stays the first
                         // line and no trailing empty line is written.

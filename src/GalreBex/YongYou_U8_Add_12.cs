@@ -184,9 +184,8 @@ namespace midevel.GalreBex
                     // here and stops the whole export.
                     dr0["fyear"] = Convert.ToDateTime(dr["fdate"]).ToString("yyyy");
                     dr0["fperiod"] = dr["fperiod"].ToString();
-                    // The voucher date written is always today's date, not the date of the grid
-                    // row.
-                    dr0["fdate"] = DateTime.Now.ToString("yyyy-MM-dd");
+                    // The voucher date written is the date of the grid row.
+                    dr0["fdate"] = Convert.ToDateTime(dr["fdate"]).ToString("yyyy-MM-dd");
                     dr0["fgroup"] = dr["fgroup"].ToString();
 
                     // Left-pads the voucher number with zeros and keeps the last four characters,

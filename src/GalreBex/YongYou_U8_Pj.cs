@@ -77,7 +77,7 @@ namespace midevel.GalreBex
                     temStr = temStr + dt.Rows[i]["fgroup"].ToString() + ",";
                     temStr = temStr + dt.Rows[i]["fnum"].ToString() + ",";
                     temStr = temStr + dt.Rows[i]["fattchment"].ToString() + ",";
-                    temStr = temStr + dt.Rows[i]["fexp"].ToString() + ",";
+                    temStr = temStr + "\"" + dt.Rows[i]["fexp"].ToString().Replace("\"", "\"\"") + "\",";
 
                     temStr = temStr + dt.Rows[i]["facctid"].ToString() + ",";
 

@@ -128,11 +128,11 @@ namespace midevel.GalreBex
                     lineText += "\"" + dt.Rows[i]["fprepare"].ToString() + "\",";
                     lineText += ",";
                     lineText += ",";
-                    lineText += "\"" + dt.Rows[i]["ftransid"].ToString() + "\",";
+                    lineText += "\"" + dt.Rows[i]["fdate"].ToString() + "\",";
 
 
                     //部门编码
-                    if (dt.Rows[i]["fclsname1"].ToString()==prtypevalue3)
+                    if (dt.Rows[i]["fclsname1"].ToString()==prtypevalue1)
                     {
                         fnums = dt.Rows[i]["fobjid1"].ToString();
                     }
@@ -190,7 +190,7 @@ namespace midevel.GalreBex
 
                     lineText += "\"" + MideVelParm.gs_ac_u8_id + "\",";
                     lineText += "\"" + MideVelParm.SubBranchName + "\",";
-                    lineText += "" + DateTime.Now.Year + ",";
+                    lineText += "" + Convert.ToDateTime(dt.Rows[i]["fdate"]).Year + ",";
                     lineText += "" + dt.Rows[i]["fperiod"] + ",";
 
                     lineText += "1,";

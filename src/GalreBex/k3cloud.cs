@@ -231,17 +231,16 @@ namespace midevel.GalreBex
                     // lowercase "d" or an empty cell, is treated as a credit.
                     if (rw["fdc"].ToString() == "D")
                     {
-                        // The amount is converted to float, so large or finely divided amounts can
-                        // lose precision. A blank or non-numeric cell throws an exception and
-                        // stops the whole export.
-                        fentity.FAMOUNTFOR = Convert.ToSingle(rw["fdebit"].ToString());
-                        fentity.FDEBIT = Convert.ToSingle(rw["fdebit"].ToString());
+                        // The amount is converted to decimal, so cents are kept. A blank or
+                        // non-numeric cell throws an exception and stops the whole export.
+                        fentity.FAMOUNTFOR = Convert.ToDecimal(rw["fdebit"].ToString());
+                        fentity.FDEBIT = Convert.ToDecimal(rw["fdebit"].ToString());
                         fentity.FCREDIT = 0;
                     }
                     else
                     {
-                        fentity.FAMOUNTFOR = Convert.ToSingle(rw["fcredit"].ToString());
-                        fentity.FCREDIT = Convert.ToSingle(rw["fcredit"].ToString());
+                        fentity.FAMOUNTFOR = Convert.ToDecimal(rw["fcredit"].ToString());
+                        fentity.FCREDIT = Convert.ToDecimal(rw["fcredit"].ToString());
                         fentity.FDEBIT = 0;
                     }
                     fentity.FDetailID = new Fdetailidk();
@@ -528,9 +527,9 @@ namespace midevel.GalreBex
         public Funitidk FUnitId { get; set; }
         public float FPrice { get; set; }
         public float FQty { get; set; }
-        public float FAMOUNTFOR { get; set; }
-        public float FDEBIT { get; set; }
-        public float FCREDIT { get; set; }
+        public decimal FAMOUNTFOR { get; set; }
+        public decimal FDEBIT { get; set; }
+        public decimal FCREDIT { get; set; }
         public bool FISMULTICOLLECT { get; set; }
         public int FOldEntryId { get; set; }
     }

@@ -207,45 +207,45 @@ namespace midevel.GalreBex
                 #region 往来明晰
                 string fhsmc = "";
                 string fhsbm = "";
-                // All three analysis slots are checked, but each match overwrites slot 1. The last
-                // matching slot wins, and slots 2–8 stay empty.
+                // All three analysis slots are checked, and each match fills the slot of the same
+                // number. Slots 4–8 stay empty.
                 for (int i2 = 1; i2 <= 3; i2++)
                 {
                     fhsmc = dgv.Rows[i1].Cells["fclsname" + i2].Value.ToString().Trim();
                     fhsbm = dgv.Rows[i1].Cells["fobjid" + i2].Value.ToString().Trim();
                     if (fhsmc == noPtname)
                     {
-                        drow["fhsxm1"] = "客户";
-                        drow["fhsbm1"] = fhsbm;
-                        drow["fhsmc1"] = fhsmc;
+                        drow["fhsxm" + i2] = "客户";
+                        drow["fhsbm" + i2] = fhsbm;
+                        drow["fhsmc" + i2] = fhsmc;
                     }
                     else if (fhsmc == protypecust)
                     {
-                        drow["fhsxm1"] = "供应商";
-                        drow["fhsbm1"] = fhsbm;
-                        drow["fhsmc1"] = fhsmc;
+                        drow["fhsxm" + i2] = "供应商";
+                        drow["fhsbm" + i2] = fhsbm;
+                        drow["fhsmc" + i2] = fhsmc;
                     }
                     else if (fhsmc == protypedept)
                     {
-                        drow["fhsxm1"] = "部门";
-                        drow["fhsbm1"] = fhsbm;
-                        drow["fhsmc1"] = fhsmc;
+                        drow["fhsxm" + i2] = "部门";
+                        drow["fhsbm" + i2] = fhsbm;
+                        drow["fhsmc" + i2] = fhsmc;
                     }
                     else if (fhsmc == protypesupp)
                     {
-                        drow["fhsxm1"] = "公司";
-                        drow["fhsbm1"] = fhsbm;
-                        drow["fhsmc1"] = fhsmc;
+                        drow["fhsxm" + i2] = "公司";
+                        drow["fhsbm" + i2] = fhsbm;
+                        drow["fhsmc" + i2] = fhsmc;
                     }
                 }
                 #endregion
 
-                drow["fhsxm2"] = "";                                //核算项目2
-                drow["fhsbm2"] = "";                                //编码2
-                drow["fhsmc2"] = "";                                //名称2
-                drow["fhsxm3"] = "";                                //核算项目3
-                drow["fhsbm3"] = "";                                //编码3
-                drow["fhsmc3"] = "";                                //名称3
+                drow["fhsxm2"] = drow["fhsxm2"].ToString();                                //核算项目2
+                drow["fhsbm2"] = drow["fhsbm2"].ToString();                                //编码2
+                drow["fhsmc2"] = drow["fhsmc2"].ToString();                                //名称2
+                drow["fhsxm3"] = drow["fhsxm3"].ToString();                                //核算项目3
+                drow["fhsbm3"] = drow["fhsbm3"].ToString();                                //编码3
+                drow["fhsmc3"] = drow["fhsmc3"].ToString();                                //名称3
                 drow["fhsxm4"] = "";                                //核算项目4
                 drow["fhsbm4"] = "";                                //编码4
                 drow["fhsmc4"] = "";                                //名称4

@@ -65,6 +65,43 @@ namespace MideVel.Tests
         }
 
         [Fact]
+        public void K3Cloud_gives_each_voucher_its_own_number_and_counts_them_all()
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "金蝶K3Cloud_V6.0使用", "InterfaceFileType=.XLS\r\n")))
+            {
+                app.Start();
+                app.Convert("JH");
+                Assert.Contains(app.Click("btn__createfile"), m => m.Contains("成功"));
+                using (var fs = File.OpenRead(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA"), "*.xls").Single()))
+                {
+                    var sheet = new HSSFWorkbook(fs).GetSheet("凭证#单据头(FBillHead)");
+                    var keys = Enumerable.Range(2, sheet.LastRowNum - 1).Select(r => Convert.ToString(sheet.GetRow(r).GetCell(0))).Where(k => k != "");
+                    Assert.Equal(new[] { "000001", "000002" }, keys);
+                }
+                Assert.Equal("3", new MideVelIniFile(Path.Combine(app.Dir, "MideVel.ini")).ReadString("app_env", "NextVoucherNum", ""));
+            }
+        }
+
+        [Theory]
+        [InlineData("金蝶K3_V15.0", ".XLS")]
+        [InlineData("金蝶云专业版V16.0", ".XLS")]
+        [InlineData("用友畅捷通T+12.1", ".XLS")]
+        [InlineData("用友畅捷通T+15.0", ".XLS")]
+        [InlineData("金蝶KIS旗舰版", ".TXT")]
+        public void An_account_gone_from_the_settings_still_exports(string financeType, string fileType)
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), financeType, "InterfaceFileType=" + fileType + "\r\n")))
+            {
+                app.Start();
+                app.Convert("PA");
+                sql.Query("delete from Finance_t_Subject where subject_id = '1002'");
+                Assert.Contains(app.Click("btn__createfile"), m => m.Contains("接口文件生成成功"));
+            }
+        }
+
+        [Fact]
         public void Tplus_without_its_template_still_exports_the_voucher_table()
         {
             using (var sql = new StandIn())

@@ -43,10 +43,12 @@ namespace MideVel.Tests
                 Ui.Click(save);
                 Set("textBox_url", Url); Set("textBox_date", "DC01"); Set("textBox_port", "2052"); Set("textBox_user", "admin"); Set("textBox_pwd", "wrong"); Set("textBox_zp", "001");
                 Ui.Click(save);
-                Set("textBox_pwd", "kd123");
+                Set("textBox_pwd", "kd123"); Set("textBox_port", "abc");
+                Ui.Click(save);
+                Set("textBox_port", "2052");
                 Ui.Click(save);
             });
-            Assert.Equal(new[] { "请输入服务器地址！", "验证登录失败，请核对参数！", "保存成功！" }, msgs);
+            Assert.Equal(new[] { "请输入服务器地址！", "验证登录失败，请核对参数！", "验证登录失败，请核对参数！", "保存成功！" }, msgs);
             var stored = new MideVelIniFile(Path.Combine(app.Dir, "MideVel.ini")).ReadString("app_env", "KeePwd", "");
             Assert.NotEqual("kd123", stored);
             MideVelParm.KeePwd = null;

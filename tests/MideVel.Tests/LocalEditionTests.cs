@@ -12,7 +12,7 @@ namespace MideVel.Tests
     public class LocalEditionTests : IDisposable
     {
         readonly StandIn sql = new StandIn();
-        readonly AppHost app;
+        AppHost app;
 
         public LocalEditionTests()
         {
@@ -23,6 +23,23 @@ namespace MideVel.Tests
         public void Dispose() { app.Dispose(); sql.Dispose(); }
 
         T C<T>(string name) where T : class { return app.Get<T>(name); }
+
+        /// <summary>Opens the window again with one setting of MideVel.ini changed.</summary>
+        void Restart(string from, string to)
+        {
+            app.Dispose();
+            app = new AppHost(AppHost.Ini(sql.Port.ToString()).Replace(from, to));
+            Assert.Empty(app.Start());
+        }
+
+        object Call(string method, params object[] args)
+        {
+            object r = null;
+            Ui.Run(() => r = typeof(MideVelForm).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(app.Form, args));
+            return r;
+        }
+
+        string[] Numbers() { return Lines().Where(r => (string)r.Cells["flow_no"].Value != "合计").Select(r => (string)r.Cells["fnum"].Value).ToArray(); }
 
         void Choose(string sheetType) { app.Choose(sheetType); }
 
@@ -147,6 +164,78 @@ namespace MideVel.Tests
             Assert.Contains("单据信息没有数据！", Click("btn__tran"));
             C<ComboBox>("cbx_sheet").SelectedIndex = -1;
             Assert.Contains("请先选择单据类型！", Click("btn_select"));
+        }
+
+        [Fact]
+        public void Conversion_rules_subject_filters_tree_numbers_and_grouping()
+        {
+            // A subject tree is taken down to every leaf, also under a later child.
+            var tree = new DataTable();
+            tree.Columns.Add("subject_id"); tree.Columns.Add("subject_parentid");
+            foreach (var (id, parent) in new[] { ("X", ""), ("A", "X"), ("B", "X"), ("B1", "B"), ("B2", "B") }) tree.Rows.Add(id, parent);
+            var args = new object[] { tree, tree.Copy(), "X" };
+            Call("SubjectDetail", args);
+            Assert.Equal(new[] { "A", "B1", "B2" }, ((DataTable)args[1]).Rows.Cast<DataRow>().Select(r => (string)r["subject_id"]).OrderBy(s => s));
+
+            // No type chosen: the conversion answers false.
+            C<ComboBox>("cbx_sheet").SelectedIndex = -1;
+            Assert.Equal(false, Call("TranVoucher_Sheet"));
+
+            // The first voucher takes NextVoucherNum, on the sheet and the sales paths.
+            Restart("NextVoucherNum=1", "NextVoucherNum=5");
+            app.Convert("JH");
+            Assert.Equal(new[] { "5", "6" }, Numbers().Distinct());
+            app.Convert("ItemSale");
+            Assert.Equal(new[] { "5" }, Numbers().Distinct());
+
+            // Grouped by subject, the payment's debit and credit share one voucher.
+            Restart("GroupBySubject=NO", "GroupBySubject=YES");
+            app.Convert("PA");
+            Assert.Equal(new[] { "1" }, Numbers().Distinct());
+
+            // A merged line keeps its currency amount equal to the summed credit.
+            Restart("GroupBySubject=NO\r\nOneVoucherNum=NO", "GroupBySubject=YES\r\nOneVoucherNum=YES");
+            app.Convert("JH");
+            var payable = app.Get<DataTable>("dt_export").Select("facctid = '2202'").Single();
+            Assert.Equal(395.50m, Km_ConverHelper.StrToDecimal(payable["fcredit"]));
+            Assert.Equal("395.50", payable["ffcyamt"]);
+
+            // A branch filter on the bank subject leaves the payment of another branch out of it.
+            sql.Query("update Finance_t_Subject set subject_about = 'B' where subject_id = '1002'; insert into Finance_t_Sub_Branch (Branch_Type, Subject_ID, Branch_NO, is_select) values ('stock', '1002', '02', '1')");
+            app.Convert("PA");
+            Assert.DoesNotContain(Lines(), r => (string)r.Cells["facctid"].Value == "1002");
+        }
+
+        [Fact]
+        public void Balancing_a_rounding_gap_changes_the_exported_lines_too()
+        {
+            var dt = app.Get<DataTable>("dt_export");
+            foreach (var (acct, debit, credit) in new[] { ("222101", "10.05", "0"), ("2202", "0", "10.00") })
+            {
+                var row = dt.NewRow();
+                row["facctid"] = acct; row["fdebit"] = debit; row["fcredit"] = credit; row["numorder"] = 1;
+                dt.Rows.Add(row);
+            }
+            Call("DealResultBalance");
+            Assert.Equal(10.00m, Km_ConverHelper.StrToDecimal(app.Get<DataTable>("dt_export").Select("facctid = '222101'").Single()["fdebit"]));
+        }
+
+        [Fact]
+        public void Sales_subjects_without_pay_ways_or_item_numbers()
+        {
+            // A payment subject with no pay way selected posts nothing.
+            sql.Query("delete from Finance_t_Sub_Pay");
+            app.Convert("ItemSale");
+            Assert.DoesNotContain(Lines(), r => (string)r.Cells["facctid"].Value == "1001");
+
+            // With an auxiliary type, same-day sales without item numbers add up to one line.
+            sql.Query("insert into Finance_t_Sub_Pro (Subject_ID, ProType_Id, Sequence) values ('6001', '01', 1); update pos_sale set item_no = ''");
+            app.Convert("ItemSale");
+            Assert.Equal(300m, Lines().Where(r => (string)r.Cells["facctid"].Value == "6001").Sum(r => Amount(r, "fcredit")));
+
+            // No sales subject at all: the pay-way check warns of nothing and does not fail.
+            sql.Query("delete from Finance_t_Sheet_SubjectConfig where Sheet_Id = 'ItemSale'; insert into Finance_t_Sub_Pay (Subject_ID, pay_way, pay_name, is_select) values ('1001', 'RMB', '人民币', '0')");
+            Call("CheckPoolPay");
         }
 
         [Fact]

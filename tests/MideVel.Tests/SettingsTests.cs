@@ -53,6 +53,7 @@ namespace MideVel.Tests
             Settings(set =>
             {
                 var grid = Ui.Field<DataGridView>(Ui.Field<object>(set, "page1"), "dgv_project");
+                grid.Sort(grid.Columns["jxc_name"], System.ComponentModel.ListSortDirection.Descending);
                 var row = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["jxc_id"].Value == "02" && (string)r.Cells["project_type"].Value == "03");
                 Assert.Equal("东门店", row.Cells["jxc_name"].Value);
                 row.Cells["project_id"].Value = "B02";
@@ -271,6 +272,13 @@ namespace MideVel.Tests
                 Press(page, "btnDelete");
                 Choose(grid, Row("1405").Cells["MoneyType"], "单据金额");
                 Choose(grid, Row("1405").Cells["TaxType"], "含税");
+                Press(page, "btnSave");
+                // A line added and saved can be deleted before the sheet is chosen again.
+                Press(page, "btnAdd");
+                grid.Rows[grid.RowCount - 1].Cells["Subject_Id"].Value = "1002";
+                Press(page, "btnSave");
+                grid.CurrentCell = Row("1002").Cells["Sequence"];
+                Press(page, "btnDelete");
                 Press(page, "btnSave");
                 Press(page, "btnClose");
             });

@@ -71,7 +71,7 @@ namespace MideVel.Tests
             {
                 var rows = File.ReadAllLines(ExportPurchases(sql, app), Encoding.Default).Select(l => l.Split('\t')).ToList();
                 int captions = rows.FindIndex(r => r.Any(c => c.Trim() == "凭证字号")), word = Array.FindIndex(rows[captions], c => c.Trim() == "凭证字号");
-                Assert.Equal(new[] { "记-2", "记-3" }, rows.Skip(captions + 1).Select(r => r[word].Trim()).Distinct());
+                Assert.Equal(new[] { "记-1", "记-2" }, rows.Skip(captions + 1).Select(r => r[word].Trim()).Distinct());
             }
         }
 
@@ -94,6 +94,89 @@ namespace MideVel.Tests
                 Line("2", "10.00", "0");
                 app.Form.Set_vouch_entry();
                 Assert.Equal(new[] { "2" }, dgv.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["flow_no"].Value));
+            }
+        }
+
+        [Fact]
+        public void Kis_pro_v14_exports_the_year_of_the_voucher_date()
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "金蝶KIS专业版版V14.1", "InterfaceFileType=.TXT\r\n")))
+            {
+                app.Start();
+                app.Convert("JH");
+                app.Get<DateTimePicker>("dateTimePicker3").Value = new DateTime(2025, 12, 31);
+                Assert.Contains(app.Click("btn__createfile"), m => m.Contains("成功"));
+                var rows = File.ReadAllLines(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")).Single(), Encoding.Default).Select(l => l.Split('\t')).ToList();
+                int year = Array.FindIndex(rows[0], c => c.Trim().ToLower() == "fyear");
+                Assert.Equal(new[] { "2025" }, rows.Skip(1).Select(r => r[year].Trim()).Distinct());
+            }
+        }
+
+        [Fact]
+        public void Exporter_columns_drop_every_extra_grid_column_and_csv_values_keep_their_commas()
+        {
+            var dgv = new DataGridView();
+            foreach (var c in new[] { "x1", "x2", "flow_no", "fexp" }) dgv.Columns.Add(c, c);
+            new YongYou_T6().CreateDGVColumn(ref dgv, new string[0]);
+            Assert.Equal(new[] { "flow_no", "fexp" }, dgv.Columns.Cast<DataGridViewColumn>().Select(c => c.Name));
+
+            var dt = new DataTable();
+            dt.Columns.Add("fexp"); dt.Columns.Add("facctid");
+            dt.Rows.Add("采购入库单,\"JH1\"", "1405");
+            var file = Path.Combine(Path.GetTempPath(), "midevel_csv_" + Guid.NewGuid().ToString("N") + ".csv");
+            string err = "";
+            new YongYou_T6().DatatableToCSVFile(dt, file, ref err);
+            Assert.Equal("\"\t采购入库单,\"\"JH1\"\"\",\t1405", File.ReadAllLines(file, Encoding.GetEncoding("GB2312"))[1]);
+            File.Delete(file);
+        }
+
+        [Theory]
+        [InlineData("2005")]
+        [InlineData("T3")]
+        public void YongYou_2005_and_T3_put_a_customer_in_its_own_field_and_no_date_in_the_project_field(string edition)
+        {
+            var line = UfLine(edition == "2005" ? new YongYou_2005().Interface_File_uf2005 : (Action<DataTable>)new YongYou_T3().Interface_File_uf2005,
+                "SO", "记", "1", "批发出库单", "1122", "565.00", "0.00", "", "SO12010001", "2026-12-01", "客户", "C001", "", "", "", "");
+            Assert.EndsWith(",\"\",,C001,,", line);
+        }
+
+        /// <summary>Writes one voucher line of the sheet type with a YongYou text exporter; returns the line as written.</summary>
+        static string UfLine(Action<DataTable> export, string sheetType, params object[] row)
+        {
+            using (var sql = new StandIn())
+            {
+                MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
+                MideVelParm.SheetType = sheetType; MideVelParm.VoucherDate = "2026-12-01";
+                var dir = Path.Combine(Path.GetTempPath(), "midevel_uf_" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(dir);
+                MideVelParm.FilePath = dir + "\\"; MideVelParm.FileName = "uf"; MideVelParm.FileType = ".TXT";
+                var dt = new DataTable();
+                foreach (var c in "fgroup,fnum,fexp,facctid,fdebit,fcredit,fprepare,ftransid,fdate,fclsname1,fobjid1,fclsname2,fobjid2,fclsname3,fobjid3".Split(','))
+                    dt.Columns.Add(c);
+                dt.Rows.Add(row);
+                Ui.Run(() => export(dt));
+                var line = File.ReadAllLines(Path.Combine(dir, "uf.TXT"), Encoding.Default)[1];
+                Directory.Delete(dir, true);
+                return line;
+            }
+        }
+
+        [Fact]
+        public void YongYou_U8_v11_leaves_out_approved_rows_and_takes_the_year_of_the_voucher_date()
+        {
+            using (var sql = new StandIn())
+            using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "用友U8+V11.0", "InterfaceFileType=.TXT\r\n")))
+            {
+                app.Start();
+                app.Convert("JH");
+                app.Get<DateTimePicker>("dateTimePicker3").Value = new DateTime(2025, 12, 31);
+                var dgv = app.Get<DataGridView>("dgv_export");
+                dgv.Rows[0].Cells["fexp"].Value = "批准后,采购";
+                Assert.Contains(app.Click("btn__createfile"), m => m.Contains("成功"));
+                var lines = File.ReadAllLines(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")).Single(), Encoding.Default).Skip(1).ToList();
+                Assert.Equal(5, lines.Count);
+                Assert.All(lines, l => Assert.Contains(",2025,", l));
             }
         }
 
@@ -132,22 +215,8 @@ namespace MideVel.Tests
         [Fact]
         public void YongYou_2005_leaves_the_supplier_field_empty_after_a_project_code()
         {
-            using (var sql = new StandIn())
-            {
-                MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
-                MideVelParm.SheetType = "JH"; MideVelParm.VoucherDate = "2026-12-01";
-                var dir = Path.Combine(Path.GetTempPath(), "midevel_2005_" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(dir);
-                MideVelParm.FilePath = dir + "\\"; MideVelParm.FileName = "uf2005"; MideVelParm.FileType = ".TXT";
-                var dt = new DataTable();
-                foreach (var c in "fgroup,fnum,fexp,facctid,fdebit,fcredit,fprepare,ftransid,fdate,fclsname1,fobjid1,fclsname2,fobjid2,fclsname3,fobjid3".Split(','))
-                    dt.Columns.Add(c);
-                dt.Rows.Add("记", "1", "采购入库单", "1405", "300.00", "0.00", "", "", "2026-12-01", "仓库", "01", "", "", "", "");
-                Ui.Run(() => new YongYou_2005().Interface_File_uf2005(dt));
-                var line = File.ReadAllLines(Path.Combine(dir, "uf2005.TXT"), Encoding.Default)[1];
-                Assert.EndsWith(",\"01\",,,,", line);
-                Directory.Delete(dir, true);
-            }
+            var line = UfLine(new YongYou_2005().Interface_File_uf2005, "JH", "记", "1", "采购入库单", "1405", "300.00", "0.00", "", "", "2026-12-01", "仓库", "01", "", "", "", "");
+            Assert.EndsWith(",\"01\",,,,", line);
         }
     }
 }

@@ -115,6 +115,7 @@ namespace MideVel.Tests
         [Fact]
         public void Settings_pages_save_under_the_customer()
         {
+            sql.Query("insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about, Cust_Id) values ('6602', '管理费用', '5', 1, '', 'N', 'C001'); insert into Finance_t_Subject (subject_id, subject_name, subject_type, subject_level, subject_parentid, subject_about, Cust_Id) values ('6602', '管理费用', '5', 1, '', 'N', 'C002')");
             Assert.Empty(app.Start());
             var msgs = SettingsTests.Settings(app, set =>
             {
@@ -133,6 +134,13 @@ namespace MideVel.Tests
                 row.Cells["subject_name"].Value = "销售费用";
                 row.Cells["subject_type"].Value = "5";
                 SettingsTests.Press(page2, "btnSave");
+                // After a save the tree still lists the subjects, and a subject is deleted for this customer alone.
+                var subjects = Ui.Field<TreeView>(page2, "tv_subject");
+                subjects.SelectedNode = subjects.Nodes[0];
+                subjects.SelectedNode = null;
+                ((MideVelSetForm_Page2)page2).RefreshData();
+                grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == "6602").Cells[0];
+                SettingsTests.Press(page2, "btnDelete");
                 // The link lists come from the service: the POS candidates, the customer's choice ticked
                 grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["subject_id"].Value == "222101").Cells[0];
                 AppHost.Pump(300);
@@ -150,7 +158,10 @@ namespace MideVel.Tests
                 SettingsTests.Press(page3, "btnSave");
                 SettingsTests.Press(page3, "btnClose");
             });
-            Assert.Equal(3, msgs.Count(m => m.Contains("成功")));
+            Assert.Equal(4, msgs.Count(m => m.Contains("成功")));
+            Assert.Equal("C002", sql.Query("select Cust_Id from Finance_t_Subject where subject_id = '6602'").Rows.Cast<DataRow>().Single()[0].ToString().ToUpper());
+            // Opening the pages linked the other pay way to the payment subject once, under the customer.
+            Assert.Equal(new[] { "RMB|C001", "YHK|C001" }, sql.Query("select pay_way, Cust_Id from Finance_t_Sub_Pay where Subject_ID = '1001' order by pay_way").Rows.Cast<DataRow>().Select(r => (r[0] + "|" + r[1]).ToUpper()));
             Assert.Equal("B02", sql.Query("select project_id from Finance_t_Project where project_type = '03' and jxc_id = '02' and Cust_Id = 'C001'").Rows[0][0]);
             Assert.Equal("销售费用", sql.Query("select subject_name from Finance_t_Subject where subject_id = '6601' and Cust_Id = 'C001'").Rows[0][0]);
             Assert.Equal("转", sql.Query("select Voucher_Word from Finance_t_Sheet_BaseConfig where Sheet_ID = 'JH' and Cust_Id = 'C001'").Rows[0][0]);
