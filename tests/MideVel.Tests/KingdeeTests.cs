@@ -63,12 +63,14 @@ namespace MideVel.Tests
         [InlineData("金蝶K3Cloud")]
         public void Generating_posts_the_converted_voucher_to_the_server(string financeType)
         {
+            // An amount of over a million keeps its cents.
+            sql.Query("update pos_sheet_detail set sheet_amount = 1234567.89 where sheet_no = 'PA202612010001'");
             app = new AppHost(KeeIni(financeType, "001"));
             app.Start();
             app.Convert("PA");
             Assert.Contains("上传[金蝶云]服务器成功！", app.Click("btn__createfile"));
             var saved = sql.Query("select book, lines, debit from kee_voucher", "kingdee");
-            Assert.Equal(new object[] { "001", 2L, 500.0 }, saved.Rows.Cast<System.Data.DataRow>().Single().ItemArray);
+            Assert.Equal(new object[] { "001", 2L, 1234567.89 }, saved.Rows.Cast<System.Data.DataRow>().Single().ItemArray);
             Assert.Single(sql.Query("select sheet_no from Finance_t_Voucher").Rows);
         }
 

@@ -188,10 +188,12 @@ namespace MideVel.Tests
             app.Convert("ItemSale");
             Assert.Equal(new[] { "5" }, Numbers().Distinct());
 
-            // Grouped by subject, the payment's debit and credit share one voucher.
+            // Grouped by subject, the payments' debits and credits share one voucher, and merged lines keep their currency amount.
             Restart("GroupBySubject=NO", "GroupBySubject=YES");
+            sql.Query("insert into pos_sheet_master values ('PA202612010002', 'PA', '2026-12-01 12:00:00', '01', '', 'S001', '01', 'YHK', 'B01', '', 200.00); insert into pos_sheet_detail values ('PA202612010002', '1', '', 0, 0, 0, 200.00, 0, 0, 'Y')");
             app.Convert("PA");
             Assert.Equal(new[] { "1" }, Numbers().Distinct());
+            Assert.Equal("700.00", app.Get<DataTable>("dt_export").Select("facctid = '2202'").Single()["ffcyamt"]);
 
             // A merged line keeps its currency amount equal to the summed credit.
             Restart("GroupBySubject=NO\r\nOneVoucherNum=NO", "GroupBySubject=YES\r\nOneVoucherNum=YES");

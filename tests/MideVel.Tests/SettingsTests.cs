@@ -260,11 +260,15 @@ namespace MideVel.Tests
         [Fact]
         public void Sheet_lines_deleted_and_chosen_in_combo_cells_reach_the_database()
         {
+            sql.Query("delete from Finance_t_Sheet_BaseConfig where Sheet_ID = 'DB'");
             Settings(set =>
             {
                 ((TabControl)set.Controls[0]).SelectedIndex = 2;
                 var page = Ui.Field<object>(set, "page3");
                 var tree = Ui.Field<TreeView>(page, "tv_sheet");
+                // A sheet with no settings yet preselects the last of the four voucher words.
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Name == "DB");
+                Assert.Equal("转", Ui.Field<ComboBox>(page, "cBox_voucher_word").SelectedValue);
                 tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Name == "JH");
                 var grid = Ui.Field<DataGridView>(page, "dgv_sheet");
                 DataGridViewRow Row(string id) { return grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Subject_Id"].Value == id); }

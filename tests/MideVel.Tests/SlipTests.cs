@@ -144,6 +144,13 @@ namespace MideVel.Tests
         /// <summary>Writes one voucher line of the sheet type with a YongYou text exporter; returns the line as written.</summary>
         static string UfLine(Action<DataTable> export, string sheetType, params object[] row)
         {
+            var names = "fgroup,fnum,fexp,facctid,fdebit,fcredit,fprepare,ftransid,fdate,fclsname1,fobjid1,fclsname2,fobjid2,fclsname3,fobjid3".Split(',');
+            return UfLines(export, sheetType, string.Join("|", names.Select((n, i) => n + "=" + row[i])))[1];
+        }
+
+        /// <summary>Writes the rows ("column=value|...", the other columns empty) with a YongYou exporter; returns the file's lines.</summary>
+        static string[] UfLines(Action<DataTable> export, string sheetType, params string[] rows)
+        {
             using (var sql = new StandIn())
             {
                 MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
@@ -152,14 +159,43 @@ namespace MideVel.Tests
                 Directory.CreateDirectory(dir);
                 MideVelParm.FilePath = dir + "\\"; MideVelParm.FileName = "uf"; MideVelParm.FileType = ".TXT";
                 var dt = new DataTable();
-                foreach (var c in "fgroup,fnum,fexp,facctid,fdebit,fcredit,fprepare,ftransid,fdate,fclsname1,fobjid1,fclsname2,fobjid2,fclsname3,fobjid3".Split(','))
-                    dt.Columns.Add(c);
-                dt.Rows.Add(row);
+                foreach (var c in "fperiod,fgroup,fnum,fattchment,fexp,facctid,fdebit,fcredit,fprepare,ftransid,fdate,fdc,fclsname1,fobjid1,fobjname1,fclsname2,fobjid2,fobjname2,fclsname3,fobjid3,fobjname3,fclsname4,fobjid4,fobjname4".Split(','))
+                    dt.Columns.Add(c).DefaultValue = "";
+                foreach (var row in rows)
+                {
+                    var r = dt.NewRow();
+                    foreach (var pair in row.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries)) r[pair.Split('=')[0]] = pair.Substring(pair.IndexOf('=') + 1);
+                    dt.Rows.Add(r);
+                }
                 Ui.Run(() => export(dt));
-                var line = File.ReadAllLines(Path.Combine(dir, "uf.TXT"), Encoding.Default)[1];
+                var lines = File.ReadAllLines(Path.Combine(dir, "uf.TXT"), Encoding.Default);
                 Directory.Delete(dir, true);
-                return line;
+                return lines;
             }
+        }
+
+        [Fact]
+        public void YongYou_text_files_put_codes_dates_years_and_summaries_in_their_fields()
+        {
+            const string line = "fperiod=12|fgroup=记|fnum=1|fexp=采购入库单|facctid=1405|fdebit=300.00|fcredit=0.00|fdc=D|ftransid=JH12010001|fdate=2025-12-31|";
+            // T6: a 仓库 (personal-type) code in F17 after an empty F16, a 供应商 (project-type) code in F21.
+            var t6 = UfLines(new YongYou_T6().Interface_File_t6, "JH", line + "fclsname1=仓库|fobjid1=B01", line + "fclsname1=供应商|fobjid1=S001");
+            var head = t6[0].Split(',').ToList();
+            Assert.Equal("\"B01\"", t6[1].Split(',')[head.IndexOf("\"F17个人编码\"")]);
+            Assert.Equal("", t6[1].Split(',')[head.IndexOf("\"F16部门编码\"")]);
+            Assert.Equal("\"S001\"", t6[2].Split(',')[head.IndexOf("\"F21项目编码\"")]);
+            // U8 and V8: the date in F15, the 部门 code in F16; V8's year is the voucher's.
+            Assert.Contains(",\"2025-12-31\",\"D01\",", UfLines(new YongYou_U8().Interface_File_uf, "JH", line + "fclsname1=部门|fobjid1=D01")[1]);
+            var v8 = UfLines(dt => new YongYou_V8().Interface_File_uf(dt), "JH", line + "fclsname1=部门|fobjid1=D01")[1];
+            Assert.Contains(",\"2025-12-31\",\"D01\",", v8);
+            Assert.Contains(",2025,12,", v8);
+            // T3 普及版: line numbers from 1, and a supplier code not carried into the next line's department.
+            var t3 = UfLines(new YongYou_T3_Pj().interface_file_t3_pj, "JH", line + "fclsname1=供应商|fobjid1=S001", line);
+            int rowno = Array.IndexOf(t3[0].Split('\t'), "rowno");
+            Assert.Equal(new[] { "1", "2" }, t3.Skip(2).Select(l => l.Split('\t')[rowno].Trim()));
+            Assert.DoesNotContain("S001", t3[3]);
+            // U8 普及版: a summary with a comma stays one field.
+            Assert.Contains(",\"采购入库单,JH1\",", UfLines(new YongYou_U8_Pj().Interface_File_u8_pj, "JH", line.Replace("fexp=采购入库单", "fexp=采购入库单,JH1"))[1]);
         }
 
         [Fact]
@@ -177,6 +213,46 @@ namespace MideVel.Tests
                 var lines = File.ReadAllLines(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")).Single(), Encoding.Default).Skip(1).ToList();
                 Assert.Equal(5, lines.Count);
                 Assert.All(lines, l => Assert.Contains(",2025,", l));
+            }
+        }
+
+        [Theory]
+        [InlineData("金蝶KIS专业版版V14.1")]
+        [InlineData("金蝶KIS专业版版V15.1")]
+        [InlineData("金蝶KIS旗舰版")]
+        public void Kis_auxiliary_items_skip_empty_slots_when_a_project_type_is_missing(string financeType)
+        {
+            using (var sql = new StandIn())
+            {
+                sql.Query("delete from Finance_t_ProjectType where ProType_Id = '02'");
+                MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
+                MideVelParm.SheetType = "SO"; MideVelParm.VoucherDate = "2026-12-01";
+                var dir = Path.Combine(Path.GetTempPath(), "midevel_kis_" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(dir);
+                MideVelParm.FilePath = dir + "\\"; MideVelParm.FileName = "kis"; MideVelParm.FileType = ".TXT";
+                MideVel_Factory.finance = null;
+                var finance = MideVel_Factory.GetInstance(financeType);
+                MideVel_Factory.finance = null;
+                var dgv = Grid(finance, ("fperiod", "12"), ("fgroup", "记"), ("fnum", "1"), ("fexp", "批发出库单"), ("facctid", "1122"), ("fdebit", "565.00"), ("fcredit", "0.00"),
+                    ("fdate", "2026-12-01"), ("fdc", "D"), ("fclsname1", "客户"), ("fobjid1", "C001"), ("fobjname1", "城西超市"));
+                Ui.Run(() => finance.Export(dgv));
+                var text = File.ReadAllText(Directory.GetFiles(dir).Single(), Encoding.Default);
+                Assert.Contains("C001", text);
+                Assert.DoesNotContain("供应商", text);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void Kingdee_eas_puts_each_auxiliary_item_in_its_own_slot()
+        {
+            using (var sql = new StandIn())
+            {
+                MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
+                var finance = new KingDee_EAS();
+                var table = finance.GetDgvToTable(Grid(finance, ("fperiod", "12"), ("fgroup", "记"), ("fnum", "1"), ("fdebit", "565.00"), ("fcredit", "0"),
+                    ("fclsname1", "客户"), ("fobjid1", "C001"), ("fclsname2", "部门"), ("fobjid2", "D01")));
+                Assert.Equal(new object[] { "客户", "C001", "部门", "D01" }, new[] { "fhsxm1", "fhsbm1", "fhsxm2", "fhsbm2" }.Select(c => table.Rows[1][c]));
             }
         }
 
