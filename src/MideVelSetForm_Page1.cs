@@ -205,7 +205,13 @@ namespace midevel
                 // are copied back here from the grid row that carries the same ID, wherever a
                 // sort has put it.
                 DataGridViewRow row2 = dgv_project.Rows[i];
-                foreach (DataGridViewRow r in dgv_project.Rows) if (Convert.ToString(r.Cells["ID"].Value) == id1) row2 = r;
+                foreach (DataGridViewRow r in dgv_project.Rows)
+                {
+                    if (Convert.ToString(r.Cells["ID"].Value) == id1)
+                    {
+                        row2 = r;
+                    }
+                }
                 string id2 = row2.Cells["ID"].Value.ToString();
                 string pid2 = row2.Cells["project_id"].Value.ToString();
                 string jxcname2 = row2.Cells["jxc_name"].Value.ToString();

@@ -42,19 +42,7 @@ namespace midevel
             IniTreeView();
 
             dtSubJect = MideVelDao.GetSubProjectList("%", ref err);
-
-            // Under XLS only the six columns this form uses are kept. The rows are then marked
-            // unchanged, since SaveData inserts every Added row.
-            if (MideVelParm.VsersionSet == "XLS" )
-            {
-                string[] columns = new string[] { "subject_id", "subject_name", "subject_type", "subject_level", "subject_parentid", "subject_About" };
-                dtSubJect = dtSubJect.DefaultView.ToTable(false, columns);
-                for (int i = 0; i < dtSubJect.Rows.Count; i++)
-                {
-                    //记录未修改状态
-                    dtSubJect.Rows[i].AcceptChanges();
-                }
-            }
+            XlsSubjectColumns();
 
             for (int i = 0; i < dtSubJect.Rows.Count; i++)
             {
@@ -1067,8 +1055,8 @@ namespace midevel
                             // written only for that subject's row.
                             if (subID == ShownSubjectId())
                             {
-                            sbSql.Append(GetUpdateSubSql(i));
-                            sbSql.Append(GetUpdateAboutSql(i));
+                                sbSql.Append(GetUpdateSubSql(i));
+                                sbSql.Append(GetUpdateAboutSql(i));
                             }
 
                         }
@@ -1087,8 +1075,8 @@ namespace midevel
                             sbSql.Append(strSql);
                             if (subID == ShownSubjectId())
                             {
-                            sbSql.Append(GetUpdateSubSql(i));
-                            sbSql.Append(GetUpdateAboutSql(i));
+                                sbSql.Append(GetUpdateSubSql(i));
+                                sbSql.Append(GetUpdateAboutSql(i));
                             }
                         }
 
@@ -1865,15 +1853,22 @@ namespace midevel
         }
 
         /// <summary>
-        /// Under XLS only the six columns this form uses are kept, as at load, and the rows are
-        /// marked unchanged.
+        /// Cuts dtSubJect down to the columns of this form under XLS; used at load and after each
+        /// reload of the subject list.
         /// </summary>
         private void XlsSubjectColumns()
         {
-            if (MideVelParm.VsersionSet == "XLS")
+            // Under XLS only the six columns this form uses are kept. The rows are then marked
+            // unchanged, since SaveData inserts every Added row.
+            if (MideVelParm.VsersionSet == "XLS" )
             {
-                dtSubJect = dtSubJect.DefaultView.ToTable(false, "subject_id", "subject_name", "subject_type", "subject_level", "subject_parentid", "subject_About");
-                dtSubJect.AcceptChanges();
+                string[] columns = new string[] { "subject_id", "subject_name", "subject_type", "subject_level", "subject_parentid", "subject_About" };
+                dtSubJect = dtSubJect.DefaultView.ToTable(false, columns);
+                for (int i = 0; i < dtSubJect.Rows.Count; i++)
+                {
+                    //记录未修改状态
+                    dtSubJect.Rows[i].AcceptChanges();
+                }
             }
         }
 

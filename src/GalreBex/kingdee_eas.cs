@@ -204,6 +204,13 @@ namespace midevel.GalreBex
                 drow["fjsh"] = "";                                  //结算号
                 drow["ffzzzy"] = "";                                //辅助账摘要
 
+                drow["fhsxm2"] = "";                                //核算项目2
+                drow["fhsbm2"] = "";                                //编码2
+                drow["fhsmc2"] = "";                                //名称2
+                drow["fhsxm3"] = "";                                //核算项目3
+                drow["fhsbm3"] = "";                                //编码3
+                drow["fhsmc3"] = "";                                //名称3
+
                 #region 往来明晰
                 string fhsmc = "";
                 string fhsbm = "";
@@ -240,12 +247,6 @@ namespace midevel.GalreBex
                 }
                 #endregion
 
-                drow["fhsxm2"] = drow["fhsxm2"].ToString();                                //核算项目2
-                drow["fhsbm2"] = drow["fhsbm2"].ToString();                                //编码2
-                drow["fhsmc2"] = drow["fhsmc2"].ToString();                                //名称2
-                drow["fhsxm3"] = drow["fhsxm3"].ToString();                                //核算项目3
-                drow["fhsbm3"] = drow["fhsbm3"].ToString();                                //编码3
-                drow["fhsmc3"] = drow["fhsmc3"].ToString();                                //名称3
                 drow["fhsxm4"] = "";                                //核算项目4
                 drow["fhsbm4"] = "";                                //编码4
                 drow["fhsmc4"] = "";                                //名称4

@@ -30,11 +30,18 @@ namespace MideVel.Tests
             return dgv;
         }
 
+        /// <summary>Points the exporters' database lookups (project types, subjects) at the stand-in.</summary>
+        static void UseDatabase(StandIn sql)
+        {
+            MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
+        }
+
         /// <summary>Converts the two 采购入库单 of the sample and exports them as the finance program of the ini; returns the file.</summary>
-        static string ExportPurchases(StandIn sql, AppHost app)
+        static string ExportPurchases(StandIn sql, AppHost app, Action beforeExport = null)
         {
             app.Start();
             app.Convert("JH");
+            beforeExport?.Invoke();
             Assert.Contains(app.Click("btn__createfile"), m => m.Contains("成功"));
             return Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")).Single();
         }
@@ -103,11 +110,8 @@ namespace MideVel.Tests
             using (var sql = new StandIn())
             using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "金蝶KIS专业版版V14.1", "InterfaceFileType=.TXT\r\n")))
             {
-                app.Start();
-                app.Convert("JH");
-                app.Get<DateTimePicker>("dateTimePicker3").Value = new DateTime(2025, 12, 31);
-                Assert.Contains(app.Click("btn__createfile"), m => m.Contains("成功"));
-                var rows = File.ReadAllLines(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")).Single(), Encoding.Default).Select(l => l.Split('\t')).ToList();
+                var file = ExportPurchases(sql, app, () => app.Get<DateTimePicker>("dateTimePicker3").Value = new DateTime(2025, 12, 31));
+                var rows = File.ReadAllLines(file, Encoding.Default).Select(l => l.Split('\t')).ToList();
                 int year = Array.FindIndex(rows[0], c => c.Trim().ToLower() == "fyear");
                 Assert.Equal(new[] { "2025" }, rows.Skip(1).Select(r => r[year].Trim()).Distinct());
             }
@@ -153,7 +157,7 @@ namespace MideVel.Tests
         {
             using (var sql = new StandIn())
             {
-                MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
+                UseDatabase(sql);
                 MideVelParm.SheetType = sheetType; MideVelParm.VoucherDate = "2026-12-01";
                 var dir = Path.Combine(Path.GetTempPath(), "midevel_uf_" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(dir);
@@ -204,13 +208,12 @@ namespace MideVel.Tests
             using (var sql = new StandIn())
             using (var app = new AppHost(AppHost.Ini(sql.Port.ToString(), "用友U8+V11.0", "InterfaceFileType=.TXT\r\n")))
             {
-                app.Start();
-                app.Convert("JH");
-                app.Get<DateTimePicker>("dateTimePicker3").Value = new DateTime(2025, 12, 31);
-                var dgv = app.Get<DataGridView>("dgv_export");
-                dgv.Rows[0].Cells["fexp"].Value = "批准后,采购";
-                Assert.Contains(app.Click("btn__createfile"), m => m.Contains("成功"));
-                var lines = File.ReadAllLines(Directory.GetFiles(Path.Combine(app.Dir, "ACDATA")).Single(), Encoding.Default).Skip(1).ToList();
+                var file = ExportPurchases(sql, app, () =>
+                {
+                    app.Get<DateTimePicker>("dateTimePicker3").Value = new DateTime(2025, 12, 31);
+                    app.Get<DataGridView>("dgv_export").Rows[0].Cells["fexp"].Value = "批准后,采购";
+                });
+                var lines = File.ReadAllLines(file, Encoding.Default).Skip(1).ToList();
                 Assert.Equal(5, lines.Count);
                 Assert.All(lines, l => Assert.Contains(",2025,", l));
             }
@@ -225,7 +228,7 @@ namespace MideVel.Tests
             using (var sql = new StandIn())
             {
                 sql.Query("delete from Finance_t_ProjectType where ProType_Id = '02'");
-                MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
+                UseDatabase(sql);
                 MideVelParm.SheetType = "SO"; MideVelParm.VoucherDate = "2026-12-01";
                 var dir = Path.Combine(Path.GetTempPath(), "midevel_kis_" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(dir);
@@ -248,7 +251,7 @@ namespace MideVel.Tests
         {
             using (var sql = new StandIn())
             {
-                MideVelParm.VsersionSet = "PRO"; MideVelParm.SeverNameSet = "127.0.0.1"; MideVelParm.PortSet = sql.Port.ToString(); MideVelParm.DatabaseSet = "midevel";
+                UseDatabase(sql);
                 var finance = new KingDee_EAS();
                 var table = finance.GetDgvToTable(Grid(finance, ("fperiod", "12"), ("fgroup", "记"), ("fnum", "1"), ("fdebit", "565.00"), ("fcredit", "0"),
                     ("fclsname1", "客户"), ("fobjid1", "C001"), ("fclsname2", "部门"), ("fobjid2", "D01")));
