@@ -2,9 +2,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using System.IO;
-using NPOI.HSSF.UserModel;
-using Newtonsoft.Json;
-using Kingdee.BOS.WebApi.Client;
 using midevel.GalreBex;
 
 namespace midevel
@@ -405,14 +402,14 @@ namespace midevel
             bool retbool = false;
             string strPath = MideVelParm.FileDir + "\\MideVel.ini";
             MideVelIniFile km_Iniop = new MideVelIniFile(strPath); //实例化IniFiles对象
-            string strimeteexec = km_Iniop.ReadString("app_env", "timerexec", "");
-            if (strimeteexec != "")
+            string strtimerexec = km_Iniop.ReadString("app_env", "timerexec", "");
+            if (strtimerexec != "")
             {
                 try
                 {
                     // One pass a day: the last pass (timerexec) must be earlier than today's
                     // AutoTimer, and the time must be at or past AutoTimer (string check below).
-                    if (Convert.ToDateTime(strimeteexec) < Convert.ToDateTime(DateTime.Now.ToString("yyyy-MM-dd") + " " + MideVelParm.AutoTimer))
+                    if (Convert.ToDateTime(strtimerexec) < Convert.ToDateTime(DateTime.Now.ToString("yyyy-MM-dd") + " " + MideVelParm.AutoTimer))
                     {
                         // This compares strings, so AutoTimer must be a zero-padded 24-hour
                         // "HH:mm". Against "9:30", every "HH:mm" from "00:00" to "23:59" sorts
@@ -439,17 +436,17 @@ namespace midevel
             if (retbool == true && autotrans == false)
             {
                 autotrans = true;
-                strimeteexec = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                strtimerexec = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 // Stopped for the length of the run so no tick starts another pass while this one
                 // is working. It is restarted only after a complete pass.
                 timer1.Stop();
                 //按照外部应用程序，以前一天的开始计算
-                int fkonw = Km_ConverHelper.StrToInt(MideVelParm.AutoDay);
+                int autoDays = Km_ConverHelper.StrToInt(MideVelParm.AutoDay);
                 // The run starts AutoDay+1 days back and walks forward AutoDay days, so yesterday
                 // and today are not included. With AutoDay 3, a run on the 10th covers the 6th,
                 // 7th and 8th. With AutoDay 0 no day is processed, but the stamp is still written.
-                DateTime dt = DateTime.Now.AddDays(-1 * (fkonw + 1));
-                for (int i = 1; i <= fkonw; i++)
+                DateTime dt = DateTime.Now.AddDays(-1 * (autoDays + 1));
+                for (int i = 1; i <= autoDays; i++)
                 {
                     //重新刷新日期
                     dtp_from.Value = dt;
@@ -546,7 +543,7 @@ namespace midevel
 
                 // Written only after every day and sheet type has finished. A fatal stop returns
                 // before this point.
-                km_Iniop.WriteString("app_env", "timerexec", strimeteexec);
+                km_Iniop.WriteString("app_env", "timerexec", strtimerexec);
 
                 autotrans = false;
                 timer1.Start();

@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -129,16 +127,16 @@ namespace midevel
 			DataTable dtsubs = null;
 			DataTable dtsubsSubject = null;
 			DataTable dtsubsfilter = null;
-			DataTable dtsubsPoolPay = null;
-			DataTable dtsubsCashCard = null;
-			string xmlret = "";
+			DataTable dtsubsPayWay = null;
+			DataTable dtsubsPool = null;
+			string err = "";
 			string subjectid = "";
 			StringBuilder sb = new StringBuilder();
-			dtsubs = MideVelDao.GetSheetBaseConfig("ItemSale", "04", ref xmlret);
-			dtsubsSubject = MideVelDao.GetSheetBaseConfig("%", "05", ref xmlret);
-			dtsubsfilter = MideVelDao.GetSheetBaseConfig("%", "05", ref xmlret);
-			dtsubsPoolPay = MideVelDao.GetSheetBaseConfig("%", "06", ref xmlret);
-			dtsubsCashCard = MideVelDao.GetSheetBaseConfig("%", "14", ref xmlret);
+			dtsubs = MideVelDao.GetSheetBaseConfig("ItemSale", "04", ref err);
+			dtsubsSubject = MideVelDao.GetSheetBaseConfig("%", "05", ref err);
+			dtsubsfilter = MideVelDao.GetSheetBaseConfig("%", "05", ref err);
+			dtsubsPayWay = MideVelDao.GetSheetBaseConfig("%", "06", ref err);
+			dtsubsPool = MideVelDao.GetSheetBaseConfig("%", "14", ref err);
 			foreach (DataRow dr in dtsubs.Rows)
 			{
 				subjectid = dr["Subject_Id"].ToString();
@@ -148,7 +146,7 @@ namespace midevel
 				SubjectDetail(dtsubsSubject, ref dtsubsfilter, subjectid);
 				foreach (DataRow datarow in dtsubsfilter.Rows)
 				{
-					sb.Append("'" + datarow["Subject_Id"].ToString().TrimEnd(new char[0]) + "',");
+					sb.Append("'" + datarow["Subject_Id"].ToString().TrimEnd() + "',");
 				}
 			}
 			string subwhere = "";
@@ -158,11 +156,11 @@ namespace midevel
 				// nothing was collected, subwhere stays empty.
 				subwhere = sb.ToString().Substring(0, sb.ToString().Length - 1);
 			}
-			if (subwhere != "" && dtsubsPoolPay.Rows.Count > 0 && dtsubsPoolPay.Select(" (Subject_id in (" + subwhere + ") and is_select <> '1') ").Length != 0)
+			if (subwhere != "" && dtsubsPayWay.Rows.Count > 0 && dtsubsPayWay.Select(" (Subject_id in (" + subwhere + ") and is_select <> '1') ").Length != 0)
 			{
 				MessageBox.Show("您设置的会计科目没有关联所有的付款方式，可能会导致借贷不平衡！", "提示信息");
 			}
-			if (subwhere != "" && dtsubsCashCard.Rows.Count > 0 && dtsubsCashCard.Select(" (Subject_id in (" + subwhere + ") and is_select <> '1') ").Length != 0)
+			if (subwhere != "" && dtsubsPool.Rows.Count > 0 && dtsubsPool.Select(" (Subject_id in (" + subwhere + ") and is_select <> '1') ").Length != 0)
 			{
 				MessageBox.Show("您设置的会计科目没有关联所有的经营方式，可能会导致借贷不平衡", "提示信息");
 			}
@@ -221,19 +219,19 @@ namespace midevel
 				// 0.05.
 				if (total_debitamt != total_creditamt && Math.Abs(total_debitamt - total_creditamt) < 1)
 				{
-					string subjectctorid = "";
+					string acctid = "";
 					string subjectresult = "";
 					// The debit side is adjusted only when the debit total has a fractional part.
 					if (Math.Abs(total_debitamt % 1) > 0)
 					{
 						for (int m = 0; m < dgv_export.Rows.Count; m++)
 						{
-							subjectctorid = dgv_export.Rows[m].Cells["facctid"].Value.ToString().Trim();
-							DataTable dtsubects = MideVelDao.GetSheetBaseConfig(subjectctorid, "05", ref subjectresult);
+							acctid = dgv_export.Rows[m].Cells["facctid"].Value.ToString().Trim();
+							DataTable dtsubjects = MideVelDao.GetSheetBaseConfig(acctid, "05", ref subjectresult);
 							// Only lines whose subject is flagged S or T in config 05 may absorb
 							// the difference. Of those, the first line with a fractional debit
 							// takes all of it. With the example above, 12.35 becomes 12.30.
-							if (dtsubects.Rows.Count > 0 && dtsubects.Select("subject_id='" + subjectctorid + "' and (subject_about='S' or subject_about='T') ").Length != 0)
+							if (dtsubjects.Rows.Count > 0 && dtsubjects.Select("subject_id='" + acctid + "' and (subject_about='S' or subject_about='T') ").Length != 0)
 							{
 								decimal debtamt = Km_ConverHelper.StrToDecimal(dgv_export.Rows[m].Cells["fdebit"].Value);
 								if (Math.Abs(debtamt % 1) > 0)
@@ -259,9 +257,9 @@ namespace midevel
 					{
 						for (int j2 = 0; j2 < dgv_export.Rows.Count; j2++)
 						{
-							subjectctorid = dgv_export.Rows[j2].Cells["facctid"].Value.ToString().Trim();
-							DataTable dtsubects2 = MideVelDao.GetSheetBaseConfig(subjectctorid, "05", ref subjectresult);
-							if (dtsubects2.Rows.Count > 0 && dtsubects2.Select("subject_id='" + subjectctorid + "' and (subject_about='S' or subject_about='T') ").Length != 0)
+							acctid = dgv_export.Rows[j2].Cells["facctid"].Value.ToString().Trim();
+							DataTable dtsubjects2 = MideVelDao.GetSheetBaseConfig(acctid, "05", ref subjectresult);
+							if (dtsubjects2.Rows.Count > 0 && dtsubjects2.Select("subject_id='" + acctid + "' and (subject_about='S' or subject_about='T') ").Length != 0)
 							{
 								decimal creditamt = Km_ConverHelper.StrToDecimal(dgv_export.Rows[j2].Cells["fcredit"].Value);
 								if (Math.Abs(creditamt % 1) > 0)
@@ -375,7 +373,7 @@ namespace midevel
 
 			string sheetno = "";
 			string sheetnoold = "";
-			string xmlret = "";
+			string err = "";
 			string date;
 			StringBuilder sb = new StringBuilder();
 			if (string.IsNullOrWhiteSpace(sheettype))
@@ -445,13 +443,13 @@ namespace midevel
 			{
 				// All statements go in one call. The create-file button is disabled only after the
 				// call succeeds.
-				if (MideVelDao.Updata(sb.ToString(), ref xmlret))
+				if (MideVelDao.Updata(sb.ToString(), ref err))
 				{
 					btn__createfile.Enabled = false;
 				}
 				else
 				{
-					MessageBox.Show("保存已转入凭证记录失败！" + xmlret, "提示信息");
+					MessageBox.Show("保存已转入凭证记录失败！" + err, "提示信息");
 				}
 			}
 		}
@@ -561,15 +559,15 @@ namespace midevel
 		private void Account(ref DataTable dtcondition, DataTable dtsubpro, string sheet_type)
 		{
 			int filter_type = 0;
-			string xmlret = "";
-			DataRow[] drcashs = null;
+			string err = "";
+			DataRow[] clsRows = null;
 			DataTable newfilter = new DataTable();
-			DataColumn saledatacol = new DataColumn("filter");
+			DataColumn filtercol = new DataColumn("filter");
 			DataColumn typecol = new DataColumn("type");
-			newfilter.Columns.Add(saledatacol);
+			newfilter.Columns.Add(filtercol);
 			newfilter.Columns.Add(typecol);
-			DataTable dtsaledata = new DataTable();
-			DataTable dtsaledataold = new DataTable();
+			DataTable dt_deptproject = new DataTable();
+			DataTable dt_clsproject = new DataTable();
 			// Earlier conditions are discarded, so the table only holds the current sheet type's
 			// set.
 			dtcondition.Rows.Clear();
@@ -577,22 +575,22 @@ namespace midevel
 			{
 				if (dtsubpro.Select("protype_id = '04' ").Length != 0)
 				{
-					dtsaledata = MideVelDao.GetSheetBaseConfig(sheet_type, "17", ref xmlret);
+					dt_deptproject = MideVelDao.GetSheetBaseConfig(sheet_type, "17", ref err);
 				}
 				if (dtsubpro.Select("protype_id = '05' ").Length != 0)
 				{
-					dtsaledataold = MideVelDao.GetSheetBaseConfig("%", "29", ref xmlret);
-					drcashs = dtsaledataold.Select(itemcls_fliter);
+					dt_clsproject = MideVelDao.GetSheetBaseConfig("%", "29", ref err);
+					clsRows = dt_clsproject.Select(itemcls_fliter);
 				}
 				else
 				{
-					drcashs = null;
+					clsRows = null;
 				}
 			}
-			if (dtsaledata != null && dtsaledata.Rows.Count > 0)
+			if (dt_deptproject != null && dt_deptproject.Rows.Count > 0)
 			{
 				filter_type++;
-				foreach (DataRow dr in dtsaledata.Rows)
+				foreach (DataRow dr in dt_deptproject.Rows)
 				{
 					DataRow newdr = newfilter.NewRow();
 					// ItemSale data uses the _s column names, while other sheets use plain names.
@@ -616,11 +614,10 @@ namespace midevel
 				newdr2["type"] = filter_type;
 				newfilter.Rows.Add(newdr2);
 			}
-			if (drcashs != null && drcashs.Length != 0)
+			if (clsRows != null && clsRows.Length != 0)
 			{
 				filter_type++;
-				DataRow[] array = drcashs;
-				foreach (DataRow dr2 in array)
+				foreach (DataRow dr2 in clsRows)
 				{
 					DataRow newdr3 = newfilter.NewRow();
 					if (sheet_type == "ItemSale")
@@ -635,8 +632,7 @@ namespace midevel
 					newfilter.Rows.Add(newdr3);
 				}
 			}
-			DataRow[] array2 = newfilter.Select("type='1'");
-			foreach (DataRow dr3 in array2)
+			foreach (DataRow dr3 in newfilter.Select("type='1'"))
 			{
 				List<string> filter1 = new List<string>();
 				List<string> filter2 = new List<string>();
@@ -648,16 +644,15 @@ namespace midevel
 					if (filter2.Count > 0)
 					{
 						filter1 = new List<string>();
-						foreach (string throws in filter2)
+						foreach (string f2 in filter2)
 						{
-							filter1.Add(throws);
+							filter1.Add(f2);
 						}
 						filter2 = new List<string>();
 					}
 					foreach (string f1 in filter1)
 					{
-						DataRow[] array3 = newfilter.Select("type='" + k + "'");
-						foreach (DataRow dr4 in array3)
+						foreach (DataRow dr4 in newfilter.Select("type='" + k + "'"))
 						{
 							filter2.Add(f1 + " and " + dr4["filter"].ToString());
 						}
@@ -711,10 +706,10 @@ namespace midevel
 			string filter = "";
 			string sqlnew = "";
 			string value = "";
-			string xmlret = "";
+			string err = "";
 			int rowindex = 0;
-			DataTable dtold = MideVelDao.GetProjectListByType(ref xmlret);
-			DataTable dtnew = MideVelDao.GetAllProjectList(ref xmlret);
+			DataTable dtold = MideVelDao.GetProjectListByType(ref err);
+			DataTable dtnew = MideVelDao.GetAllProjectList(ref err);
 			if (dtold == null)
 			{
 				dtold = dtnew.Clone();
@@ -828,7 +823,7 @@ namespace midevel
 					}
 				}
 			}
-			if (value != "" && !MideVelDao.Updata(value, ref xmlret))
+			if (value != "" && !MideVelDao.Updata(value, ref err))
 			{
 				MessageBox.Show("初始化核算项目失败！", "提示信息");
 			}

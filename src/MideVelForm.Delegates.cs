@@ -1,10 +1,3 @@
-using ICSharpCode.SharpZipLib.Zip;
-using Kingdee.BOS.WebApi.Client;
-using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
-using NPOI.XSSF.UserModel;
 using System.Windows.Forms;
 
 namespace midevel

@@ -27,10 +27,10 @@ namespace midevel
             DataRow[] drSheets;
             bool ClsGroup;
 
-            string sheettype = "";
+            string msg = "";
             itemcls_fliter = ""; // 于是否根据模块生成凭证，则指定过滤模块
-            string sheetword = Convert.ToString(cbx_sheet.SelectedValue);
-            if (string.IsNullOrWhiteSpace(sheetword)) return false;
+            string sheetId = Convert.ToString(cbx_sheet.SelectedValue);
+            if (string.IsNullOrWhiteSpace(sheetId)) return false;
 
             // In a batch conversion of all document types, rows from earlier types are kept so
             // that numbering and merging continue across types.
@@ -40,8 +40,8 @@ namespace midevel
                 dgv_export.Rows.Clear();
             }
 
-            sheetword = sheetword.Trim();
-            string sheetword_inf = cbx_sheet.Text.ToString();
+            sheetId = sheetId.Trim();
+            string sheetName = cbx_sheet.Text;
 
             //按科目合并汇总
             //获取交易类别
@@ -50,9 +50,9 @@ namespace midevel
             //替换部门
             //开始生成
 
-            dt_SheetBaseConfig = MideVelDao.GetSheetBaseConfig(sheetword, "03", ref sheettype);
-            dt_SheetSubject = MideVelDao.GetSheetBaseConfig(sheetword, "04", ref sheettype);
-            dt_jxc_project = MideVelDao.GetSheetBaseConfig("%", "16", ref sheettype);
+            dt_SheetBaseConfig = MideVelDao.GetSheetBaseConfig(sheetId, "03", ref msg);
+            dt_SheetSubject = MideVelDao.GetSheetBaseConfig(sheetId, "04", ref msg);
+            dt_jxc_project = MideVelDao.GetSheetBaseConfig("%", "16", ref msg);
             if (dt_SheetSubject == null || dt_SheetSubject.Rows.Count <= 0)
             {
                 if (!transall) MessageBox.Show("单据科目列表数据没有数据！", "提示信息");
@@ -98,12 +98,12 @@ namespace midevel
                 return false;
             }
             //满足条件则进一步增加类别的过滤条件
-            if (stritemclsno.ToString().TrimEnd(new char[] { }) != "")
+            if (stritemclsno.ToString().TrimEnd() != "")
             {
                 // This builds a filter of the form "jxc_id in ('a','b')" from the collected class
                 // numbers, cutting off the trailing comma. An empty string for a class number is
                 // never added.
-                itemcls_fliter = "jxc_id in (" + stritemclsno.ToString().TrimEnd(new char[] { }).Substring(0, stritemclsno.ToString().TrimEnd(new char[] { }).Length - 1) + ")";
+                itemcls_fliter = "jxc_id in (" + stritemclsno.ToString().TrimEnd().Substring(0, stritemclsno.ToString().TrimEnd().Length - 1) + ")";
             }
 
             //获取仓库的映射信息表
@@ -117,12 +117,12 @@ namespace midevel
             {
                 if (dgv_sheet.Rows[i].Cells["check_mk"].Value.ToString().ToLower() == "1")
                 {
-                    // sheettype is set to "branch" only for this call. This makes GetSheetList
+                    // msg is set to "branch" only for this call. This makes GetSheetList
                     // return branch rows for each checked sheet, and it is cleared again so that
-                    // later configuration calls get an empty type.
-                    sheettype = "branch";
-                    DataTable dtStockVoucher = MideVelDao.GetSheetList("D", "", sheetword, dgv_sheet.Rows[i].Cells["sheet_no"].Value.ToString(), "", "", ref sheettype);
-                    sheettype = "";
+                    // later configuration calls start with an empty message.
+                    msg = "branch";
+                    DataTable dtStockVoucher = MideVelDao.GetSheetList("D", "", sheetId, dgv_sheet.Rows[i].Cells["sheet_no"].Value.ToString(), "", "", ref msg);
+                    msg = "";
                     if (dtStockVoucher != null && dtStockVoucher.Rows.Count > 0)
                     {
                         foreach (DataRow drS in dtStockVoucher.Rows)
@@ -160,7 +160,7 @@ namespace midevel
             #region 遍历科目
             long voucherNumber = 0;
             string fGroup = dt_SheetBaseConfig.Rows[0]["voucher_word"].ToString();
-            DataRow[] drTransType = MideVelDao.GetSheetBaseConfig("%", "37", ref sheettype).Select("voucher_word ='" + fGroup + "'");
+            DataRow[] drTransType = MideVelDao.GetSheetBaseConfig("%", "37", ref msg).Select("voucher_word ='" + fGroup + "'");
             if (drTransType.Length != 0) fGroup = drTransType[0]["Project_Word"].ToString();
             if (dt_export != null && dt_export.Rows.Count > 0)
             {
@@ -169,8 +169,8 @@ namespace midevel
                 // not cleared.
                 voucherNumber = (int)dt_export.Select(" 1=1 ", "numorder DESC")[0]["numorder"];
             }
-            DataTable SelectValue = new DataTable();
-            SelectValue.Columns.Add("condition", System.Type.GetType("System.String"));
+            DataTable dt_condition = new DataTable();
+            dt_condition.Columns.Add("condition", typeof(string));
 
             int SheetNo = 0;
             foreach (DataRow dr in dt_SheetSubject.Rows)
@@ -188,9 +188,9 @@ namespace midevel
                 string subject_taxtype = dr["taxtype"].ToString();
 
                 //辅助项：用于确定自动转为凭证的科目、方向
-                dt_ExportField = MideVelDao.GetSheetBaseConfig(subjectid, "15", ref sheettype);
+                dt_ExportField = MideVelDao.GetSheetBaseConfig(subjectid, "15", ref msg);
                 //单据的科目
-                dt_SheetAccount = MideVelDao.GetSheetBaseConfig("%", "05", ref sheettype);
+                dt_SheetAccount = MideVelDao.GetSheetBaseConfig("%", "05", ref msg);
                 //智能筛选
                 DataTable dt_Subjects = dt_SheetAccount.Copy();
                 //智能判断应付账款和应收账款的科目
@@ -199,7 +199,7 @@ namespace midevel
                 {
                     string filter = "";
                     subjectid = dr1["subject_id"].ToString();
-                    dt_SheetAccount = MideVelDao.GetSheetBaseConfig(subjectid, "05", ref sheettype);
+                    dt_SheetAccount = MideVelDao.GetSheetBaseConfig(subjectid, "05", ref msg);
                     // If any leaf subject has no account row, the whole conversion stops and
                     // returns false. Rows already added to dt_export are kept.
                     if (dt_SheetAccount == null || dt_SheetAccount.Rows.Count <= 0) return false;
@@ -215,17 +215,17 @@ namespace midevel
                         // "S" subjects (sales tax) only apply to SO or RI documents, and "T"
                         // subjects (input tax) only to the others. The test is a substring test
                         // against "SO/RI".
-                        if (!"SO/RI".Contains(sheetword.ToUpper())) continue;
+                        if (!"SO/RI".Contains(sheetId.ToUpper())) continue;
                     }
                     if (subject_about == "T")
                     {
-                        if ("SO/RI".Contains(sheetword.ToUpper())) continue;
+                        if ("SO/RI".Contains(sheetId.ToUpper())) continue;
                     }
 
                     DataTable dt;
                     if (subject_about == "I")
                     {
-                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "08", ref sheettype);
+                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "08", ref msg);
                         if (dt == null || dt.Rows.Count <= 0) continue;
 
                         StringBuilder strItemno = new StringBuilder();
@@ -239,7 +239,7 @@ namespace midevel
                     }
                     else if (subject_about == "B")
                     {
-                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "27", ref sheettype);
+                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "27", ref msg);
                         if (dt == null || dt.Rows.Count <= 0) continue;
                         DataRow[] drs = dt.Select("is_select ='1'");
                         if (drs.Length != 0)
@@ -258,7 +258,7 @@ namespace midevel
                     }
                     else if (subject_about == "T" || subject_about == "S")
                     {
-                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "09", ref sheettype);
+                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "09", ref msg);
                         if (dt == null || dt.Rows.Count <= 0) continue;
                         DataRow[] drs = dt.Select("is_select ='1'");
                         if (drs.Length == 0) continue;
@@ -275,7 +275,7 @@ namespace midevel
                     }
                     else if (subject_about == "K")
                     {
-                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "30", ref sheettype);
+                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "30", ref msg);
                         if (dt == null || dt.Rows.Count <= 0) continue;
                         DataRow[] drs = dt.Select("is_select ='1'");
                         if (drs.Length == 0) continue;
@@ -291,7 +291,7 @@ namespace midevel
                     {
                         // Unlike the other kinds, selected pool flags narrow the rows here, and no
                         // selection means no extra filter.
-                        DataRow[] drs = MideVelDao.GetSheetBaseConfig(subjectid, "14", ref sheettype).Select("is_select ='1'");
+                        DataRow[] drs = MideVelDao.GetSheetBaseConfig(subjectid, "14", ref msg).Select("is_select ='1'");
                         if (drs.Length != 0)
                         {
                             StringBuilder strpool = new StringBuilder();
@@ -305,7 +305,7 @@ namespace midevel
                     }
                     else if (subject_about == "Y")
                     {
-                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "30", ref sheettype);
+                        dt = MideVelDao.GetSheetBaseConfig(subjectid, "30", ref msg);
                         if (dt == null || dt.Rows.Count <= 0) continue;
                         DataRow[] drs = dt.Select("is_select ='1'");
                         if (drs.Length == 0) continue;
@@ -319,20 +319,20 @@ namespace midevel
                     }
 
                     long fnum = 0;
-                    dt_SheetAccountValue = MideVelDao.GetSheetBaseConfig(subjectid, "07", ref sheettype);
+                    dt_SheetAccountValue = MideVelDao.GetSheetBaseConfig(subjectid, "07", ref msg);
 
-                    // Account fills SelectValue with the base conditions for this subject. Each
+                    // Account fills dt_condition with the base conditions for this subject. Each
                     // condition row produces its own set of voucher lines.
-                    Account(ref SelectValue, dt_SheetAccountValue, sheetword);
+                    Account(ref dt_condition, dt_SheetAccountValue, sheetId);
 
                     int rownumber2 = 0;
-                    foreach (DataRow dr2 in SelectValue.Rows)
+                    foreach (DataRow dr2 in dt_condition.Rows)
                     {
                         rownumber2++;
-                        if (100 * rownumber2 / SelectValue.Rows.Count == 100)
+                        if (100 * rownumber2 / dt_condition.Rows.Count == 100)
                             SetProgressBar2(80);
                         else
-                            SetProgressBar2(100 * rownumber2 / SelectValue.Rows.Count);
+                            SetProgressBar2(100 * rownumber2 / dt_condition.Rows.Count);
 
                         string filter1;
                         // The subject-kind filter is combined with each base condition by "and".
@@ -392,7 +392,7 @@ namespace midevel
                                 // would produce several voucher lines.
                                 if ((j + 1) >= drSheets.Count() || (strSheetNo != drSheets[j + 1]["sheetno"].ToString()))//同一单号循环结束
                                 {
-                                    DataRow drw1x;
+                                    DataRow voucherRow;
 
                                     // With OneVoucherNum=YES, every line shares a single voucher
                                     // number taken from the parameters. The T+ interface takes it
@@ -419,7 +419,7 @@ namespace midevel
                                             // has a row in dt_export reuses that voucher number. A
                                             // new pair takes the next number after the highest
                                             // existing one.
-                                            if (dt_export.Rows[i]["fexp"].ToString() == (ClsGroup ? sheetword_inf + "--" + branch_no1 : sheetword_inf + "--" + strSheetNo + "--" + branch_no1))
+                                            if (dt_export.Rows[i]["fexp"].ToString() == (ClsGroup ? sheetName + "--" + branch_no1 : sheetName + "--" + strSheetNo + "--" + branch_no1))
                                             {
                                                 isExist = true;
                                                 fnum = Km_ConverHelper.StrToInt(dt_export.Rows[i]["fnum"]);
@@ -433,24 +433,24 @@ namespace midevel
                                         }
                                     }
 
-                                    drw1x = dt_export.NewRow();
-                                    drw1x["numorder"] = fnum;
-                                    drw1x["fperiod"] = this.nud_fperiod.Value;
-                                    drw1x["fgroup"] = fGroup;
-                                    drw1x["fnum"] = fnum.ToString();
+                                    voucherRow = dt_export.NewRow();
+                                    voucherRow["numorder"] = fnum;
+                                    voucherRow["fperiod"] = this.nud_fperiod.Value;
+                                    voucherRow["fgroup"] = fGroup;
+                                    voucherRow["fnum"] = fnum.ToString();
 
                                     if (ClsGroup)
                                     {
-                                        drw1x["fexp"] = sheetword_inf + "--" + branch_no1;
+                                        voucherRow["fexp"] = sheetName + "--" + branch_no1;
                                     }
                                     else
                                     {
                                         //每张单据做为一个分录。
-                                        drw1x["fexp"] = sheetword_inf + "--" + strSheetNo + "--" + branch_no1;
+                                        voucherRow["fexp"] = sheetName + "--" + strSheetNo + "--" + branch_no1;
                                     }
 
-                                    drw1x["facctid"] = subjectid;
-                                    drw1x["Fdate"] = Convert.ToDateTime(drSheets[j]["oper_date"]).ToString("yyyy-MM-dd");
+                                    voucherRow["facctid"] = subjectid;
+                                    voucherRow["Fdate"] = Convert.ToDateTime(drSheets[j]["oper_date"]).ToString("yyyy-MM-dd");
                                     // Tax subjects post the tax total: input tax (T) posts
                                     // tax_cost, and sales tax (S) posts tax_amount. Other subjects
                                     // post cost (C) or sheet (D) amounts, either including tax (H)
@@ -491,85 +491,85 @@ namespace midevel
                                     // posts to credit.
                                     if (subject_direction == "借")
                                     {
-                                        drw1x["fdebit"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
-                                        drw1x["fcredit"] = "0.00";
-                                        drw1x["fdc"] = "D";
+                                        voucherRow["fdebit"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
+                                        voucherRow["fcredit"] = "0.00";
+                                        voucherRow["fdc"] = "D";
                                     }
                                     else
                                     {
-                                        drw1x["fdebit"] = "0.00";
-                                        drw1x["fcredit"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
-                                        drw1x["fdc"] = "C";
+                                        voucherRow["fdebit"] = "0.00";
+                                        voucherRow["fcredit"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
+                                        voucherRow["fdc"] = "C";
                                         // Credit lines get a transaction id made of the first 2
                                         // characters and characters 7 to 14 of the sheet number.
                                         // The sheet number must therefore be at least 14
                                         // characters long. For example, with the pattern "AB" + 4
                                         // characters + 8 characters, the id is "AB" followed by
                                         // those last 8 characters.
-                                        drw1x["ftransid"] = strSheetNo.Substring(0, 2) + strSheetNo.Substring(6, 8);
+                                        voucherRow["ftransid"] = strSheetNo.Substring(0, 2) + strSheetNo.Substring(6, 8);
                                     }
-                                    drw1x["ffcyamt"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
+                                    voucherRow["ffcyamt"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
 
                                     int examount = 0;
                                     if (dt_SheetAccountValue != null && dt_SheetAccountValue.Rows.Count > 0)
                                     {
                                         string obj_no = "";
                                         string obj_name = "";
-                                        foreach (DataRow dr2x in dt_SheetAccountValue.Rows)
+                                        foreach (DataRow accountRow in dt_SheetAccountValue.Rows)
                                         {
-                                            string protype_id = dr2x["protype_id"].ToString().TrimEnd(new char[] { });
+                                            string protype_id = accountRow["protype_id"].ToString().TrimEnd();
                                             DataRow[] drSheetBase = dt_ExportField.Select("protype_id ='" + protype_id + "'");
                                             if (drSheetBase.Length == 0) continue;
-                                            string protype_name = drSheetBase[0]["protype_name"].ToString().TrimEnd(new char[] { });
-                                            string protype_voucher = drSheetBase[0]["protype_voucher"].ToString().TrimEnd(new char[] { });
+                                            string protype_name = drSheetBase[0]["protype_name"].ToString().TrimEnd();
+                                            string protype_voucher = drSheetBase[0]["protype_voucher"].ToString().TrimEnd();
                                             // Customer and supplier both use the sheet's supcust
                                             // columns.
                                             if (protype_name == "客户")
                                             {
-                                                obj_no = drSheets[j]["supcust_no"].ToString().TrimEnd(new char[] { });
-                                                obj_name = drSheets[j]["supcust_name"].ToString().TrimEnd(new char[] { });
+                                                obj_no = drSheets[j]["supcust_no"].ToString().TrimEnd();
+                                                obj_name = drSheets[j]["supcust_name"].ToString().TrimEnd();
                                             }
                                             else if (protype_name == "供应商")
                                             {
-                                                obj_no = drSheets[j]["supcust_no"].ToString().TrimEnd(new char[] { });
-                                                obj_name = drSheets[j]["supcust_name"].ToString().TrimEnd(new char[] { });
+                                                obj_no = drSheets[j]["supcust_no"].ToString().TrimEnd();
+                                                obj_name = drSheets[j]["supcust_name"].ToString().TrimEnd();
                                             }
                                             else if (protype_name == "仓库")
                                             {
                                                 // For transfer-type documents, the credit line uses
                                                 // the source branch and the debit line uses the
                                                 // destination branch (d_branch).
-                                                if (sheetword_inf == "机构调拨单" || sheetword_inf == "店内调拨单"
-                                                    || sheetword_inf == "店间调拨单" || sheetword_inf == "移仓单" || sheetword_inf == "配送差异单"
-                                                    || sheetword_inf == "领料单" || sheetword_inf == "现裱入库单" || sheetword_inf == "配送单"
-                                                    || sheetword_inf == "配退单" || sheetword_inf == "调拨差异单" || sheetword_inf == "配退差异单")
+                                                if (sheetName == "机构调拨单" || sheetName == "店内调拨单"
+                                                    || sheetName == "店间调拨单" || sheetName == "移仓单" || sheetName == "配送差异单"
+                                                    || sheetName == "领料单" || sheetName == "现裱入库单" || sheetName == "配送单"
+                                                    || sheetName == "配退单" || sheetName == "调拨差异单" || sheetName == "配退差异单")
                                                 {
                                                     if (subject_direction == "贷")
                                                     {
-                                                        obj_no = drSheets[j]["branch_no"].ToString().TrimEnd(new char[] { });
-                                                        obj_name = drSheets[j]["branch_name"].ToString().TrimEnd(new char[] { });
+                                                        obj_no = drSheets[j]["branch_no"].ToString().TrimEnd();
+                                                        obj_name = drSheets[j]["branch_name"].ToString().TrimEnd();
                                                     }
                                                     else
                                                     {
-                                                        obj_no = drSheets[j]["d_branch_no"].ToString().TrimEnd(new char[] { });
-                                                        obj_name = drSheets[j]["d_branch_name"].ToString().TrimEnd(new char[] { });
+                                                        obj_no = drSheets[j]["d_branch_no"].ToString().TrimEnd();
+                                                        obj_name = drSheets[j]["d_branch_name"].ToString().TrimEnd();
                                                     }
                                                 }
-                                                else if (sheetword_inf == "商品变价单" || sheetword_inf == "成本变价单")
+                                                else if (sheetName == "商品变价单" || sheetName == "成本变价单")
                                                 {
                                                     obj_no = branch_no1;
                                                     obj_name = branch_name1;
                                                 }
                                                 else
                                                 {
-                                                    obj_no = drSheets[j]["branch_no"].ToString().TrimEnd(new char[] { });
-                                                    obj_name = drSheets[j]["branch_name"].ToString().TrimEnd(new char[] { });
+                                                    obj_no = drSheets[j]["branch_no"].ToString().TrimEnd();
+                                                    obj_name = drSheets[j]["branch_name"].ToString().TrimEnd();
                                                 }
                                             }
                                             else if (protype_name == "类别")
                                             {
-                                                obj_no = drSheets[j]["item_clsno"].ToString().TrimEnd(new char[] { });
-                                                obj_name = drSheets[j]["item_clsname"].ToString().TrimEnd(new char[] { });
+                                                obj_no = drSheets[j]["item_clsno"].ToString().TrimEnd();
+                                                obj_name = drSheets[j]["item_clsname"].ToString().TrimEnd();
                                             }
                                             else if (protype_name == "部门")
                                             {
@@ -616,9 +616,9 @@ namespace midevel
                                                         examount = 5;
                                                         break;
                                                 }
-                                                drw1x["fclsname" + examount.ToString()] = protype_voucher;
-                                                drw1x["fobjid" + examount.ToString()] = projectid;
-                                                drw1x["fobjname" + examount.ToString()] = obj_name;
+                                                voucherRow["fclsname" + examount.ToString()] = protype_voucher;
+                                                voucherRow["fobjid" + examount.ToString()] = projectid;
+                                                voucherRow["fobjname" + examount.ToString()] = obj_name;
                                                 // Kingdee cloud uses fixed slots (customer 6,
                                                 // supplier 4, warehouse 11, class 12, department 5).
                                                 // Setting 15 makes the summary loop below scan slots
@@ -635,9 +635,9 @@ namespace midevel
                                                 examount++;
                                                 if (dt_export.Columns.Contains("fobjid" + examount.ToString()))
                                                 {
-                                                    drw1x["fclsname" + examount.ToString()] = protype_voucher;
-                                                    drw1x["fobjid" + examount.ToString()] = projectid;
-                                                    drw1x["fobjname" + examount.ToString()] = obj_name;
+                                                    voucherRow["fclsname" + examount.ToString()] = protype_voucher;
+                                                    voucherRow["fobjid" + examount.ToString()] = projectid;
+                                                    voucherRow["fobjname" + examount.ToString()] = obj_name;
                                                 }
                                             }
                                         }
@@ -652,26 +652,26 @@ namespace midevel
                                         // key.
                                         for (int f = 1; f <= examount; f++)
                                         {
-                                            if (dt_export.Columns.Contains("fobjid" + f.ToString()) && drw1x["fobjid" + f.ToString()] != null &&
-                                                drw1x["fobjid" + f.ToString()].ToString() != "")
+                                            if (dt_export.Columns.Contains("fobjid" + f.ToString()) && voucherRow["fobjid" + f.ToString()] != null &&
+                                                voucherRow["fobjid" + f.ToString()].ToString() != "")
                                             {
-                                                strfzx.Append("[" + drw1x["fclsname" + f.ToString()].ToString().TrimEnd(new char[] { })
-                                                    + "-" + drw1x["fobjid" + f.ToString()].ToString().TrimEnd(new char[] { })
-                                                    + "-" + drw1x["fobjname" + f.ToString()].ToString().TrimEnd(new char[] { }) + "]");
+                                                strfzx.Append("[" + voucherRow["fclsname" + f.ToString()].ToString().TrimEnd()
+                                                    + "-" + voucherRow["fobjid" + f.ToString()].ToString().TrimEnd()
+                                                    + "-" + voucherRow["fobjname" + f.ToString()].ToString().TrimEnd() + "]");
                                             }
                                         }
-                                        drw1x["project_type"] = strfzx.ToString();
+                                        voucherRow["project_type"] = strfzx.ToString();
                                     }
                                     else
                                     {
-                                        drw1x["project_type"] = "";
+                                        voucherRow["project_type"] = "";
                                     }
-                                    dt_export.Rows.Add(drw1x);
+                                    dt_export.Rows.Add(voucherRow);
 
                                     //合并
                                     if (MideVelParm.GroupBySubject.ToUpper() == "YES")
                                     {
-                                        string exppp = drw1x["project_type"].ToString();
+                                        string projectText = voucherRow["project_type"].ToString();
                                         // Merging looks only at rows added before the new row that
                                         // have the same account, the same grouped description
                                         // (document name--branch) and the same analysis text. The
@@ -681,7 +681,7 @@ namespace midevel
                                         // ClsGroup.
                                         for (int f = 0; f < dt_export.Rows.Count; f++)
                                         {
-                                            if (dt_export.Rows[f]["facctid"].ToString() == subjectid && dt_export.Rows[f]["fexp"].ToString() == sheetword_inf + "--" + branch_no1 && dt_export.Rows[f]["project_type"].ToString() == exppp && f < dt_export.Rows.IndexOf(drw1x))
+                                            if (dt_export.Rows[f]["facctid"].ToString() == subjectid && dt_export.Rows[f]["fexp"].ToString() == sheetName + "--" + branch_no1 && dt_export.Rows[f]["project_type"].ToString() == projectText && f < dt_export.Rows.IndexOf(voucherRow))
                                             {
                                                 if (subject_direction == "借")
                                                 {
@@ -696,7 +696,7 @@ namespace midevel
                                                     dt_export.Rows[f]["fcredit"] = Km_ConverHelper.StrToDecimal(strAmount) + Km_ConverHelper.StrToDecimal(dt_export.Rows[f]["fcredit"]);
                                                 }
                                                 dt_export.Rows[f]["ffcyamt"] = (Km_ConverHelper.StrToDecimal(strAmount) + Km_ConverHelper.StrToDecimal(dt_export.Rows[f]["ffcyamt"])).ToString("0.00");
-                                                dt_export.Rows.Remove(drw1x);
+                                                dt_export.Rows.Remove(voucherRow);
                                                 break;
                                             }
                                         }
@@ -705,7 +705,7 @@ namespace midevel
                                 }
                             }
                         }
-                        SetProgressBar2(100 * rownumber2 / SelectValue.Rows.Count);
+                        SetProgressBar2(100 * rownumber2 / dt_condition.Rows.Count);
                     }
                 }
                 System.Threading.Thread.Sleep(20);

@@ -1,19 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
-using NPOI.HSSF.Util;
-using Kingdee.BOS.WebApi.Client;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using System.Runtime.InteropServices;
-using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.GZip;
-using ICSharpCode.SharpZipLib.Tar;
 
 namespace midevel
 {
@@ -39,7 +28,7 @@ namespace midevel
 				sheetType = sheetType.Trim();
 				// XLS 版单据类型为小写的 itemsale，按销售数据（_s 列）处理
 				string sheetCode = sheetType.ToLower() == "itemsale" ? "ItemSale" : sheetType;
-				string sheetName = this.cbx_sheet.Text.ToString();
+				string sheetName = this.cbx_sheet.Text;
 				string dateFrom = this.dtp_from.Value.ToString("yyyy-MM-dd ");
 				string dateTo = this.dtp_to.Value.ToString("yyyy-MM-dd ");
 				string branchFilter = (this.branchnos == "*") ? "%" : this.branchnos;
@@ -99,12 +88,12 @@ namespace midevel
 								}
 							}
 						}
-						if (clsBuilder.ToString().TrimEnd(new char[0]) != "")
+						if (clsBuilder.ToString().TrimEnd() != "")
 						{
 							// Builds a DataTable filter such as jxc_id in ('01','02'); the
-							// Substring drops the trailing comma. TrimEnd with an empty char array
-							// trims whitespace only, so the comma is still the last character.
-							this.itemcls_fliter = "jxc_id in (" + clsBuilder.ToString().TrimEnd(new char[0]).Substring(0, clsBuilder.ToString().TrimEnd(new char[0]).Length - 1) + ")";
+							// Substring drops the trailing comma. TrimEnd trims whitespace only,
+							// so the comma is still the last character.
+							this.itemcls_fliter = "jxc_id in (" + clsBuilder.ToString().TrimEnd().Substring(0, clsBuilder.ToString().TrimEnd().Length - 1) + ")";
 						}
 						// This sorted result is replaced for every condition before it is read, so
 						// only the later per-condition selects decide which rows are totalled.
@@ -145,7 +134,7 @@ namespace midevel
 							lastVoucherNum = (int)this.dt_export.Select(" 1 = 1", "numorder DESC")[0]["numorder"];
 						}
 						DataTable conditionTable = new DataTable();
-						conditionTable.Columns.Add("condition", Type.GetType("System.String"));
+						conditionTable.Columns.Add("condition", typeof(string));
 						int subjectIndex = 0;
 						foreach (DataRow subjectRow in subjectList.Rows)
 						{
@@ -568,32 +557,32 @@ namespace midevel
 														string projectId = "";
 														foreach (DataRow protypeRow in subjectProtypes.Rows)
 														{
-															string protypeId = protypeRow["protype_id"].ToString().TrimEnd(new char[0]);
+															string protypeId = protypeRow["protype_id"].ToString().TrimEnd();
 															DataRow[] protypeRows = protypeList.Select("protype_id ='" + protypeId + "'");
 															if (protypeRows.Length != 0)
 															{
-																string protypeName = protypeRows[0]["protype_name"].ToString().TrimEnd(new char[0]);
-																string protypeVoucher = protypeRows[0]["protype_voucher"].ToString().TrimEnd(new char[0]);
+																string protypeName = protypeRows[0]["protype_name"].ToString().TrimEnd();
+																string protypeVoucher = protypeRows[0]["protype_voucher"].ToString().TrimEnd();
 																string objName;
 																if (protypeName == "客户")
 																{
-																	objId = saleRows[m]["sup_no_s"].ToString().TrimEnd(new char[0]);
-																	objName = saleRows[m]["sup_name_s"].ToString().TrimEnd(new char[0]);
+																	objId = saleRows[m]["sup_no_s"].ToString().TrimEnd();
+																	objName = saleRows[m]["sup_name_s"].ToString().TrimEnd();
 																}
 																else if (protypeName == "供应商")
 																{
-																	objId = saleRows[m]["sup_no_s"].ToString().TrimEnd(new char[0]);
-																	objName = saleRows[m]["sup_name_s"].ToString().TrimEnd(new char[0]);
+																	objId = saleRows[m]["sup_no_s"].ToString().TrimEnd();
+																	objName = saleRows[m]["sup_name_s"].ToString().TrimEnd();
 																}
 																else if (protypeName == "仓库")
 																{
-																	objId = saleRows[m]["branch_no_s"].ToString().TrimEnd(new char[0]);
-																	objName = saleRows[m]["branch_name_s"].ToString().TrimEnd(new char[0]);
+																	objId = saleRows[m]["branch_no_s"].ToString().TrimEnd();
+																	objName = saleRows[m]["branch_name_s"].ToString().TrimEnd();
 																}
 																else if (protypeName == "类别")
 																{
-																	objId = saleRows[m]["item_clsno_s"].ToString().TrimEnd(new char[0]);
-																	objName = saleRows[m]["item_clsname_s"].ToString().TrimEnd(new char[0]);
+																	objId = saleRows[m]["item_clsno_s"].ToString().TrimEnd();
+																	objName = saleRows[m]["item_clsname_s"].ToString().TrimEnd();
 																}
 																else
 																{
@@ -677,7 +666,7 @@ namespace midevel
 															// column throws instead of being skipped.
 															if (this.dt_export.Columns.Contains("fobjid" + projectCount.ToString()) && entry["fobjid" + n.ToString()] != null && entry["fobjid" + n.ToString()].ToString() != "")
 															{
-																projectBuilder.Append("[" + entry["fclsname" + n.ToString()].ToString().TrimEnd(new char[0]) + "-" + entry["fobjid" + n.ToString()].ToString().TrimEnd(new char[0]) + "-" + entry["fobjname" + n.ToString()].ToString().TrimEnd(new char[0]) + "]");
+																projectBuilder.Append("[" + entry["fclsname" + n.ToString()].ToString().TrimEnd() + "-" + entry["fobjid" + n.ToString()].ToString().TrimEnd() + "-" + entry["fobjname" + n.ToString()].ToString().TrimEnd() + "]");
 															}
 														}
 														// project_type is a text key such as
@@ -691,7 +680,7 @@ namespace midevel
 													}
 													if (cz_pingzheng == "YES")
 													{
-														cz_branch = saleRows[m]["branch_no_s"].ToString().TrimEnd(new char[0]) + saleRows[m]["branch_name_s"].ToString().TrimEnd(new char[0]);
+														cz_branch = saleRows[m]["branch_no_s"].ToString().TrimEnd() + saleRows[m]["branch_name_s"].ToString().TrimEnd();
 														entry["fgroup"] = entry["fgroup"] + "（" + cz_branch + "）";
 													}
 													this.dt_export.Rows.Add(entry);
@@ -733,7 +722,7 @@ namespace midevel
 																{
 																	if (this.dt_export.Columns.Contains("fobjid" + projectCount.ToString()) && this.dt_export.Rows[r]["fclsname" + p.ToString()] != null && this.dt_export.Rows[r]["fclsname" + p.ToString()].ToString().Trim() == "仓库")
 																	{
-																		branchId = this.dt_export.Rows[r]["fobjid" + p.ToString()].ToString().TrimEnd(new char[0]);
+																		branchId = this.dt_export.Rows[r]["fobjid" + p.ToString()].ToString().TrimEnd();
 																	}
 																}
 																if (branchId != "")

@@ -1,22 +1,9 @@
-using Kingdee.BOS.WebApi.Client;
-using Newtonsoft.Json;
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using NPOI.XSSF.UserModel;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
-using System.Data.OleDb;
-using NPOI.HSSF.Util;
-using NPOI.SS.Util;
-using ICSharpCode.SharpZipLib.Zip;
-using System.Security.Cryptography;
-using System.Windows.Forms.VisualStyles;
-using NPOI.XWPF.UserModel;
 
 namespace midevel
 {
@@ -35,7 +22,7 @@ namespace midevel
             DataRow[] dr_sheets;
             bool isgroupbysubject = false;
             string error = "";
-            string dh = "0";
+            string strAmount = "0";
             string lastfexp = "";
             string fexpnow = "";
             // Reset on every call so that a filter from an earlier sheet type is never carried
@@ -55,7 +42,7 @@ namespace midevel
                 this.dt_export.Rows.Clear();
             }
             sheetno = sheetno.Trim();
-            string sheetname = cbx_sheet.Text.ToString().Trim();
+            string sheetname = cbx_sheet.Text.Trim();
             #endregion
             #region 科目和单据种类信息
             //单据材料类别1：单据设置 3单据科目列表 4
@@ -110,33 +97,33 @@ namespace midevel
             //获取经销存过滤条件
             StringBuilder fliter_sql = new StringBuilder();
 
-            DataTable dt_subject_hash = new DataTable();
+            DataTable dt_sheettmpcopy = new DataTable();
             #endregion
             // Works on a copy so the validity filter and the department rewrite below never change
             // dt_sheettmp itself.
-            dt_subject_hash=dt_sheettmp.Copy(); //20200619
-            for (int i = 0; i < dt_subject_hash.Rows.Count; i++)
+            dt_sheettmpcopy=dt_sheettmp.Copy(); //20200619
+            for (int i = 0; i < dt_sheettmpcopy.Rows.Count; i++)
             {
                 // Rows with vaildata "0" are dropped. The i-- is needed because Remove shifts the
                 // next row into index i, and without it that row would be skipped.
-                if (dt_subject_hash.Rows[i]["vaildata"].ToString() == "0")
+                if (dt_sheettmpcopy.Rows[i]["vaildata"].ToString() == "0")
                 {
-                    dt_subject_hash.Rows.Remove(dt_subject_hash.Rows[i]);
+                    dt_sheettmpcopy.Rows.Remove(dt_sheettmpcopy.Rows[i]);
                     i--;
                 }
                 else
                 {
                     // Collects each category as a quoted item plus a comma, for example 'A','B',.
                     // The trailing comma is cut off when the filter is built.
-                    if (dt_subject_hash.Rows[i]["item_clsno"].ToString() != "")
+                    if (dt_sheettmpcopy.Rows[i]["item_clsno"].ToString() != "")
                     {
-                        fliter_sql.Append("'" + dt_subject_hash.Rows[i]["item_clsno"].ToString() + "',");
+                        fliter_sql.Append("'" + dt_sheettmpcopy.Rows[i]["item_clsno"].ToString() + "',");
                     }
                 }
             }
             // The message is suppressed in both batch and automatic runs, so callers in those
             // modes see only the false result.
-            if (dt_subject_hash.Rows.Count == 0)
+            if (dt_sheettmpcopy.Rows.Count == 0)
             {
                 if (this.transall == false && this.autotrans == false)
                 {
@@ -152,7 +139,7 @@ namespace midevel
                 // comma to remove.
                 itemcls_fliter = "jxc_id in (" + fliter_sql.ToString().TrimEnd().Substring(0, fliter_sql.ToString().TrimEnd().Length - 1) + ")";
             }
-            dr_sheets = dt_subject_hash.Select("1=1", "sheetno asc,item_no asc");
+            dr_sheets = dt_sheettmpcopy.Select("1=1", "sheetno asc,item_no asc");
 
             string dept_jxcid, dept_projectid, fproject_type;
 
@@ -166,7 +153,7 @@ namespace midevel
                 dept_jxcid = rowx["jxc_id"].ToString().Trim();
                 dept_projectid = rowx["project_id"].ToString().Trim();
                 //business branch
-                foreach (DataRow row in dt_subject_hash.Rows)
+                foreach (DataRow row in dt_sheettmpcopy.Rows)
                 {
                     if (dept_jxcid == row["department"].ToString())
                     {
@@ -206,7 +193,7 @@ namespace midevel
                 fnum = (int)dt_export.Select(" 1=1 ", "numorder DESC")[0]["numorder"];
             }
             DataTable dt_condition = new DataTable();
-            dt_condition.Columns.Add("condition", Type.GetType("System.String"));
+            dt_condition.Columns.Add("condition", typeof(string));
 
             int j = 0;
             // Rows from the configuration have no value here, and they read as "0" further down.
@@ -523,11 +510,11 @@ namespace midevel
                                     // Sorting by sheetno keeps the rows of one document next to
                                     // each other. The per-document totals below rely on this
                                     // order.
-                                    dr_sheets = dt_subject_hash.Select(customfliternew, "sheetno asc,item_no asc");
+                                    dr_sheets = dt_sheettmpcopy.Select(customfliternew, "sheetno asc,item_no asc");
 
                                     // The totals and the last document number are reset for each
                                     // condition, so a total never spans two condition passes.
-                                    dh = "0";
+                                    strAmount = "0";
                                     lastfexp = "";
                                     fexpnow = "";
                                     decimal tax_cost = 0;
@@ -634,11 +621,11 @@ namespace midevel
                                             // moneytype and taxtype.
                                             if (subject_about == "T")
                                             {
-                                                dh = tax_cost.ToString("0.00");
+                                                strAmount = tax_cost.ToString("0.00");
                                             }
                                             else if (subject_about == "S")
                                             {
-                                                dh = tax_amount.ToString("0.00");
+                                                strAmount = tax_amount.ToString("0.00");
                                             }
                                             else if (moneytype == "C")
                                             {
@@ -649,16 +636,16 @@ namespace midevel
                                                 if (taxtype == "H")
                                                 {
                                                     //含税金额=成本+进项税
-                                                    dh = cost_amount.ToString("0.00");
+                                                    strAmount = cost_amount.ToString("0.00");
                                                 }
                                                 else if (taxtype == "W")
                                                 {
                                                     //无税金额=成本
-                                                    dh = (cost_amount - tax_cost).ToString("0.00");
+                                                    strAmount = (cost_amount - tax_cost).ToString("0.00");
                                                 }
                                                 else
                                                 {
-                                                    dh = "0";
+                                                    strAmount = "0";
                                                 }
                                             }
                                             else if (moneytype == "D")
@@ -669,20 +656,20 @@ namespace midevel
                                                 // 200.00.
                                                 if (taxtype == "H")
                                                 {
-                                                    dh = sheet_amount.ToString("0.00");
+                                                    strAmount = sheet_amount.ToString("0.00");
                                                 }
                                                 else if (taxtype == "W")
                                                 {
-                                                    dh = (sheet_amount - tax_amount).ToString("0.00");
+                                                    strAmount = (sheet_amount - tax_amount).ToString("0.00");
                                                 }
                                                 else
                                                 {
-                                                    dh = "0";
+                                                    strAmount = "0";
                                                 }
                                             }
                                             else
                                             {
-                                                dh = "0";
+                                                strAmount = "0";
 
                                             }
                                             
@@ -690,14 +677,14 @@ namespace midevel
                                             if (direction == "借")
                                             {
                                                 //需要区分处理，一个借方金额插入一条记录。
-                                                newrow["fdebit"] = Km_ConverHelper.StrToDouble(dh).ToString("0.00");
+                                                newrow["fdebit"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
                                                 newrow["fcredit"] = "0.00";
                                                 newrow["fdc"] = "D";
                                             }
                                             else
                                             {
                                                 newrow["fdebit"] = "0.00";
-                                                newrow["fcredit"] = Km_ConverHelper.StrToDouble(dh).ToString("0.00");
+                                                newrow["fcredit"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
                                                 newrow["fdc"] = "C";
                                                 // ftransid takes characters 0-1 and 6-13 of the
                                                 // document number. The number must therefore have at
@@ -705,10 +692,10 @@ namespace midevel
                                                 // run stops. Only credit lines get this value.
                                                 newrow["ftransid"] = fexpnow.Substring(0, 2) + fexpnow.Substring(6, 8);
                                             }
-                                            newrow["ffcyamt"] = Km_ConverHelper.StrToDouble(dh).ToString("0.00");
+                                            newrow["ffcyamt"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
                                             // A line whose amount rounds to 0.00 is never added to
                                             // the export.
-                                            if (Km_ConverHelper.StrToDouble(dh).ToString("0.00") == "0.00")//20200209 借贷金额为0，不生成凭证KC0033
+                                            if (Km_ConverHelper.StrToDouble(strAmount).ToString("0.00") == "0.00")//20200209 借贷金额为0，不生成凭证KC0033
                                             {
                                                 continue;
                                             }
@@ -1009,13 +996,13 @@ namespace midevel
                                                         //解决汇总时，重复记录
                                                         if (direction == "借")
                                                         {
-                                                            dt_export.Rows[k]["fdebit"] = Km_ConverHelper.StrToDecimal(dh) + Km_ConverHelper.StrToDecimal(dt_export.Rows[k]["fdebit"]);
+                                                            dt_export.Rows[k]["fdebit"] = Km_ConverHelper.StrToDecimal(strAmount) + Km_ConverHelper.StrToDecimal(dt_export.Rows[k]["fdebit"]);
                                                         }
                                                         else
                                                         {
-                                                            dt_export.Rows[k]["fcredit"] = Km_ConverHelper.StrToDecimal(dh) + Km_ConverHelper.StrToDecimal(dt_export.Rows[k]["fcredit"]);
+                                                            dt_export.Rows[k]["fcredit"] = Km_ConverHelper.StrToDecimal(strAmount) + Km_ConverHelper.StrToDecimal(dt_export.Rows[k]["fcredit"]);
                                                         }
-                                                        dt_export.Rows[k]["ffcyamt"] = (Km_ConverHelper.StrToDecimal(dh) + Km_ConverHelper.StrToDecimal(dt_export.Rows[k]["ffcyamt"])).ToString("0.00");
+                                                        dt_export.Rows[k]["ffcyamt"] = (Km_ConverHelper.StrToDecimal(strAmount) + Km_ConverHelper.StrToDecimal(dt_export.Rows[k]["ffcyamt"])).ToString("0.00");
                                                         dt_export.Rows.Remove(newrow);
                                                         break;
                                                     }
