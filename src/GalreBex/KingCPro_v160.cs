@@ -118,13 +118,13 @@ namespace midevel.GalreBex
                 DataRow[] dra = dt_projecttype_list.Select("ProType_id = '01'");
                 // A missing project type leaves its code empty. A blank fclsname column then
                 // matches that empty code in the loop below.
-                if (dra.ToList().Count > 0)
+                if (dra.Length > 0)
                 {
                     expclass_custtype = dra[0]["protype_voucher"].ToString().Trim();
                 }
                 //供应商核算
                 dra = dt_projecttype_list.Select("ProType_id = '02'");
-                if (dra.ToList().Count > 0)
+                if (dra.Length > 0)
                 {
                     expclass_suptype = dra[0]["protype_voucher"].ToString().Trim();
                 }
@@ -133,13 +133,13 @@ namespace midevel.GalreBex
                 // The '03' code is stored in the warehouse variable, while '04' goes to the staff
                 // variable. The labels written later follow these variables, not the comments
                 // above them.
-                if (dra.ToList().Count > 0)
+                if (dra.Length > 0)
                 {
                     expclass_warehousetype = dra[0]["protype_voucher"].ToString().Trim();
                 }
                 //职员核算
                 dra = dt_projecttype_list.Select("ProType_id = '04'");
-                if (dra.ToList().Count > 0)
+                if (dra.Length > 0)
                 {
                     expclass_stafftype = dra[0]["protype_voucher"].ToString().Trim();
                 }

@@ -1,12 +1,8 @@
-using Kingdee.BOS.WebApi.Client;
 using System;
 using System.Data;
-using System.Dynamic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Newtonsoft.Json.Linq;
-using Excel = Microsoft.Office.Interop.Excel;
 
 namespace midevel.GalreBex
 {
@@ -113,13 +109,13 @@ namespace midevel.GalreBex
                 DataTable dt_projecttype_list = MideVelDao.GetProjectTypeList(ref ls_msg);
                 //客户核算
                 DataRow[] dra = dt_projecttype_list.Select("ProType_id = '01'");
-                if (dra.ToList().Count > 0)
+                if (dra.Length > 0)
                 {
                     expclass_custtype = dra[0]["protype_voucher"].ToString().Trim();
                 }
                 //供应商核算
                 dra = dt_projecttype_list.Select("ProType_id = '02'");
-                if (dra.ToList().Count > 0)
+                if (dra.Length > 0)
                 {
                     expclass_suptype = dra[0]["protype_voucher"].ToString().Trim();
                 }
@@ -127,13 +123,13 @@ namespace midevel.GalreBex
                 dra = dt_projecttype_list.Select("ProType_id = '03'");
                 // The '03' code is stored in the warehouse variable. This decides which label,
                 // "部门" or "仓库", is written in column 34.
-                if (dra.ToList().Count > 0)
+                if (dra.Length > 0)
                 {
                     expclass_warehousetype = dra[0]["protype_voucher"].ToString().Trim();
                 }
                 //职员核算
                 dra = dt_projecttype_list.Select("ProType_id = '04'");
-                if (dra.ToList().Count > 0)
+                if (dra.Length > 0)
                 {
                     expclass_stafftype = dra[0]["protype_voucher"].ToString().Trim();
                 }

@@ -34,9 +34,9 @@ namespace midevel.GalreBex
                 MessageBox.Show("[金蝶云星空]设置信息不够完整,请点击[金蝶云星空设置]查看！", "提示信息");
                 return ret;
             }
-            // The column layout for this export is stored in the shared clo field, so it has to be
-            // set before anything that reads clo runs.
-            clo = new string[,] {  { "fdate", "DateTime", "" }, 
+            // The column layout for this export is stored in the shared columnTypes field, so it has to be
+            // set before anything that reads columnTypes runs.
+            columnTypes = new string[,] {  { "fdate", "DateTime", "" }, 
                 { "ftransdate", "DateTime", "" },   
                 { "fperiod", "Decimal", "" },   
                 { "fgroup", "String", "10" },       
@@ -132,22 +132,22 @@ namespace midevel.GalreBex
                 // row. A missing type leaves its label as "". A blank fclsname then compares equal
                 // to that label, because both are trimmed.
                 DataRow[] projectTypeRow = projectTypeList.Select("ProType_id = '01'");//01-客户
-                if (projectTypeRow.ToList().Count > 0)
+                if (projectTypeRow.Length > 0)
                 {
                     projectType01Voucher = projectTypeRow[0]["protype_voucher"].ToString().Trim();
                 }
                 projectTypeRow = projectTypeList.Select("ProType_id = '02'");//供应商
-                if (projectTypeRow.ToList().Count > 0)
+                if (projectTypeRow.Length > 0)
                 {
                     projectType02Voucher = projectTypeRow[0]["protype_voucher"].ToString().Trim();
                 }
                 projectTypeRow = projectTypeList.Select("ProType_id = '03'");//职员
-                if (projectTypeRow.ToList().Count > 0)
+                if (projectTypeRow.Length > 0)
                 {
                     projectType03Voucher = projectTypeRow[0]["protype_voucher"].ToString().Trim();
                 }
                 projectTypeRow = projectTypeList.Select("ProType_id = '04'");//部门
-                if (projectTypeRow.ToList().Count > 0)
+                if (projectTypeRow.Length > 0)
                 {
                     projectType04Voucher = projectTypeRow[0]["protype_voucher"].ToString().Trim();
                 }
@@ -309,10 +309,10 @@ namespace midevel.GalreBex
                 // added for the last row. For example, fnum 1,1,2,3 gives batchCount 2, which
                 // becomes 3.
                 rootObject.BatchCount = batchCount + 1;
-                string aa = JsonConvert.SerializeObject(rootObject);
+                string json = JsonConvert.SerializeObject(rootObject);
                 // If serialization produces blank text, the upload is abandoned and false is
                 // returned.
-                if (string.IsNullOrWhiteSpace(aa))
+                if (string.IsNullOrWhiteSpace(json))
                 {
                     if (!msgnoshow)
                         MideVelLog.WriteLog("转换json格式异常");
@@ -322,13 +322,13 @@ namespace midevel.GalreBex
 
                 // The full request JSON is written to the log before upload, so a failed batch can
                 // be compared with the exact payload that was sent.
-                MideVelLog.WriteLog("凭证日期[" + MideVelParm.VoucherDate + "]凭证字符串：" + aa);
+                MideVelLog.WriteLog("凭证日期[" + MideVelParm.VoucherDate + "]凭证字符串：" + json);
 
-                string result = client.BatchSave("GL_VOUCHER", aa);
+                string result = client.BatchSave("GL_VOUCHER", json);
                 MideVelLog.WriteLog("上传凭证响应结果：" + result);
                 // The error form works out success from the raw response. It is shown only on
                 // failure, and it is disposed on both paths.
-                MideVelErrorForm errform = new MideVelErrorForm(result, aa);
+                MideVelErrorForm errform = new MideVelErrorForm(result, json);
                 ret = errform.Sucess;
                 if (!ret)
                 {

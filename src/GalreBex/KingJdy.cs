@@ -1,7 +1,5 @@
-using NPOI.HSSF.UserModel;
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -42,8 +40,8 @@ namespace midevel.GalreBex
             string fnumber = "";
             int fserial_num = 1;
             int fserialnum = 0;
-            string flimit = "";
-            clo = new string[,]{  { "fdate", "DateTime", "" },       
+            string objid = "";
+            columnTypes = new string[,]{  { "fdate", "DateTime", "" },       
                 { "fgroupid", "String", "10" },       
                 { "fnumber", "String", "10" },     
                 { "fattchment", "String", "10" },  
@@ -70,7 +68,7 @@ namespace midevel.GalreBex
                 { "fcoin", "String", "10" },
                 { "fexchrate", "String", "80" } };
 
-            DataTable dat = CreateDT(MideVelParm.FileName, clo);
+            DataTable dat = CreateDT(MideVelParm.FileName, columnTypes);
             // An empty grid stops the export with a message, and no file is written.
             if (dt.Rows.Count <= 0)
             {
@@ -86,22 +84,22 @@ namespace midevel.GalreBex
             //获取醒目在服务器配置的辅助核算项类型
             DataTable projectTypeList = MideVelDao.GetProjectTypeList(ref SheetType);
             DataRow[] projectTypeRow = projectTypeList.Select("ProType_id = '01'");//客戶
-            if (projectTypeRow.ToList().Count > 0)
+            if (projectTypeRow.Length > 0)
             {
                 projectType01Voucher = projectTypeRow[0]["protype_voucher"].ToString().Trim();
             }
             projectTypeRow = projectTypeList.Select("ProType_id = '02'");//供应商
-            if (projectTypeRow.ToList().Count > 0)
+            if (projectTypeRow.Length > 0)
             {
                 projectType02Voucher = projectTypeRow[0]["protype_voucher"].ToString().Trim();
             }
             projectTypeRow = projectTypeList.Select("ProType_id = '03'");//职员
-            if (projectTypeRow.ToList().Count > 0)
+            if (projectTypeRow.Length > 0)
             {
                 projectType03Voucher = projectTypeRow[0]["protype_voucher"].ToString().Trim();
             }
             projectTypeRow = projectTypeList.Select("ProType_id = '04'");//部门
-            if (projectTypeRow.ToList().Count > 0)
+            if (projectTypeRow.Length > 0)
             {
                 projectType04Voucher = projectTypeRow[0]["protype_voucher"].ToString().Trim();
             }
@@ -141,7 +139,7 @@ namespace midevel.GalreBex
             foreach (DataRow drr in dt.Rows)
             {
                 record_Num++;
-                flimit = "";
+                objid = "";
                 row = dat.NewRow();
                 // Every row uses the configured voucher date, not the row's own date.
                 row["fdate"] = MideVelParm.VoucherDate;
@@ -190,27 +188,27 @@ namespace midevel.GalreBex
                     {
                         if (drr["fclsname" + fserial_num ?? ""].ToString().Trim() == projectType01Voucher)
                         {
-                            flimit = drr["fobjid" + fserial_num ?? ""].ToString().Trim();
+                            objid = drr["fobjid" + fserial_num ?? ""].ToString().Trim();
                         }
                     }
                 }
-                row["fcust"] = flimit;
-                flimit = "";
+                row["fcust"] = objid;
+                objid = "";
                 if (MideVelParm.SheetType != "SO" && MideVelParm.SheetType != "RI" && MideVelParm.SheetType != "PS")//需要供应商辅助核算
                 {
                     for (fserial_num = 1; fserial_num <= 3; fserial_num++)
                     {
                         if (drr["fclsname" + fserial_num ?? ""].ToString().Trim() == projectType02Voucher)
                         {
-                            flimit = drr["fobjid" + fserial_num ?? ""].ToString().Trim();
+                            objid = drr["fobjid" + fserial_num ?? ""].ToString().Trim();
                         }
                     }
                 }
-                row["fsup"] = flimit;
+                row["fsup"] = objid;
                 row["fstaff"] = "";//职员
 
                 row["fproject"] = "";//项目
-                flimit = "";
+                objid = "";
                 // Both staff and department matches write to the department column, and the later
                 // slot wins. Within a single slot, a department match overrides a staff match
                 // because it is checked second.
@@ -218,14 +216,14 @@ namespace midevel.GalreBex
                 {
                     if (drr["fclsname" + fserial_num ?? ""].ToString().Trim() == projectType03Voucher)
                     {
-                        flimit = drr["fobjid" + fserial_num ?? ""].ToString().Trim();
+                        objid = drr["fobjid" + fserial_num ?? ""].ToString().Trim();
                     }
                     if (drr["fclsname" + fserial_num ?? ""].ToString().Trim() == projectType04Voucher)
                     {
-                        flimit = drr["fobjid" + fserial_num ?? ""].ToString().Trim();
+                        objid = drr["fobjid" + fserial_num ?? ""].ToString().Trim();
                     }
                 }
-                row["fbranch"] = flimit;//部门
+                row["fbranch"] = objid;//部门
 
                 row["fstorage"] = "";//存货
                 row["flimit"] = "";

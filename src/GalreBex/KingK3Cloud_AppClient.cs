@@ -120,25 +120,25 @@ namespace midevel.GalreBex
                 // Only the first row of each project type is used. A type that is missing leaves
                 // its name empty, and an empty fclsname then matches it.
                 DataRow[] dr_data = dt_project.Select("ProType_id = '01'");
-                if (dr_data.ToList<DataRow>().Count > 0)
+                if (dr_data.Length > 0)
                 {
                     ls_so_protype = dr_data[0]["protype_voucher"].ToString().Trim();
                 }
 
                 dr_data = dt_project.Select("ProType_id = '02'");
-                if (dr_data.ToList<DataRow>().Count > 0)
+                if (dr_data.Length > 0)
                 {
                     ls_emp_protype = dr_data[0]["protype_voucher"].ToString().Trim();
                 }
 
                 dr_data = dt_project.Select("ProType_id = '03'");
-                if (dr_data.ToList<DataRow>().Count > 0)
+                if (dr_data.Length > 0)
                 {
                     ls_proj_protype = dr_data[0]["protype_voucher"].ToString().Trim();
                 }
 
                 dr_data = dt_project.Select("ProType_id = '04'");
-                if (dr_data.ToList<DataRow>().Count > 0)
+                if (dr_data.Length > 0)
                 {
                     ls_cost_protype = dr_data[0]["protype_voucher"].ToString().Trim();
                 }

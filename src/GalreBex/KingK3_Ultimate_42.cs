@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex
@@ -24,7 +23,7 @@ namespace midevel.GalreBex
             // length for non-strings. This layout is used by ExportFile, and the names must match
             // the grid columns from CreateGridView. The layout has 15 dimension groups and ends
             // with fhandler and fexrttype.
-            clo = new string[,]{
+            columnTypes = new string[,]{
                                 {"fdate","DateTime",""},{"ftransdate","DateTime",""},{"fperiod","Decimal",""},{"fgroup","String","10"},{"fnum","Decimal",""},
                                 {"fentryid","Decimal",""},{"fexp","String","80"},{"facctid","String","40"},{"fclsname1","String","80"},{"fobjid1","String","80"},
                                 {"fobjname1","String","80"},{"fclsname2","String","80"},{"fobjid2","String","80"},{"fobjname2","String","80"},{"fclsname3","String","80"},
@@ -53,9 +52,9 @@ namespace midevel.GalreBex
         ///<param name="dgv">数据集</param>
         public override bool CreateGridView(ref DataGridView dgv)
         {
-            // These names and their order must stay in step with clo in Export, because the grid
+            // These names and their order must stay in step with columnTypes in Export, because the grid
             // feeds GetDgvToTable and then ExportFile.
-            string[] colsajj = {
+            string[] dgvString = {
                                 "fdate","ftransdate","fperiod","fgroup","fnum","fentryid","fexp","facctid","fclsname1","fobjid1",
                                 "fobjname1","fclsname2","fobjid2","fobjname2","fclsname3","fobjid3","fobjname3","fclsname4","fobjid4","fobjname4",
                                 "fclsname5","fobjid5","fobjname5","fclsname6","fobjid6","fobjname6","fclsname7","fobjid7","fobjname7","fclsname8",
@@ -65,7 +64,7 @@ namespace midevel.GalreBex
                                 "fdebit","fcredit","fsettlcode","fsettleno","fprepare","fpay","fcash","fposter","fchecker","fattchment",
                                 "fposted","fmodule","fdeleted","fserialno","funitname","freference","fcashflow","fhandler","fexrttype"
                                };
-            CreateDGVColumn(ref dgv, colsajj);
+            CreateDGVColumn(ref dgv, dgvString);
             // This returns false, the same as every other implementation of CreateGridView shown
             // here.
             return false;

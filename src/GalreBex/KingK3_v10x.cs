@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex
@@ -23,7 +22,7 @@ namespace midevel.GalreBex
             // Only 8 dimension groups are listed here, and there is no fhandler or fexrttype. Each
             // entry gives the name, the type and a string length, and the layout must match the
             // grid columns below.
-            clo = new string[,]{
+            columnTypes = new string[,]{
                                 {"fdate","DateTime",""},{"ftransdate","DateTime",""},{"fperiod","Decimal",""},{"fgroup","String","10"},{"fnum","Decimal",""},
                                 {"fentryid","Decimal",""},{"fexp","String","80"},{"facctid","String","40"},{"fclsname1","String","80"},{"fobjid1","String","80"},{"fobjname1","String","80"},
                                 {"fclsname2","String","80"},{"fobjid2","String","80"},{"fobjname2","String","80"},{"fclsname3","String","80"},{"fobjid3","String","80"},
@@ -46,8 +45,8 @@ namespace midevel.GalreBex
         ///<param name="dgv">数据集</param>
         public override bool CreateGridView(ref DataGridView dgv)
         {
-            // This column list must mirror clo in Export: 8 dimension groups, ending at fcashflow.
-            string[] colsajj =  {
+            // This column list must mirror columnTypes in Export: 8 dimension groups, ending at fcashflow.
+            string[] dgvString =  {
                                 "fdate","ftransdate","fperiod","fgroup","fnum","fentryid","fexp","facctid","fclsname1","fobjid1",
                                 "fobjname1","fclsname2","fobjid2","fobjname2","fclsname3","fobjid3","fobjname3","fclsname4","fobjid4","fobjname4",
                                 "fclsname5","fobjid5","fobjname5","fclsname6","fobjid6","fobjname6","fclsname7","fobjid7","fobjname7","fclsname8",
@@ -57,7 +56,7 @@ namespace midevel.GalreBex
                                };
             // The grid gets exactly these columns, which are later read back by GetDgvToTable for
             // export.
-            CreateDGVColumn(ref dgv, colsajj);
+            CreateDGVColumn(ref dgv, dgvString);
             return false;
         }
     }

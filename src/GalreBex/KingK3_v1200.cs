@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex
@@ -23,7 +22,7 @@ namespace midevel.GalreBex
             // This layout is the same as the V10.x one: 8 dimension groups ending at fcashflow.
             // Each entry gives the name, the type and a string length, with an empty length for
             // non-strings.
-            clo = new string[,]{
+            columnTypes = new string[,]{
                                 {"fdate","DateTime",""},{"ftransdate","DateTime",""},{"fperiod","Decimal",""},{"fgroup","String","10"},{"fnum","Decimal",""},
                                 {"fentryid","Decimal",""},{"fexp","String","80"},{"facctid","String","40"},{"fclsname1","String","80"},{"fobjid1","String","80"},{"fobjname1","String","80"},
                                 {"fclsname2","String","80"},{"fobjid2","String","80"},{"fobjname2","String","80"},{"fclsname3","String","80"},{"fobjid3","String","80"},
@@ -46,7 +45,7 @@ namespace midevel.GalreBex
         ///<param name="dgv">数据集</param>
         public override bool CreateGridView(ref DataGridView dgv)
         {
-            // This column list must mirror clo in Export, one for one, including the order.
+            // This column list must mirror columnTypes in Export, one for one, including the order.
             string[] colsajj = {
                                 "fdate","ftransdate","fperiod","fgroup","fnum","fentryid","fexp","facctid","fclsname1","fobjid1",
                                 "fobjname1","fclsname2","fobjid2","fobjname2","fclsname3","fobjid3","fobjname3","fclsname4","fobjid4","fobjname4",

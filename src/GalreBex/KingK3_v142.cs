@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex {
@@ -16,14 +15,14 @@ namespace midevel.GalreBex {
         public static string FinanceType = "金蝶K3V14.2*KingK3_v142";
 
         /// <summary>
-        /// Assigns this edition's layout to clo and then hands the grid's table to ExportFile. The
+        /// Assigns this edition's layout to columnTypes and then hands the grid's table to ExportFile. The
         /// boolean from ExportFile is passed back unchanged.
         /// </summary>
         public override bool Export(DataGridView dgv) {
             // Each row gives column name, type name and length. The length is filled only for
             // String columns and left blank for Decimal, DateTime and Int32. Column order follows
             // the grid columns built in CreateGridView.
-            clo = new string[,]
+            columnTypes = new string[,]
                 {   {"fdate","DateTime",""}, {"ftransdate","DateTime",""}, {"fperiod","Decimal",""}, {"fgroup","String","10"}, {"fnum","Decimal",""},
                     {"fentryid","Decimal",""},{"fexp","String","80"}, {"facctid","String","40"}, 
                     {"fclsname1","String","80"}, {"fobjid1","String","80"}, {"fobjname1","String","80"},
@@ -53,7 +52,7 @@ namespace midevel.GalreBex {
         }
 
         /// <summary>
-        /// The grid columns here must match the clo list in Export, name for name and in the same
+        /// The grid columns here must match the columnTypes list in Export, name for name and in the same
         /// order. If a name is added to one list and not the other, the grid and the export file no
         /// longer line up.
         /// </summary>

@@ -2,14 +2,11 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using System.Linq;
-using System.IO;
 using Excel = Microsoft.Office.Interop.Excel;
-using System.Reflection;
-using System.Reflection.Emit;
 
 namespace midevel.GalreBex {
     /// <summary>
-    /// K3 V15.0 does not use clo or ExportFile. It fills a fixed Excel template instead, adding
+    /// K3 V15.0 does not use columnTypes or ExportFile. It fills a fixed Excel template instead, adding
     /// account names and formatted auxiliary text.
     /// </summary>
     public class KingK3_v150 : MideVel_Class {
@@ -74,19 +71,19 @@ namespace midevel.GalreBex {
                 stor = "";
                 DataTable dtProject = MideVelDao.GetProjectTypeList(ref ls_msg);
                 var resultExport = dtProject.Select("ProType_id = '01'");
-                if (resultExport.ToList().Count > 0) {
+                if (resultExport.Length > 0) {
                     cust = resultExport[0]["protype_voucher"].ToString().Trim();
                 }
                 resultExport = dtProject.Select("ProType_id = '02'");
-                if (resultExport.ToList().Count > 0) {
+                if (resultExport.Length > 0) {
                     supp = resultExport[0]["protype_voucher"].ToString().Trim();
                 }
                 resultExport = dtProject.Select("ProType_id = '03'");
-                if (resultExport.ToList().Count > 0) {
+                if (resultExport.Length > 0) {
                     stor = resultExport[0]["protype_voucher"].ToString().Trim();
                 }
                 resultExport = dtProject.Select("ProType_id = '04'");
-                if (resultExport.ToList().Count > 0) {
+                if (resultExport.Length > 0) {
                     dept = resultExport[0]["protype_voucher"].ToString().Trim();
                 }
                 #endregion

@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex {
@@ -13,7 +12,7 @@ namespace midevel.GalreBex {
         public override bool Export(DataGridView dgv) {
             // Same row format as the other editions: name, type name, and a length used only for
             // String columns. The order has to match the grid list in CreateGridView.
-            clo = new string[,] { {"fdate","DateTime",""}, {"ftransdate","DateTime",""}, {"fperiod","Decimal",""}, {"fgroup","String","10"}, {"fnum","Decimal",""},
+            columnTypes = new string[,] { {"fdate","DateTime",""}, {"ftransdate","DateTime",""}, {"fperiod","Decimal",""}, {"fgroup","String","10"}, {"fnum","Decimal",""},
                                   {"fentryid","Decimal",""},{"fexp","String","80"}, {"facctid","String","40"}, 
                                   {"fclsname1","String","80"}, {"fobjid1","String","80"}, {"fobjname1","String","80"},
                                   {"fclsname2","String","80"}, {"fobjid2","String","80"}, {"fobjname2","String","80"},
@@ -35,7 +34,7 @@ namespace midevel.GalreBex {
             return true;
         }
          public override bool CreateGridView(ref DataGridView dgv) {
-            // Must list the same names, in the same order, as the clo rows set in Export.
+            // Must list the same names, in the same order, as the columnTypes rows set in Export.
             string[] dgvString = new string[]{"fdate","ftransdate","fperiod","fgroup","fnum","fentryid","fexp","facctid",
                            "fclsname1","fobjid1","fobjname1","fclsname2","fobjid2","fobjname2","fclsname3","fobjid3","fobjname3",
                            "fclsname4","fobjid4","fobjname4","fclsname5","fobjid5","fobjname5","fclsname6","fobjid6","fobjname6","fclsname7","fobjid7","fobjname7",

@@ -9,7 +9,7 @@ namespace midevel.GalreBex {
         public static string FinanceType = "金蝶KIS标准版V7.5*KingKisDee_v75";
 
         /// <summary>
-        /// No clo layout is assigned here, so ExportFile runs with whatever clo already holds.
+        /// No columnTypes layout is assigned here, so ExportFile runs with whatever columnTypes already holds.
         /// </summary>
         public override bool Export(DataGridView dgv) {
             ExportFile(GetDgvToTable(dgv));

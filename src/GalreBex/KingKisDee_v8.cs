@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex {
@@ -12,7 +11,7 @@ namespace midevel.GalreBex {
         public override bool Export(DataGridView dgv) {
             // Several numeric fields use Int32 here where other editions use Decimal; fexchrate
             // is Decimal, so a fractional exchange rate fits.
-            clo = new string[,] {   {"fdate","DateTime",""}, {"fperiod","Int32",""}, {"fgroup","String","4"}, {"fnum","Int32",""},
+            columnTypes = new string[,] {   {"fdate","DateTime",""}, {"fperiod","Int32",""}, {"fgroup","String","4"}, {"fnum","Int32",""},
                                     {"fentryid","Int32",""},{"fexp","String","40"}, {"facctid","String","15"}, 
                                     {"fclsname1","String","20"}, {"fobjid1","String","10"}, {"fobjname1","String","40"},
                                     {"fclsname2","String","20"}, {"fobjid2","String","10"}, {"fobjname2","String","20"},
@@ -31,7 +30,7 @@ namespace midevel.GalreBex {
         }
 
         public override bool CreateGridView(ref DataGridView dgv) {
-            // The grid uses the base class default columns, which must match the order of the clo
+            // The grid uses the base class default columns, which must match the order of the columnTypes
             // rows above.
             base.CreateGridView(ref dgv);
             return false;

@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex {
@@ -13,7 +12,7 @@ namespace midevel.GalreBex {
         public override bool Export(DataGridView dgv) {
             // ftransdate is declared as an 8-character String here, not as DateTime. fcashflow is
             // a 255-character String.
-            clo = new string[,] {   {"fdate","DateTime",""}, {"fperiod","Decimal",""}, {"fgroup","String","4"}, {"fnum","Decimal",""},
+            columnTypes = new string[,] {   {"fdate","DateTime",""}, {"fperiod","Decimal",""}, {"fgroup","String","4"}, {"fnum","Decimal",""},
                                     {"fentryid","Decimal",""},{"fexp","String","40"}, {"facctid","String","15"}, 
                                     {"fclsname1","String","20"}, {"fobjid1","String","10"}, {"fobjname1","String","40"},
                                     {"fclsname2","String","20"}, {"fobjid2","String","10"}, {"fobjname2","String","40"},
@@ -31,7 +30,7 @@ namespace midevel.GalreBex {
             return true;
         }
         public override bool CreateGridView(ref DataGridView dgv) {
-            // The names and their order mirror the clo rows in Export, with ftransdate placed
+            // The names and their order mirror the columnTypes rows in Export, with ftransdate placed
             // after fserialno.
             string[] dgvString = new string[]{"fdate","fperiod","fgroup","fnum","fentryid","fexp","facctid",
                                                "fclsname1","fobjid1","fobjname1","fclsname2","fobjid2","fobjname2",

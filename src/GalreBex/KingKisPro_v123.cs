@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex {
@@ -12,7 +11,7 @@ namespace midevel.GalreBex {
         public override bool Export(DataGridView dgv) {
             // Row format is name, type name, and a length that is filled only for String columns.
             // There are fifteen auxiliary groups.
-            clo = new string[,]
+            columnTypes = new string[,]
                 {   {"fdate","DateTime",""}, {"ftransdate","DateTime",""}, {"fperiod","Decimal",""}, {"fgroup","String","10"}, {"fnum","Decimal",""},
                     {"fentryid","Decimal",""},{"fexp","String","80"}, {"facctid","String","40"}, 
                     {"fclsname1","String","80"}, {"fobjid1","String","80"}, {"fobjname1","String","80"},
@@ -43,7 +42,7 @@ namespace midevel.GalreBex {
             return true;
         }
         public override bool CreateGridView(ref DataGridView dgv) {
-            // Must stay in step with the clo rows in Export, ending with fhandler.
+            // Must stay in step with the columnTypes rows in Export, ending with fhandler.
             string[] dgvString = new string[]{"fdate","ftransdate","fperiod","fgroup","fnum","fentryid","fexp","facctid",
                            "fclsname1","fobjid1","fobjname1","fclsname2","fobjid2","fobjname2","fclsname3","fobjid3","fobjname3",
                            "fclsname4","fobjid4","fobjname4","fclsname5","fobjid5","fobjname5","fclsname6","fobjid6","fobjname6","fclsname7","fobjid7","fobjname7",

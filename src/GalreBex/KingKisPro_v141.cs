@@ -7,7 +7,7 @@ namespace midevel.GalreBex
 {
     /// <summary>
     /// Export class for KIS Professional V14.1. It copies the rows from GetDgvToTable into a typed
-    /// table whose columns come from clo, and then writes that table out.
+    /// table whose columns come from columnTypes, and then writes that table out.
     /// </summary>
     public class KingKisPro_v141 : MideVel_Class
     {
@@ -27,11 +27,11 @@ namespace midevel.GalreBex
             long entryid = 0;
             Int32 index = 0;
             String t = "";
-            String tt = "";
-            // Each clo entry gives a column name, a type name and a length, where an empty length
+            String lastfnum = "";
+            // Each columnTypes entry gives a column name, a type name and a length, where an empty length
             // string is used for non-string types. CreateDT builds mydt from these entries, so any
             // field assigned below must appear here.
-            clo = new String[,] { {"fdate","DateTime",""},
+            columnTypes = new String[,] { {"fdate","DateTime",""},
             {"fyear","Decimal",""},
             {"fperiod","Decimal",""},
             {"fgroupid","String","80"}, 
@@ -67,7 +67,7 @@ namespace midevel.GalreBex
             {"fposted","String","10"},
             {"FInternalInd","String","10"},
             {"fcashflow","String","255"} };
-            DataTable mydt = this.CreateDT(MideVelParm.FileName, clo);
+            DataTable mydt = this.CreateDT(MideVelParm.FileName, columnTypes);
             // When there are no source rows, the user gets a message and no file is written.
             if (dt.Rows.Count <= 0)
             {
@@ -84,19 +84,19 @@ namespace midevel.GalreBex
             // These four lookups read the class names of project types 01 to 04. If a type is
             // missing, its ID stays empty; empty slots are passed over below.
             DataRow[] row = dtTable.Select("ProType_id = '01'");
-            if (row.ToList().Count > 0)
+            if (row.Length > 0)
                 FItemClassTypeID1 = row[0]["protype_voucher"].ToString();
 
             row = dtTable.Select("ProType_id = '02'");
-            if (row.ToList().Count > 0)
+            if (row.Length > 0)
                 FItemClassTypeID2 = row[0]["protype_voucher"].ToString();
 
             row = dtTable.Select("ProType_id = '03'");
-            if (row.ToList().Count > 0)
+            if (row.Length > 0)
                 FItemClassTypeID3 = row[0]["protype_voucher"].ToString();
 
             row = dtTable.Select("ProType_id = '04'");
-            if (row.ToList().Count > 0)
+            if (row.Length > 0)
                 FItemClassTypeID4 = row[0]["protype_voucher"].ToString();
 
 
@@ -138,15 +138,15 @@ namespace midevel.GalreBex
                 mydr["fexchangerate"] = 1;
                 // FEntryID counts from 0 within each voucher. With fnum values 7, 7, 8 the rows
                 // get 0, 1, 0. This relies on each voucher's lines coming one after another.
-                if (tt == "" || tt != t)
+                if (lastfnum == "" || lastfnum != t)
                 {
                     entryid = 0;
                 }
-                else if (tt != "" && tt == t)
+                else if (lastfnum != "" && lastfnum == t)
                 {
                     entryid = entryid + 1;
                 }
-                tt = t;
+                lastfnum = t;
                 mydr["FEntryID"] = entryid;
                 // Auxiliary slots 1 to 3 are checked in order, and each match overwrites fitem, so
                 // the last matching slot decides the value. If none match, fitem is left unset.

@@ -6,7 +6,7 @@ using System.Data;
 namespace midevel.GalreBex
 {
     /// <summary>
-    /// Export class for KIS Professional V15.1. It builds a typed table from clo, fills one row for
+    /// Export class for KIS Professional V15.1. It builds a typed table from columnTypes, fills one row for
     /// each source line, and puts up to three auxiliary items into the category slots by type.
     /// </summary>
     public class KingKisPro_v151 : MideVel_Class
@@ -27,12 +27,12 @@ namespace midevel.GalreBex
             long entryid = 0;
             Int32 index = 0;
             String t = "";
-            String tt = "";
+            String lastfnum = "";
             string sbranchname = "", sitem = "", sgroup = "", stemp = "";
-            // Each clo entry gives a column name, a type name and a length. CreateDT builds mydt
+            // Each columnTypes entry gives a column name, a type name and a length. CreateDT builds mydt
             // from these, and every name assigned below, matched without regard to case as the
             // DataTable does, must be listed here.
-            clo = new String[,] {{"fdate","DateTime",""},
+            columnTypes = new String[,] {{"fdate","DateTime",""},
             {"ftransdate","DateTime",""},
             {"fperiod","Decimal",""},
             {"fgroup","String","10"},
@@ -110,7 +110,7 @@ namespace midevel.GalreBex
             {"freference","String","80"},
             {"fcashflow","Int32",""},
             {"fhandler","String","5"}};
-            DataTable mydt = this.CreateDT(MideVelParm.FileName, clo);
+            DataTable mydt = this.CreateDT(MideVelParm.FileName, columnTypes);
             // When there are no source rows, the user sees a message and no file is written.
             if (dt.Rows.Count <= 0)
             {
@@ -125,19 +125,19 @@ namespace midevel.GalreBex
             // The configured class names for project types 01 to 04 are trimmed before use,
             // because the comparisons with the trimmed fclsname values below are exact.
             DataRow[] row = dtTable.Select("ProType_id = '01'");
-            if (row.ToList().Count > 0)
+            if (row.Length > 0)
                 FItemClassTypeID1 = row[0]["protype_voucher"].ToString().Trim();
 
             row = dtTable.Select("ProType_id = '02'");
-            if (row.ToList().Count > 0)
+            if (row.Length > 0)
                 FItemClassTypeID2 = row[0]["protype_voucher"].ToString().Trim();
 
             row = dtTable.Select("ProType_id = '03'");
-            if (row.ToList().Count > 0)
+            if (row.Length > 0)
                 FItemClassTypeID3 = row[0]["protype_voucher"].ToString().Trim();
 
             row = dtTable.Select("ProType_id = '04'");
-            if (row.ToList().Count > 0)
+            if (row.Length > 0)
                 FItemClassTypeID4 = row[0]["protype_voucher"].ToString().Trim();
 
             foreach (DataRow dr in dt.Rows)
@@ -152,15 +152,15 @@ namespace midevel.GalreBex
                 mydr["fnum"] = t;
                 // fentryid starts at 0 for each new fnum and goes up by 1 while fnum stays the
                 // same. For example, 3, 3, 3, 4 gives 0, 1, 2, 0.
-                if (tt == "" || tt != t)
+                if (lastfnum == "" || lastfnum != t)
                 {
                     entryid = 0;
                 }
-                else if (tt != "" && tt == t)
+                else if (lastfnum != "" && lastfnum == t)
                 {
                     entryid = entryid + 1;
                 }
-                tt = t;
+                lastfnum = t;
                 mydr["fentryid"] = entryid;
                 mydr["fexp"] = dr["fexp"];
                 mydr["facctid"] = dr["facctid"];

@@ -37,7 +37,7 @@ namespace midevel.GalreBex
 
             // Each entry is column name, type and length; length is empty for non-string columns.
             // The order here is the column order of the file.
-            clo = new string[,] { { "fposted", "String", "80" },
+            columnTypes = new string[,] { { "fposted", "String", "80" },
                                   { "fchecked", "String", "80" },
                                   { "fprepared", "String", "80" },
                                   { "fdate", "DateTime", "" },
@@ -72,7 +72,7 @@ namespace midevel.GalreBex
                          };
 
 			//创建凭证字的DataTable目录
-			DataTable MaxVoucherNumDt = CreateDT(MideVelParm.FileName, clo);
+			DataTable MaxVoucherNumDt = CreateDT(MideVelParm.FileName, columnTypes);
 
 			// An empty grid stops here with a message, before any lookup tables are loaded and
 			// before any file is written.
@@ -92,25 +92,25 @@ namespace midevel.GalreBex
 				// The four lookups read item-type mappings into block-scoped locals that go out of
 				// scope at once, so they do not affect the rows written.
 				DataRow[] drpt = dtProType.Select("ProType_id = '01'");
-				if (drpt.ToList().Count > 0)
+				if (drpt.Length > 0)
 				{
 					string ncust = drpt[0]["protype_voucher"].ToString();
 				}
 
 				drpt = dtProType.Select("ProType_id = '02'");
-				if (drpt.ToList().Count > 0)
+				if (drpt.Length > 0)
 				{
 					string nsup = drpt[0]["protype_voucher"].ToString();
 				}
 
 				drpt = dtProType.Select("ProType_id = '03'");
-				if (drpt.ToList().Count > 0)
+				if (drpt.Length > 0)
 				{
 					string ndept = drpt[0]["protype_voucher"].ToString();
 				}
 
 				drpt = dtProType.Select("ProType_id = '04'");
-				if (drpt.ToList().Count > 0)
+				if (drpt.Length > 0)
 				{
 					string nstock = drpt[0]["protype_voucher"].ToString();
 				}
@@ -119,41 +119,41 @@ namespace midevel.GalreBex
 
 				// The first data row repeats the column captions, so every column must accept text
 				// even where its declared type is numeric or date.
-				DataRow tarows = MaxVoucherNumDt.NewRow();
-				tarows["fposted"] = "审核";
-				tarows["fchecked"] = "复核";
-				tarows["fprepared"] = "过账";
-				tarows["fdate"] = "日期";
-				tarows["fperiod"] = "会计期间";
-				tarows["fgroup"] = "凭证字号";
-				tarows["fexp"] = "摘要";
-				tarows["facctid"] = "科目代码";
-				tarows["facctname"] = "科目名称";
-				tarows["fcoin"] = "币别";
-				tarows["fexchrate"] = "汇率";
-				tarows["famount"] = "原币金额";
-				tarows["fdebit"] = "借方";
-				tarows["fcredit"] = "贷方";
-				tarows["fmanager"] = "制单";
-				tarows["fapprover"] = "审核人";
-				tarows["fcashier"] = "出纳人";
-				tarows["fchecker"] = "核准";
-				tarows["foper"] = "过账人";
-				tarows["fhandler"] = "经办";
-				tarows["fmemo"] = "批注";
-				tarows["fsettle"] = "结算方式";
-				tarows["fsettleno"] = "结算号";
-				tarows["fqty"] = "数量";
-				tarows["fprice"] = "单价";
-				tarows["freference"] = "参考信息";
-				tarows["ftransdate"] = "业务日期";
-				tarows["ftrans"] = "往来业务";
-				tarows["fattchment"] = "附件数";
-				tarows["fserialno"] = "序号";
-				tarows["funitname"] = "系统模块";
-				tarows["fparameter"] = "业务描述";
+				DataRow captionRow = MaxVoucherNumDt.NewRow();
+				captionRow["fposted"] = "审核";
+				captionRow["fchecked"] = "复核";
+				captionRow["fprepared"] = "过账";
+				captionRow["fdate"] = "日期";
+				captionRow["fperiod"] = "会计期间";
+				captionRow["fgroup"] = "凭证字号";
+				captionRow["fexp"] = "摘要";
+				captionRow["facctid"] = "科目代码";
+				captionRow["facctname"] = "科目名称";
+				captionRow["fcoin"] = "币别";
+				captionRow["fexchrate"] = "汇率";
+				captionRow["famount"] = "原币金额";
+				captionRow["fdebit"] = "借方";
+				captionRow["fcredit"] = "贷方";
+				captionRow["fmanager"] = "制单";
+				captionRow["fapprover"] = "审核人";
+				captionRow["fcashier"] = "出纳人";
+				captionRow["fchecker"] = "核准";
+				captionRow["foper"] = "过账人";
+				captionRow["fhandler"] = "经办";
+				captionRow["fmemo"] = "批注";
+				captionRow["fsettle"] = "结算方式";
+				captionRow["fsettleno"] = "结算号";
+				captionRow["fqty"] = "数量";
+				captionRow["fprice"] = "单价";
+				captionRow["freference"] = "参考信息";
+				captionRow["ftransdate"] = "业务日期";
+				captionRow["ftrans"] = "往来业务";
+				captionRow["fattchment"] = "附件数";
+				captionRow["fserialno"] = "序号";
+				captionRow["funitname"] = "系统模块";
+				captionRow["fparameter"] = "业务描述";
 
-				MaxVoucherNumDt.Rows.Add(tarows);
+				MaxVoucherNumDt.Rows.Add(captionRow);
 
 				for (int i = 0; i < dt.Rows.Count; i++)
 				{

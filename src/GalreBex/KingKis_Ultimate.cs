@@ -26,7 +26,7 @@ namespace midevel.GalreBex
 		/// </summary>
 		public void Interface_File_KISUltimate(DataTable dt)
 		{
-			string sall = "";
+			string sclstype = "";
 			string scus = "";
 			string ssup = "";
 			string sdept = "";
@@ -38,7 +38,7 @@ namespace midevel.GalreBex
 			int ID = 0;
 			decimal famount = 0;
 
-            clo = new string[,] { { "FDate", "DateTime", "" },
+            columnTypes = new string[,] { { "FDate", "DateTime", "" },
                                  {"FYear", "Decimal", "" } ,
                                  { "FPeriod", "Decimal", "" },
                                  { "FGroupID", "String", "10" },
@@ -78,7 +78,7 @@ namespace midevel.GalreBex
 
 			// Unlike the other edition, no caption row is added and an empty grid still produces a
 			// file with no rows.
-			DataTable MaxVoucherNumDt = CreateDT(MideVelParm.FileName, clo);
+			DataTable MaxVoucherNumDt = CreateDT(MideVelParm.FileName, columnTypes);
 
 			string sMsg = "";
 			//科目基础信息
@@ -88,25 +88,25 @@ namespace midevel.GalreBex
 
 			//cus
 			DataRow[] drpt = dtProType.Select("ProType_id = '01'");
-			if (drpt.ToList().Count > 0)
+			if (drpt.Length > 0)
 			{
 				scus = drpt[0]["protype_voucher"].ToString().Trim();
 			}
 			//sup
 			drpt = dtProType.Select("ProType_id = '02'");
-			if (drpt.ToList().Count > 0)
+			if (drpt.Length > 0)
 			{
 				ssup = drpt[0]["protype_voucher"].ToString().Trim();
 			}
 			//dept
 			drpt = dtProType.Select("ProType_id = '03'");
-			if (drpt.ToList().Count > 0)
+			if (drpt.Length > 0)
 			{
 				sdept = drpt[0]["protype_voucher"].ToString().Trim();
 			}
 			//stock
 			drpt = dtProType.Select("ProType_id = '04'");
-			if (drpt.ToList().Count > 0)
+			if (drpt.Length > 0)
 			{
 				sstock = drpt[0]["protype_voucher"].ToString().Trim();
 			}
@@ -184,29 +184,29 @@ namespace midevel.GalreBex
 				// of the four types, adds nothing.
 				for (int j = 1; j <= 3; j++)
 				{
-					sall = dt.Rows[i]["fclsname" + j.ToString()].ToString().Trim();
+					sclstype = dt.Rows[i]["fclsname" + j.ToString()].ToString().Trim();
 					sclsid = dt.Rows[i]["fobjid" + j.ToString()].ToString().Trim();
 					sclsname = dt.Rows[i]["fobjname" + j.ToString()].ToString().Trim();
-					if (sall == "") continue;
+					if (sclstype == "") continue;
 
-					if (sall == scus)
+					if (sclstype == scus)
 					{
 						item = item + "||客户---" + sclsid + "---" + sclsname ?? "";
 						continue;
 					}
-					else if (sall == ssup)
+					else if (sclstype == ssup)
 					{
 						item = item + "||供应商---" + sclsid + "---" + sclsname ?? "";
 						continue;
 					}
-					else if (sall == sstock)
+					else if (sclstype == sstock)
 					{
 						// The stock mapping is written with the department label and the
 						// department mapping with the warehouse label, as the code stands.
 						item = item + "||部门---" + sclsid + "---" + sclsname ?? "";
 						continue;
 					}
-					else if (sall == sdept)
+					else if (sclstype == sdept)
 					{
 						item = item + "||仓库---" + sclsid + "---" + sclsname ?? "";
 						continue;

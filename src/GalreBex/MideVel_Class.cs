@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using System.Text;
@@ -10,7 +9,6 @@ using System.Reflection;
 
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using NPOI;
 
 namespace midevel.GalreBex
 {
@@ -31,7 +29,7 @@ namespace midevel.GalreBex
         /// 字段类型是decimal , 不能为空, 用户General Number  ""值为0,不影响计算
         ///　字段类型是string ,不能为空,用户Text      ""空白字符
         /// </summary>
-        public string[,] clo = new string[,]{
+        public string[,] columnTypes = new string[,]{
             {"fdate","DateTime",""}
             ,{"fperiod","Decimal",""}
             ,{"fgroup","String","4"}
@@ -110,7 +108,7 @@ namespace midevel.GalreBex
         {
             DataTable tbl = new DataTable(tablename);
             for (int i = 0; i < columns.GetLength(0); i++)
-                tbl.Columns.Add(columns[i, 0].ToString().Trim());
+                tbl.Columns.Add(columns[i, 0].Trim());
 
             return tbl;
         }
@@ -137,23 +135,23 @@ namespace midevel.GalreBex
                 switch (MideVelParm.FileType)
                 {
                     case ".DBF":
-                        DataTable dtdbf = ConverTypeColoum(dt);   //转换字段类型
+                        DataTable dtdbf = ConvertColumnTypes(dt);   //转换字段类型
                         WriteDbfFile(dtdbf); //生成dbf文件
                         // Success is judged only by whether the file exists afterwards, so an
                         // older file left at the same path also counts.
-                        if (System.IO.File.Exists(filepath) == true)
+                        if (File.Exists(filepath))
                         {
                             ret = 1;
                         }
                         break;
                     case ".TXT":
                         WriteTXT(dt);
-                        if (System.IO.File.Exists(filepath) == true)
+                        if (File.Exists(filepath))
                             ret = 1;
                         break;
                     case ".XLS":
                         DataToExcel(dt, filepath);
-                        if (System.IO.File.Exists(filepath) == true)
+                        if (File.Exists(filepath))
                             ret = 1;
                         break;
                     case ".CSV":
@@ -209,9 +207,9 @@ namespace midevel.GalreBex
             int flag = 0;
             for (int i = 0; i < dgv.Columns.Count; i++)
             {
-                if (dgv.Columns[i].Name.ToString() != "flow_no" && dgv.Columns[i].Name.ToString() != "project_type")
+                if (dgv.Columns[i].Name != "flow_no" && dgv.Columns[i].Name != "project_type")
                 {
-                    System.Data.DataColumn column = new DataColumn(dgv.Columns[i].Name.ToString());
+                    DataColumn column = new DataColumn(dgv.Columns[i].Name);
                     table.Columns.Add(column);
                 }
             }
@@ -230,7 +228,7 @@ namespace midevel.GalreBex
 
                 for (int j = 0; j < dgv.Columns.Count; j++)
                 {
-                    if (dgv.Columns[j].Name.ToString() != "flow_no" && dgv.Columns[j].Name.ToString() != "project_type")
+                    if (dgv.Columns[j].Name != "flow_no" && dgv.Columns[j].Name != "project_type")
                     {
                         // Values are placed by position, skipping the same two columns left out of
                         // the table above.
@@ -372,7 +370,7 @@ namespace midevel.GalreBex
                         // Width is given in 1/256 of a character, so this makes each column ten
                         // characters wide.
                         sheet.SetColumnWidth(i, 256 * 10);
-                        cell.CellStyle = (ICellStyle)stytitle;
+                        cell.CellStyle = stytitle;
                     }
                 }
 
@@ -470,7 +468,7 @@ namespace midevel.GalreBex
                         _dbf.Header.AddColumn(new DbfColumn(headerValue, DbfColumn.DbfColumnType.Integer, 15, 0));
                         break;
                     case "String":
-                        // MaxLength is -1 unless ConverTypeColoum set it.
+                        // MaxLength is -1 unless ConvertColumnTypes set it.
                         _dbf.Header.AddColumn(new DbfColumn(headerValue, DbfColumn.DbfColumnType.Character, column.MaxLength, 0));
                         break;
                     case "DateTime":
@@ -509,10 +507,10 @@ namespace midevel.GalreBex
         /// </summary>
         /// <param name="dt"></param>
         /// <returns></returns>
-        public DataTable ConverTypeColoum(DataTable dt)
+        public DataTable ConvertColumnTypes(DataTable dt)
         {
             //如果字段类型没有定义则返回纯文本
-            if (clo == null)
+            if (columnTypes == null)
             {
                 return dt;
             }
@@ -520,47 +518,47 @@ namespace midevel.GalreBex
             DataTable newdt = dt.Clone();  //克隆一个新表
             if (newdt != null)
             {
-                // clo is matched to the table by position. A column whose name differs from clo
-                // keeps its type, but values are still converted by clo's type, and a table with
-                // fewer columns than clo throws.
-                for (int i = 0; i < clo.GetLength(0); i++)
+                // columnTypes is matched to the table by position. A column whose name differs from columnTypes
+                // keeps its type, but values are still converted by columnTypes's type, and a table with
+                // fewer columns than columnTypes throws.
+                for (int i = 0; i < columnTypes.GetLength(0); i++)
                 {
-                    if (newdt.Columns[i].ColumnName == clo[i, 0])
+                    if (newdt.Columns[i].ColumnName == columnTypes[i, 0])
                     {
-                        newdt.Columns[i].DataType = Type.GetType("System." + clo[i, 1].Trim());
-                        if (clo[i, 1].Trim() == "String")
+                        newdt.Columns[i].DataType = Type.GetType("System." + columnTypes[i, 1].Trim());
+                        if (columnTypes[i, 1].Trim() == "String")
                         {
-                            newdt.Columns[i].MaxLength = Convert.ToInt32(clo[i, 2]);
+                            newdt.Columns[i].MaxLength = Convert.ToInt32(columnTypes[i, 2]);
                         }
                     }
                 }
                 foreach (DataRow r in dt.Rows)
                 {
                     DataRow nr = newdt.NewRow();
-                    for (int j = 0; j < clo.GetLength(0); j++)
+                    for (int j = 0; j < columnTypes.GetLength(0); j++)
                     {
 
-                        if (clo[j, 1].Trim() == "DateTime") //日期类型
+                        if (columnTypes[j, 1].Trim() == "DateTime") //日期类型
                         {
                             nr[j] = Convert.ToDateTime(r[j]).ToString("yyyy-MM-dd");
                         }
-                        else if (clo[j, 1].Trim() == "String")//纯文本
+                        else if (columnTypes[j, 1].Trim() == "String")//纯文本
                         {
                             nr[j] = Convert.ToString(r[j]).Trim();
                         }
-                        else if (clo[j, 1].Trim() == "Decimal")//数字
+                        else if (columnTypes[j, 1].Trim() == "Decimal")//数字
                         {
                             // An empty Decimal value is first written back into the source row as
                             // "0".
                             if (r[j].ToString().Trim() == "") { r[j] = "0"; } //如果金额是空的话则默认为0
                             nr[j] = Convert.ToDecimal(r[j]);
                         }
-                        else if (clo[j, 1].Trim() == "Int32")//数字
+                        else if (columnTypes[j, 1].Trim() == "Int32")//数字
                         {
                             if (r[j].ToString().Trim() == "") { r[j] = "0"; } //如果金额是空的话则默认为0
                             nr[j] = Convert.ToInt32(r[j]);
                         }
-                        else if (clo[j, 1].Trim() == "Int64")//数字
+                        else if (columnTypes[j, 1].Trim() == "Int64")//数字
                         {
                             if (r[j].ToString().Trim() == "") { r[j] = "0"; } //如果金额是空的话则默认为0
                             nr[j] = Convert.ToInt64(r[j]);
@@ -637,7 +635,7 @@ namespace midevel.GalreBex
             }
             catch (Exception)
             {
-                throw new Exception(" MideVel_Factory.GetCommandPrinterTypeTypeList抛出异常");
+                throw new Exception(" MideVel_Factory.GetFinanceTypeList抛出异常");
             }
             return dtType;
         }

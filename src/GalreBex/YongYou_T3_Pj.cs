@@ -40,11 +40,11 @@ namespace midevel.GalreBex
 
             headflag = "0";
             //clo是excel文件body中要生成的列
-            clo = new string[,] { { "fperiod", "String", "10" }, { "fgroup", "String", "10" }, { "fnum", "String", "40" }, { "pzno", "String", "20" }, { "rowno", "String", "20" }, { "zddate", "String", "20" }, { "fattchment", "String", "20" },
+            columnTypes = new string[,] { { "fperiod", "String", "10" }, { "fgroup", "String", "10" }, { "fnum", "String", "40" }, { "pzno", "String", "20" }, { "rowno", "String", "20" }, { "zddate", "String", "20" }, { "fattchment", "String", "20" },
             { "fprepare", "String", "20" }, { "approver", "String", "20" },{ "jizhang", "String", "20" },{ "jizhang_flag", "String", "20" },{ "chuna", "String", "20" },{ "pz_flag", "String", "20" },{ "pz_column1", "String", "40" },{ "pz_column2", "String", "40" },{ "fexp", "String", "80" },   
             { "facctid", "String", "15"}, { "bizhong", "String", "20" }, { "fdebit", "String", "20" }, { "fcredit", "String", "20" },{ "waibi_debit", "String", "20" },{ "waibi_credit", "String", "20" },{ "huilv", "String", "20" },{ "qty_debit", "String", "20" },{ "qty_credit", "String", "20" },{ "settlestyleno", "String", "20" },{ "flowno", "String", "20" },{ "flow_date", "String", "20" },{ "partno", "String","20" },{ "operno", "String", "20" },{ "custno", "String", "20" },{ "supno", "String", "20" }
             };
-            DataTable dtt = CreateDT(MideVelParm.FileName, clo);
+            DataTable dtt = CreateDT(MideVelParm.FileName, columnTypes);
             // This check runs before the caption row is added, so an empty grid produces no file.
             if (dt.Rows.Count <= 0)
             {

@@ -260,8 +260,8 @@ namespace midevel.GalreBex
             string ls_projecttype_dep = "";
             string ls_type = "";
 
-            //AU 导出记单凭证list头 clo:string,n:常量 
-            clo = new string[, ] { { "madedate", "String", "200" },
+            //AU 导出记单凭证list头 columnTypes:string,n:常量 
+            columnTypes = new string[, ] { { "madedate", "String", "200" },
                {"doctype","String","200"},
                {"doccode","String","200"},
                {"docsourcetype","String","200"},
@@ -317,9 +317,9 @@ namespace midevel.GalreBex
                {"exauxacc10code","String","200"},
                {"exauxacc10name","String","200"}};
 
-            // clo names the columns. The assignments below use different letter case, so this
+            // columnTypes names the columns. The assignments below use different letter case, so this
             // relies on DataTable column lookup being case-insensitive.
-            DataTable ldt_export = CreateDT(MideVelParm.FileName, clo);
+            DataTable ldt_export = CreateDT(MideVelParm.FileName, columnTypes);
             ldt_export.Rows.Clear();
 
             //创建EXCEL头

@@ -296,7 +296,7 @@ namespace midevel.GalreBex
 
             // Column names are lowercase here but accessed below in mixed case; this relies on
             // DataTable column lookup ignoring case when no exact match exists.
-            clo = new string[,]{
+            columnTypes = new string[,]{
             {"madedate","String","200"},{"doctype","String","200"},{"doccode","String","200"},{"docsourcetype","String","200"},{"isdefrence","String","200"},{"attachedvouchernum","String","200"},
             {"summary","String","200"},{"accountcode","String","200"},{"accountname","String","200"},{"currency","String","200"},{"quantity","String","200"},{"price","String","200"},
             {"direction","String","200"},{"origamount","String","200"},{"amount","String","200"},{"billno","String","200"},{"billdate","String","200"},{"bizno","String","200"},
@@ -310,7 +310,7 @@ namespace midevel.GalreBex
 
             };
             //创建凭证的表
-            DataTable news = CreateDT(MideVelParm.FileName, clo);
+            DataTable news = CreateDT(MideVelParm.FileName, columnTypes);
             //清空表不要第一列的类型说明
             news.Rows.Clear();
             //增加类  型说明

@@ -35,7 +35,7 @@ namespace midevel.GalreBex
             headflag = MideVelParm.FileType == ".DBF" ? "1" : "0";//0-文件不带表头,1-文件带表头
             xlstablename = "Sheet1";
             //字段名称,数据类型,长度
-            clo = new string[,] { { "fid", "String", "20" }, 
+            columnTypes = new string[,] { { "fid", "String", "20" }, 
             { "fyear", "String", "20" }, 
             { "fperiod", "String", "20" }, 
             { "fdate", "String", "20" }, 
@@ -87,7 +87,7 @@ namespace midevel.GalreBex
             { "fcash_credit", "String", "20" } };
 
             //创建凭证文件表结构
-            DataTable dtFile = CreateDT(MideVelParm.FileName, clo);
+            DataTable dtFile = CreateDT(MideVelParm.FileName, columnTypes);
             // An empty input produces no file and the stored voucher number is left unchanged.
             if (dt.Rows.Count > 0)
             {

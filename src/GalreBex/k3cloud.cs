@@ -32,10 +32,10 @@ namespace midevel.GalreBex
                 MessageBox.Show("[金蝶K3Cloud]设置信息不够完整,请点击[金蝶K3Cloud设置]查看！", "提示信息");
                 return false;
             }
-            // This fills the inherited clo table with each column's name, type and size. The names
+            // This fills the inherited columnTypes table with each column's name, type and size. The names
             // must stay the same as in CreateGridView and as the rw[...] lookups below, or
             // GetDgvToTable and the row reads will not line up.
-            clo = new[,] {
+            columnTypes = new[,] {
             			{"fdate", "DateTime",""},
             			{"ftransdate", "DateTime",""},
             			{"fperiod", "Decimal",""},
@@ -123,16 +123,16 @@ namespace midevel.GalreBex
             int result = JObject.Parse(client.ValidateLogin(MideVelParm.Keedate, MideVelParm.KeeUser, MideVelParm.KeePwd, Convert.ToInt32(MideVelParm.KeePort)))["LoginResultType"].Value<int>();
             if (result == 1)
             {
-                Rootobjectk rooobject = new Rootobjectk();
+                Rootobjectk rootObject = new Rootobjectk();
                 // These are batch-save options serialised as strings in the request. The ledger
                 // reads "True" and "false" from this text, not JSON booleans.
-                rooobject.IsDeleteEntry = "True";
-                rooobject.IsEntryBatchFill = "True";
-                rooobject.NeedUpDateFields = null;
-                rooobject.NeedReturnFields = null;
-                rooobject.SubSystemId = "";
-                rooobject.IsVerifyBaseDataField = "false";
-                rooobject.Model = new List<Modelk>();
+                rootObject.IsDeleteEntry = "True";
+                rootObject.IsEntryBatchFill = "True";
+                rootObject.NeedUpDateFields = null;
+                rootObject.NeedReturnFields = null;
+                rootObject.SubSystemId = "";
+                rootObject.IsVerifyBaseDataField = "false";
+                rootObject.Model = new List<Modelk>();
                 String fnum = "";
                 String lastfnum = "";
                 Modelk onemodel = new Modelk();
@@ -157,7 +157,7 @@ namespace midevel.GalreBex
                         if (dt.Rows.IndexOf(rw) != 0)
                         {
                             countx++;
-                            rooobject.Model.Add(onemodel);
+                            rootObject.Model.Add(onemodel);
                         }
                         onemodel = new Modelk();
                         // Voucher id "0" together with IsDeleteEntry makes each model a new
@@ -288,14 +288,14 @@ namespace midevel.GalreBex
                     // is empty, the loop never runs and Model stays empty.
                     if (dt.Rows.IndexOf(rw) == (dt.Rows.Count - 1))
                     {
-                        rooobject.Model.Add(onemodel);
+                        rootObject.Model.Add(onemodel);
                     }
                 }
                 // countx counts the vouchers added when fnum changes, and the last voucher adds
                 // one more. For example, rows with fnum 1,1,2,3,3 give countx = 2 and BatchCount =
                 // 3. An empty grid still sends BatchCount = 1.
-                rooobject.BatchCount = countx + 1;
-                string p = JsonConvert.SerializeObject(rooobject);
+                rootObject.BatchCount = countx + 1;
+                string p = JsonConvert.SerializeObject(rootObject);
 
                 // SerializeObject of a non-null object does not return empty, so this branch only
                 // guards against unexpected output.
@@ -342,7 +342,7 @@ namespace midevel.GalreBex
         }
 
         /// <summary>
-        /// This builds the grid columns in the same order as the clo table in Export. It always
+        /// This builds the grid columns in the same order as the columnTypes table in Export. It always
         /// returns false.
         /// </summary>
         public override Boolean CreateGridView(ref DataGridView dgv)

@@ -1,5 +1,3 @@
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
 using System;
 using System.Data;
 using System.Linq;
@@ -88,7 +86,7 @@ namespace midevel.GalreBex
             // filter. If no project of type 03 matches, the branch number itself is used as the
             // company code.
             DataRow[] pt_rows = MideVelDao.GetProjectListByType(ref strErr).Select("project_type='03' and jxc_id ='" + (branchno ?? "").Replace("'", "''") + "'");
-            if (pt_rows.ToList().Count > 0)
+            if (pt_rows.Length > 0)
             {
                 companycode = pt_rows[0]["project_id"].ToString().Trim();
             }
@@ -103,22 +101,22 @@ namespace midevel.GalreBex
             // Only the first match of each project type is used. A missing type leaves its voucher
             // name empty, and an empty name then matches an empty fclsname cell in the grid.
             pt_rows = _projecttypelist.Select("ProType_id = '01'");
-            if (pt_rows.ToList().Count > 0)
+            if (pt_rows.Length > 0)
             {
                 noPtname = pt_rows[0]["protype_voucher"].ToString().Trim();
             }
             pt_rows = _projecttypelist.Select("ProType_id = '02'");
-            if (pt_rows.ToList().Count > 0)
+            if (pt_rows.Length > 0)
             {
                 protypecust = pt_rows[0]["protype_voucher"].ToString().Trim();
             }
             pt_rows = _projecttypelist.Select("ProType_id = '03'");
-            if (pt_rows.ToList().Count > 0)
+            if (pt_rows.Length > 0)
             {
                 protypesupp = pt_rows[0]["protype_voucher"].ToString().Trim();
             }
             pt_rows = _projecttypelist.Select("ProType_id = '04'");
-            if (pt_rows.ToList().Count > 0)
+            if (pt_rows.Length > 0)
             {
                 protypedept = pt_rows[0]["protype_voucher"].ToString().Trim();
             }

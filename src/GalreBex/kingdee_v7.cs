@@ -1,5 +1,3 @@
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
 using System.Windows.Forms;
 
 namespace midevel.GalreBex
