@@ -43,7 +43,7 @@ namespace midevel.GalreBex
             string[] tablehead = { "bz","pzrq","pzlx","pzh","Zy","kmdm","J","D","bmdm","Djh","jsfs","dqh","dwdm","jsr","fphm","fprq","ywbh","sl","dj","wb","hl","czy","Id" };
             foreach (string bodyname in tablehead)
             {
-                temptable.Columns.Add(bodyname, System.Type.GetType("System.String"));
+                temptable.Columns.Add(bodyname, typeof(string));
             }
             #endregion
             curren = "";

@@ -64,7 +64,7 @@ namespace midevel.GalreBex
             int i = 0;
             foreach (string column in filecols)
             {
-                table.Columns.Add(column, Type.GetType("System.String"));
+                table.Columns.Add(column, typeof(string));
                 drow[column] = filenames[i];
                 i++;
             }
