@@ -41,19 +41,19 @@ namespace midevel.GalreBex
 
                 string sAct = "", crcode = "";
                 string sCLS = "";
-                DataTable dtPorType = MideVelDao.GetProjectTypeList(ref sAct);
-                DataRow[] frrr = dtPorType.Select("ProType_id = '01'");
-                if (frrr.ToList<DataRow>().Count > 0)
-                    sAR = frrr[0]["protype_voucher"].ToString();
-                frrr = dtPorType.Select("ProType_id = '02'");
-                if (frrr.ToList<DataRow>().Count > 0)
-                    sAP = frrr[0]["protype_voucher"].ToString();
-                frrr = dtPorType.Select("ProType_id = '03'");
-                if (frrr.ToList<DataRow>().Count > 0)
-                    sFS = frrr[0]["protype_voucher"].ToString();
-                frrr = dtPorType.Select("ProType_id = '04'");
-                if (frrr.ToList<DataRow>().Count > 0)
-                    sOTH = frrr[0]["protype_voucher"].ToString();
+                DataTable dtProType = MideVelDao.GetProjectTypeList(ref sAct);
+                DataRow[] typeRows = dtProType.Select("ProType_id = '01'");
+                if (typeRows.Length > 0)
+                    sAR = typeRows[0]["protype_voucher"].ToString();
+                typeRows = dtProType.Select("ProType_id = '02'");
+                if (typeRows.Length > 0)
+                    sAP = typeRows[0]["protype_voucher"].ToString();
+                typeRows = dtProType.Select("ProType_id = '03'");
+                if (typeRows.Length > 0)
+                    sFS = typeRows[0]["protype_voucher"].ToString();
+                typeRows = dtProType.Select("ProType_id = '04'");
+                if (typeRows.Length > 0)
+                    sOTH = typeRows[0]["protype_voucher"].ToString();
 
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {

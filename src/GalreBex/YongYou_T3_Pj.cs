@@ -16,7 +16,7 @@ namespace midevel.GalreBex
         public static string FinanceType = "用友T3财务通普及版*YongYou_T3_Pj";
         public static string branchno = "";
 
-        public override System.Boolean Export(DataGridView dgv)
+        public override bool Export(DataGridView dgv)
         {
             interface_file_t3_pj(GetDgvToTable(dgv));
             return true;
@@ -98,25 +98,25 @@ namespace midevel.GalreBex
             DataRow[] dlist;
             //职工预借款
             dlist = prtypelist.Select("ProType_id = '01'");
-            if (dlist.ToList().Count > 0)
+            if (dlist.Length > 0)
             {
                 prtypevalue1 = dlist[0]["protype_voucher"].ToString().Trim();
             }
             //供应商
             dlist = prtypelist.Select("ProType_id = '02'");
-            if (dlist.ToList().Count > 0)
+            if (dlist.Length > 0)
             {
                 prtypevalue2 = dlist[0]["protype_voucher"].ToString().Trim();
             }
             //客户
             dlist = prtypelist.Select("ProType_id = '03'");
-            if (dlist.ToList().Count > 0)
+            if (dlist.Length > 0)
             {
                 prtypevalue3 = dlist[0]["protype_voucher"].ToString().Trim();
             }
             //部门
             dlist = prtypelist.Select("ProType_id = '04'");
-            if (dlist.ToList().Count > 0)
+            if (dlist.Length > 0)
             {
                 // Unlike the U8 and V8 variants, '04' is kept in its own variable here.
                 prtypevalue4 = dlist[0]["protype_voucher"].ToString().Trim();

@@ -49,7 +49,7 @@ namespace midevel.GalreBex
             Int32 n = 0;
             foreach (String column in arr)
             {
-                dt.Columns.Add(column, Type.GetType("System.String"));
+                dt.Columns.Add(column, typeof(string));
                 ndr[column] = brr[n];
                 n++;
             }
@@ -67,12 +67,12 @@ namespace midevel.GalreBex
             // line's first auxiliary item as a supplier. If no such type exists, the value stays
             // empty, and only lines whose fclsname1 is empty match it.
             DataRow[] row1 = MideVelDao.GetProjectTypeList(ref stype).Select("ProType_id = '02'");
-            if (row1.ToList().Count > 0)
+            if (row1.Length > 0)
             {
                 FItemClassTypeID = row1[0]["protype_voucher"].ToString().Trim();
             }
 
-            joudate = System.DateTime.Today.ToString("yyyy-MM-dd");
+            joudate = DateTime.Today.ToString("yyyy-MM-dd");
             // Count - 1 skips the grid's last row, which is treated as the empty new-row
             // placeholder. Every data row must have non-null values in the cells read below, or
             // ToString throws.

@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 using System.Linq;
 using System.Text;
@@ -143,18 +142,18 @@ namespace midevel.GalreBex
                 DataTable ldt_ProjectType = MideVelDao.GetProjectTypeList(ref ls_projecttype);
                
                 DataRow[] drs = ldt_ProjectType.Select("ProType_id = '01'");
-                if (drs.ToList().Count > 0)
+                if (drs.Length > 0)
                 {
                     ls_projecttype_cus = drs[0]["protype_voucher"].ToString().Trim();
                 }
                 drs = ldt_ProjectType.Select("ProType_id = '02'");
-                if (drs.ToList().Count > 0)
+                if (drs.Length > 0)
                 {
                     ls_projecttype_pro = drs[0]["protype_voucher"].ToString().Trim();
                 }
 
                 drs = ldt_ProjectType.Select("ProType_id = '03'");
-                if (drs.ToList().Count > 0)
+                if (drs.Length > 0)
                 {
                     ls_projecttype_emp = drs[0]["protype_voucher"].ToString().Trim();
                 }

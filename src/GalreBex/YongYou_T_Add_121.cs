@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using System.IO;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace midevel.GalreBex
@@ -101,22 +100,22 @@ namespace midevel.GalreBex
                 // code leaves its name empty.
                 DataTable ldt_ProjectType = MideVelDao.GetProjectTypeList(ref ls_err);
                 DataRow[] drs = ldt_ProjectType.Select("ProType_id = '01'");
-                if (drs.ToList().Count > 0)
+                if (drs.Length > 0)
                 {
                     ls_projecttype_cus = drs[0]["protype_voucher"].ToString().Trim();
                 }
                 drs = ldt_ProjectType.Select("ProType_id = '02'");
-                if (drs.ToList().Count > 0)
+                if (drs.Length > 0)
                 {
                     ls_projecttype_pro = drs[0]["protype_voucher"].ToString().Trim();
                 }
                 drs = ldt_ProjectType.Select("ProType_id = '03'");
-                if (drs.ToList().Count > 0)
+                if (drs.Length > 0)
                 {
                     ls_projecttype_emp = drs[0]["protype_voucher"].ToString().Trim();
                 }
                 drs = ldt_ProjectType.Select("ProType_id = '04'");
-                if (drs.ToList().Count > 0)
+                if (drs.Length > 0)
                 {
                     ls_projecttype_dep = drs[0]["protype_voucher"].ToString().Trim();
                 }
@@ -175,7 +174,7 @@ namespace midevel.GalreBex
 
                     // The made date is always today, not the voucher date.
                     sht.Cells[li_row, 1] = DateTime.Now.ToString("yyyy-MM-dd");//制单日期
-                    sht.Cells[li_row, 2] = dt.Rows[i]["fgroup"].ToString().ToString();//凭证类别
+                    sht.Cells[li_row, 2] = dt.Rows[i]["fgroup"].ToString();//凭证类别
                     sht.Cells[li_row, 3] = ls_voucherno.Substring(ls_voucherno.Length - 4, 4);//凭证编码
                     sht.Cells[li_row, 7] = dt.Rows[i]["fexp"].ToString().Trim();//摘要
                     sht.Cells[li_row, 8] = ls_account;
@@ -392,22 +391,22 @@ namespace midevel.GalreBex
 
             DataTable ldt_ProjectType = MideVelDao.GetProjectTypeList(ref ls_msg);
             DataRow[] drs = ldt_ProjectType.Select("ProType_id = '01'");
-            if (drs.ToList().Count > 0)
+            if (drs.Length > 0)
             {
                 ls_projecttype_cus = drs[0]["protype_voucher"].ToString().Trim();
             }
             drs = ldt_ProjectType.Select("ProType_id = '02'");
-            if (drs.ToList().Count > 0)
+            if (drs.Length > 0)
             {
                 ls_projecttype_pro = drs[0]["protype_voucher"].ToString().Trim();
             }
             drs = ldt_ProjectType.Select("ProType_id = '03'");
-            if (drs.ToList().Count > 0)
+            if (drs.Length > 0)
             {
                 ls_projecttype_emp = drs[0]["protype_voucher"].ToString().Trim();
             }
             drs = ldt_ProjectType.Select("ProType_id = '04'");
-            if (drs.ToList().Count > 0)
+            if (drs.Length > 0)
             {
                 ls_projecttype_dep = drs[0]["protype_voucher"].ToString().Trim();
             }

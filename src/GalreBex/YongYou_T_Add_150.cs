@@ -115,7 +115,7 @@ namespace midevel.GalreBex
                 // have a match, or indexing [0] below throws.
                 DataTable SubjectTable = MideVelDao.GetSheetBaseConfig("%", "05", ref Error);
                 //列错位个数
-                int _Releafd = 1;
+                int columnShift = 1;
 
                 string ls_item_cls_id1 = "";
                 string ls_item_cls_id2 = "";
@@ -131,22 +131,22 @@ namespace midevel.GalreBex
                 // Auxiliary class codes come from project types 01 to 04. A missing type leaves
                 // its variable empty, and then an empty fclsname on a row matches that branch.
                 DataRow[] dr = dt_protype.Select("ProType_id = '01'");
-                if (dr.ToList().Count > 0)
+                if (dr.Length > 0)
                 {
                     ls_item_cls_id1 = dr[0]["protype_voucher"].ToString().Trim();
                 }
                 dr = dt_protype.Select("ProType_id = '02'");
-                if (dr.ToList().Count > 0)
+                if (dr.Length > 0)
                 {
                     ls_item_cls_id2 = dr[0]["protype_voucher"].ToString().Trim();
                 }
                 dr = dt_protype.Select("ProType_id = '03'");
-                if (dr.ToList().Count > 0)
+                if (dr.Length > 0)
                 {
                     ls_item_cls_id3 = dr[0]["protype_voucher"].ToString().Trim();
                 }
                 dr = dt_protype.Select("ProType_id = '04'");
-                if (dr.ToList().Count > 0)
+                if (dr.Length > 0)
                 {
                     ls_item_cls_id4 = dr[0]["protype_voucher"].ToString().Trim();
                 }
@@ -206,7 +206,7 @@ namespace midevel.GalreBex
                     }
 
                     // The make date is the day of export, while the business date at column 20
-                    // minus the shift comes from the row's fdate.
+                    // minus columnShift comes from the row's fdate.
                     obj_WS.Cells[liIndex, 1] = DateTime.Now.ToString("yyyy-MM-dd");
                     obj_WS.Cells[liIndex, 2] = "记账凭证";
                     obj_WS.Cells[liIndex, 3] = lsNum.Substring(lsNum.Length - 4, 4);
@@ -214,11 +214,11 @@ namespace midevel.GalreBex
                     obj_WS.Cells[liIndex, 8] = lsKmCode;
                     obj_WS.Cells[liIndex, 9] = lsSubjectName;
                     obj_WS.Cells[liIndex, 10] = "人民币";
-                    obj_WS.Cells[liIndex, 14 - _Releafd] = lsDC;
-                    obj_WS.Cells[liIndex, 15 - _Releafd] = lsPrice;
-                    obj_WS.Cells[liIndex, 16 - _Releafd] = lsVou_Amount;
-                    obj_WS.Cells[liIndex, 19 - _Releafd] = dt.Rows[i]["fexp"].ToString();
-                    obj_WS.Cells[liIndex, 20 - _Releafd] = Convert.ToDateTime(dt.Rows[i]["fdate"]).ToString("yyyy-MM-dd");
+                    obj_WS.Cells[liIndex, 14 - columnShift] = lsDC;
+                    obj_WS.Cells[liIndex, 15 - columnShift] = lsPrice;
+                    obj_WS.Cells[liIndex, 16 - columnShift] = lsVou_Amount;
+                    obj_WS.Cells[liIndex, 19 - columnShift] = dt.Rows[i]["fexp"].ToString();
+                    obj_WS.Cells[liIndex, 20 - columnShift] = Convert.ToDateTime(dt.Rows[i]["fdate"]).ToString("yyyy-MM-dd");
 
                     #region 写辅助核算
                     // Up to three auxiliary items per row. A later item of the same class
@@ -234,26 +234,26 @@ namespace midevel.GalreBex
                         // one row.
                         if (ls_item_cls_id == ls_item_cls_id1 || ls_item_cls_id == ls_item_cls_id2)
                         {
-                            obj_WS.Cells[liIndex, 26 - _Releafd] = ls_item_obj_id;
-                            obj_WS.Cells[liIndex, 27 - _Releafd] = ls_item_obj_name;
+                            obj_WS.Cells[liIndex, 26 - columnShift] = ls_item_obj_id;
+                            obj_WS.Cells[liIndex, 27 - columnShift] = ls_item_obj_name;
 
                         }
                         else if (ls_item_cls_id == ls_item_cls_id4)
                         {
-                            obj_WS.Cells[liIndex, 28 - _Releafd] = ls_item_obj_id;
-                            obj_WS.Cells[liIndex, 29 - _Releafd] = ls_item_obj_name;
+                            obj_WS.Cells[liIndex, 28 - columnShift] = ls_item_obj_id;
+                            obj_WS.Cells[liIndex, 29 - columnShift] = ls_item_obj_name;
 
                         }
                         else if (ls_item_cls_id == ls_item_cls_id3)
                         {
-                            obj_WS.Cells[liIndex, 34 - _Releafd] = ls_item_obj_id;
-                            obj_WS.Cells[liIndex, 35 - _Releafd] = ls_item_obj_name;
+                            obj_WS.Cells[liIndex, 34 - columnShift] = ls_item_obj_id;
+                            obj_WS.Cells[liIndex, 35 - columnShift] = ls_item_obj_name;
 
                         }
                         else if (ls_item_cls_id == "类别")
                         {
-                            obj_WS.Cells[liIndex, 36 - _Releafd] = ls_item_obj_id;
-                            obj_WS.Cells[liIndex, 37 - _Releafd] = ls_item_obj_name;
+                            obj_WS.Cells[liIndex, 36 - columnShift] = ls_item_obj_id;
+                            obj_WS.Cells[liIndex, 37 - columnShift] = ls_item_obj_name;
                         }
                     }
                     #endregion
@@ -391,22 +391,22 @@ namespace midevel.GalreBex
             DataTable dt_protype = MideVelDao.GetProjectTypeList(ref Error);
 
             DataRow[] dr_protype = dt_protype.Select("ProType_id = '01'");
-            if (dr_protype.ToList().Count > 0)
+            if (dr_protype.Length > 0)
             {
                 ls_item_cls_id1 = dr_protype[0]["protype_voucher"].ToString().Trim();
             }
             dr_protype = dt_protype.Select("ProType_id = '02'");
-            if (dr_protype.ToList().Count > 0)
+            if (dr_protype.Length > 0)
             {
                 ls_item_cls_id2 = dr_protype[0]["protype_voucher"].ToString().Trim();
             }
             dr_protype = dt_protype.Select("ProType_id = '03'");
-            if (dr_protype.ToList().Count > 0)
+            if (dr_protype.Length > 0)
             {
                 ls_item_cls_id3 = dr_protype[0]["protype_voucher"].ToString().Trim();
             }
             dr_protype = dt_protype.Select("ProType_id = '04'");
-            if (dr_protype.ToList().Count > 0)
+            if (dr_protype.Length > 0)
             {
                 ls_item_cls_id4 = dr_protype[0]["protype_voucher"].ToString().Trim();
             }

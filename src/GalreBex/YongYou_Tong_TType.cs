@@ -46,7 +46,7 @@ namespace midevel.GalreBex
             Int32 n = 0;
             foreach (String column in arr)
             {
-                dt.Columns.Add(column, Type.GetType("System.String"));
+                dt.Columns.Add(column, typeof(string));
                 ndr[column] = brr[n];
                 n++;
             }
@@ -58,7 +58,7 @@ namespace midevel.GalreBex
             Int32 iCount = 1;
             String fattchment = "";
 
-            joudate = System.DateTime.Today.ToString("yyyy-MM-dd");
+            joudate = DateTime.Today.ToString("yyyy-MM-dd");
             // Count - 1 leaves out the grid's last, placeholder row.
             for (int i = 0; i < dgv.Rows.Count - 1; i++)
             {

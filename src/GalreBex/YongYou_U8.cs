@@ -3,9 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
-using Newtonsoft.Json;
-using System.Data.SqlClient;
-using Kingdee.BOS.WebApi.Client;
 using System.Data;
 
 namespace midevel.GalreBex
@@ -25,7 +22,7 @@ namespace midevel.GalreBex
         /// This always reports success. Success or failure is only shown to the user by the message
         /// box inside Interface_File_uf.
         /// </summary>
-        public override System.Boolean Export(DataGridView dgv)
+        public override bool Export(DataGridView dgv)
         {
             Interface_File_uf(GetDgvToTable(dgv));
             return true;
@@ -70,19 +67,19 @@ namespace midevel.GalreBex
                 DataRow[] dlist;
                 //职工预借款
                 dlist = prtypelist.Select("ProType_id = '01'");
-                if (dlist.ToList().Count > 0)
+                if (dlist.Length > 0)
                 {
                     prtypevalue1 = dlist[0]["protype_voucher"].ToString().Trim();
                 }
                 //供应商
                 dlist = prtypelist.Select("ProType_id = '02'");
-                if (dlist.ToList().Count > 0)
+                if (dlist.Length > 0)
                 {
                     prtypevalue2 = dlist[0]["protype_voucher"].ToString().Trim();
                 }
                 //客户
                 dlist = prtypelist.Select("ProType_id = '03'");
-                if (dlist.ToList().Count > 0)
+                if (dlist.Length > 0)
                 {
                     prtypevalue3 = dlist[0]["protype_voucher"].ToString().Trim();
                 }
@@ -90,7 +87,7 @@ namespace midevel.GalreBex
                 dlist = prtypelist.Select("ProType_id = '04'");
                 // This writes to prtypevalue1 again, so the '04' label replaces the '01' label
                 // whenever both exist.
-                if (dlist.ToList().Count > 0)
+                if (dlist.Length > 0)
                 {
                     prtypevalue1 = dlist[0]["protype_voucher"].ToString().Trim();
                 }

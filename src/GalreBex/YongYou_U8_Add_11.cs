@@ -4,8 +4,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.IO;
 using System.Data;
-using System.IO.Compression;
-using System.Data.OleDb;
 
 
 namespace midevel.GalreBex
@@ -65,22 +63,22 @@ namespace midevel.GalreBex
 
                 DataTable dt_protype = MideVelDao.GetProjectTypeList(ref Error);
                 DataRow[] dr = dt_protype.Select("ProType_id = '01'");
-                if (dr.ToList().Count > 0)
+                if (dr.Length > 0)
                 {
                     ls_item_cls_id1 = dr[0]["protype_voucher"].ToString().Trim();
                 }
                 dr = dt_protype.Select("ProType_id = '02'");
-                if (dr.ToList().Count > 0)
+                if (dr.Length > 0)
                 {
                     ls_item_cls_id2 = dr[0]["protype_voucher"].ToString().Trim();
                 }
                 dr = dt_protype.Select("ProType_id = '03'");
-                if (dr.ToList().Count > 0)
+                if (dr.Length > 0)
                 {
                     ls_item_cls_id3 = dr[0]["protype_voucher"].ToString().Trim();
                 }
                 dr = dt_protype.Select("ProType_id = '04'");
-                if (dr.ToList().Count > 0)
+                if (dr.Length > 0)
                 {
                     ls_item_cls_id4 = dr[0]["protype_voucher"].ToString().Trim();
                 }

@@ -161,19 +161,19 @@ namespace midevel.GalreBex
                 // The four analysis categories are keyed by fixed ids: 01 receivable (customer),
                 // 02 payable (supplier), 03 project, 04 department. A missing id leaves its name
                 // empty.
-                DataTable dtPorType = MideVelDao.GetProjectTypeList(ref sAct);
-                DataRow[] frrr = dtPorType.Select("ProType_id = '01'");
-                if (frrr.ToList<DataRow>().Count > 0)
-                    sAR = frrr[0]["protype_voucher"].ToString().Trim();
-                frrr = dtPorType.Select("ProType_id = '02'");
-                if (frrr.ToList<DataRow>().Count > 0)
-                    sAP = frrr[0]["protype_voucher"].ToString().Trim();
-                frrr = dtPorType.Select("ProType_id = '03'");
-                if (frrr.ToList<DataRow>().Count > 0)
-                    sFS = frrr[0]["protype_voucher"].ToString().Trim();
-                frrr = dtPorType.Select("ProType_id = '04'");
-                if (frrr.ToList<DataRow>().Count > 0)
-                    sOTH = frrr[0]["protype_voucher"].ToString().Trim();
+                DataTable dtProType = MideVelDao.GetProjectTypeList(ref sAct);
+                DataRow[] typeRows = dtProType.Select("ProType_id = '01'");
+                if (typeRows.Length > 0)
+                    sAR = typeRows[0]["protype_voucher"].ToString().Trim();
+                typeRows = dtProType.Select("ProType_id = '02'");
+                if (typeRows.Length > 0)
+                    sAP = typeRows[0]["protype_voucher"].ToString().Trim();
+                typeRows = dtProType.Select("ProType_id = '03'");
+                if (typeRows.Length > 0)
+                    sFS = typeRows[0]["protype_voucher"].ToString().Trim();
+                typeRows = dtProType.Select("ProType_id = '04'");
+                if (typeRows.Length > 0)
+                    sOTH = typeRows[0]["protype_voucher"].ToString().Trim();
 
                 foreach (DataRow dr in dt.Rows)
                 {

@@ -20,7 +20,7 @@ namespace midevel.GalreBex
         /// <summary>
         /// This ignores the bool result of Interface_File_uf and always returns true.
         /// </summary>
-        public override System.Boolean Export(DataGridView dgv)
+        public override bool Export(DataGridView dgv)
         {
             Interface_File_uf(GetDgvToTable(dgv));
             return true;
@@ -82,25 +82,25 @@ namespace midevel.GalreBex
                 DataRow[] dlist;
                 //职工预借款
                 dlist = prtypelist.Select("ProType_id = '01'");
-                if (dlist.ToList().Count>0)
+                if (dlist.Length>0)
                 {
                     prtypevalue1= dlist[0]["protype_voucher"].ToString();
                 }
                 //供应商
                 dlist = prtypelist.Select("ProType_id = '02'");
-                if (dlist.ToList().Count > 0)
+                if (dlist.Length > 0)
                 {
                     prtypevalue2 = dlist[0]["protype_voucher"].ToString();
                 }
                 //客户
                 dlist = prtypelist.Select("ProType_id = '03'");
-                if (dlist.ToList().Count > 0)
+                if (dlist.Length > 0)
                 {
                     prtypevalue3 = dlist[0]["protype_voucher"].ToString();
                 }
                 //部门
                 dlist = prtypelist.Select("ProType_id = '04'");
-                if (dlist.ToList().Count > 0)
+                if (dlist.Length > 0)
                 {
                     // This overwrites the '01' label with the '04' label when both exist.
                     prtypevalue1 = dlist[0]["protype_voucher"].ToString();
