@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
@@ -7,7 +6,7 @@ namespace midevel
 {
     public partial class Km_SelectForm : Form
     {
-        public string rtnSring { get; set; }
+        public string rtnString { get; set; }
         public DataTable rtnDT { get; set; }
         private string parmString { get; set; }
         private string[] selectedNo { get; set; }
@@ -189,8 +188,8 @@ namespace midevel
         private void btnOK_Click(object sender, EventArgs e)
         {
             string strRestr = "";
-            rtnSring = "";
-            // In tree mode only rtnDT is filled, and rtnSring stays "".
+            rtnString = "";
+            // In tree mode only rtnDT is filled, and rtnString stays "".
             if (parmString == "ItemClass")
             {
                 GetTreeNode(tv_itemcls.Nodes);
@@ -233,7 +232,7 @@ namespace midevel
             // Every code was added with a leading comma. ",01,03" becomes "01,03".
             if (strRestr.Length> 0)
             {
-                rtnSring = strRestr.Substring(1);
+                rtnString = strRestr.Substring(1);
             }
             this.DialogResult = DialogResult.OK;
         }
@@ -295,37 +294,37 @@ namespace midevel
         private void IniTreeView()
         {
             tv_itemcls.Nodes.Clear();
-            DataTable tbCt=null;
+            DataTable tbCls=null;
             string strColums = "";
             TreeNode rootNode = new TreeNode();
             DataTable dt = MideVelDao.GetItemClasslList(ref err);
             if (dt.Rows.Count > 0)
             {
-                tbCt = dt.Copy();
+                tbCls = dt.Copy();
                 // cls_len, parent_cls and is_select are filled only when the source lacks these
                 // columns, so a table that already carries them is used as it is.
-                if (!tbCt.Columns.Contains("cls_len") )
+                if (!tbCls.Columns.Contains("cls_len") )
                 {
-                        tbCt.Columns.Add("cls_len", typeof(string));
-                    for (int i = 0; i < tbCt.Rows.Count; i++)
+                        tbCls.Columns.Add("cls_len", typeof(string));
+                    for (int i = 0; i < tbCls.Rows.Count; i++)
                     {
-                        if (tbCt.Rows[i]["item_clsno"].ToString().Trim().Contains("QS"))
+                        if (tbCls.Rows[i]["item_clsno"].ToString().Trim().Contains("QS"))
                         {
                             continue;
                         }
-                        tbCt.Rows[i]["cls_len"] = tbCt.Rows[i]["item_clsno"].ToString().Trim().Length;
+                        tbCls.Rows[i]["cls_len"] = tbCls.Rows[i]["item_clsno"].ToString().Trim().Length;
                         // Pre-selection is marked only when the source table has an is_select
                         // column.
                         if (selectedNo.Length > 0 && 
-                            Array.IndexOf(selectedNo, tbCt.Rows[i]["item_clsno"].ToString().Trim()) >= 0 &&
-                            tbCt.Columns.Contains("is_select"))
+                            Array.IndexOf(selectedNo, tbCls.Rows[i]["item_clsno"].ToString().Trim()) >= 0 &&
+                            tbCls.Columns.Contains("is_select"))
                         {
-                            tbCt.Rows[i]["is_select"] = "1";
+                            tbCls.Rows[i]["is_select"] = "1";
                         }
                     }
                 }
                 //循环取出不为空的编码长度
-                DataTable dt2 = tbCt.DefaultView.ToTable(true, "cls_len");
+                DataTable dt2 = tbCls.DefaultView.ToTable(true, "cls_len");
                 for (int i = 0; i < dt2.Rows.Count; i++)
                 {
                     // Rows skipped for containing "QS" keep an empty cls_len and add no level
@@ -339,40 +338,40 @@ namespace midevel
 
                 }
                 strColums = strColums.TrimEnd(new Char[] { '-' });
-                if (!tbCt.Columns.Contains("parent_cls"))
+                if (!tbCls.Columns.Contains("parent_cls"))
                 {
-                    tbCt.Columns.Add("parent_cls", typeof(string));
-                    for (int i = 0; i < tbCt.Rows.Count; i++)
+                    tbCls.Columns.Add("parent_cls", typeof(string));
+                    for (int i = 0; i < tbCls.Rows.Count; i++)
                     {
                         // Only six levels are matched. A code whose length matches none of them
                         // gets an empty parent_cls and is shown as a top-level node.
-                        if ((Finance_Xsubs(strColums, '-', 1) != "") && Convert.ToString(tbCt.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 1))// 顶级              
+                        if ((Finance_Xsubs(strColums, '-', 1) != "") && Convert.ToString(tbCls.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 1))// 顶级              
                         {
-                            tbCt.Rows[i]["parent_cls"] = "";
+                            tbCls.Rows[i]["parent_cls"] = "";
                         }
-                        else if ((Finance_Xsubs(strColums, '-', 2) != "") && Convert.ToString(tbCt.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 2))//第一个非末级
+                        else if ((Finance_Xsubs(strColums, '-', 2) != "") && Convert.ToString(tbCls.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 2))//第一个非末级
                         {
-                            tbCt.Rows[i]["parent_cls"] = tbCt.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 1)));
+                            tbCls.Rows[i]["parent_cls"] = tbCls.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 1)));
                         }
-                        else if ((Finance_Xsubs(strColums, '-', 3) != "") && Convert.ToString(tbCt.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 3))//第二个非末级
+                        else if ((Finance_Xsubs(strColums, '-', 3) != "") && Convert.ToString(tbCls.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 3))//第二个非末级
                         {
-                            tbCt.Rows[i]["parent_cls"] = tbCt.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 2)));
+                            tbCls.Rows[i]["parent_cls"] = tbCls.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 2)));
                         }
-                        else if ((Finance_Xsubs(strColums, '-', 4) != "") && Convert.ToString(tbCt.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 4))//第三个2非末级
+                        else if ((Finance_Xsubs(strColums, '-', 4) != "") && Convert.ToString(tbCls.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 4))//第三个2非末级
                         {
-                            tbCt.Rows[i]["parent_cls"] = tbCt.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 3)));
+                            tbCls.Rows[i]["parent_cls"] = tbCls.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 3)));
                         }
-                        else if ((Finance_Xsubs(strColums, '-', 5) != "") && Convert.ToString(tbCt.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 5))//第四个2非末级
+                        else if ((Finance_Xsubs(strColums, '-', 5) != "") && Convert.ToString(tbCls.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 5))//第四个2非末级
                         {
-                            tbCt.Rows[i]["parent_cls"] = tbCt.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 4)));
+                            tbCls.Rows[i]["parent_cls"] = tbCls.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 4)));
                         }
-                        else if ((Finance_Xsubs(strColums, '-', 6) != "") && Convert.ToString(tbCt.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 6))//第五个2非末级
+                        else if ((Finance_Xsubs(strColums, '-', 6) != "") && Convert.ToString(tbCls.Rows[i]["cls_len"]).Trim() == Finance_Xsubs(strColums, '-', 6))//第五个2非末级
                         {
-                            tbCt.Rows[i]["parent_cls"] = tbCt.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 5)));
+                            tbCls.Rows[i]["parent_cls"] = tbCls.Rows[i]["item_clsno"].ToString().Trim().Substring(0, Convert.ToInt32(Finance_Xsubs(strColums, '-', 5)));
                         }
                         else
                         {
-                            tbCt.Rows[i]["parent_cls"] = "";
+                            tbCls.Rows[i]["parent_cls"] = "";
                         }
                     }
                 }
@@ -380,7 +379,7 @@ namespace midevel
             rootNode.Text="商品类别";
             tv_itemcls.Nodes.Add(rootNode);
             // With no source rows, tbCt stays null and the tree shows only the root node.
-            var toplevelRows = tbCt == null ? new DataRow[0] : tbCt.Select("parent_cls=''");
+            var toplevelRows = tbCls == null ? new DataRow[0] : tbCls.Select("parent_cls=''");
             foreach (DataRow item in toplevelRows)
             {
                 TreeNode node = new TreeNode();
@@ -392,7 +391,7 @@ namespace midevel
                     node.Checked =true;
                 }
                 rootNode.Nodes.Add(node);   //增加节点
-                AddChild(node, tbCt);
+                AddChild(node, tbCls);
             }
             tv_itemcls.ExpandAll();     //展开全部树节点
             tv_itemcls.SelectedNode = rootNode;

@@ -3,9 +3,6 @@ using System.Text.RegularExpressions;
 using System.Data;
 using System.Data.SqlClient;
 using Newtonsoft.Json.Linq;
-using System.Collections.Generic;
-using Newtonsoft.Json;
-using System.Windows.Forms;
 
 namespace midevel
 {
@@ -668,33 +665,33 @@ namespace midevel
             string a = "";
             int i = 1;
 
-            string w1 = "";
-            string w2 = "";
-            string w3 = "";
-            string w4 = "";
-            string w5 = "";
-            string w6 = "";
-            string w7 = "";
-            string w8 = "";
-            string w10 = "";
-            string w11 = "";
-            string w12 = "";
-            string w13 = "";
-            string w14 = "";
-            string w16 = "";
-            string w17 = "";
-            string w18 = "";
-            string w19 = "";
-            string w20 = "";
+            string whereNames = "";
+            string setTypes = "";
+            string statement = "";
+            string whereTypes = "";
+            string setNames = "";
+            string setClause = "";
+            string whereClause = "";
+            string whereValues = "";
+            string setValues = "";
+            string backDataTypes = "";
+            string clause = "";
+            string marks = "";
+            string insertTypes = "";
+            string backParames = "";
+            string inParamesName = "";
+            string inParamesValue = "";
+            string dataTypes = "";
+            string sqlList = "";
             int j = 1;
 
 
             string temp1 = "";
-            string temp2 = "";
+            string originalSql = "";
             string temp3 = "";
 
 
-            temp2 = strSql;
+            originalSql = strSql;
 
             strSql = strSql.ToLower();
             a = SQL_Xsubs(strSql, ';', i).Trim() + ";";
@@ -703,274 +700,274 @@ namespace midevel
             {
                 if (a.IndexOf("set") > 0 && a.Contains("update"))
                 {
-                    w1 = "";
-                    w2 = "";
-                    w3 = "";
-                    w4 = "";
+                    whereNames = "";
+                    setTypes = "";
+                    statement = "";
+                    whereTypes = "";
 
-                    w5 = "";
-                    w6 = "";
-                    w8 = "";
+                    setNames = "";
+                    setClause = "";
+                    whereValues = "";
 
-                    w10 = "";
-                    w11 = "";
-                    w14 = "";
+                    setValues = "";
+                    backDataTypes = "";
+                    insertTypes = "";
 
-                    w16 = "";
-                    w13 = "";
+                    backParames = "";
+                    marks = "";
 
                     temp1 = "";
-                    w6 = a.Substring(a.IndexOf("set") + 3, a.IndexOf("where") - (a.IndexOf("set") + 3)).Trim();
+                    setClause = a.Substring(a.IndexOf("set") + 3, a.IndexOf("where") - (a.IndexOf("set") + 3)).Trim();
 
-                    while (w6.IndexOf(",") > 0)
+                    while (setClause.IndexOf(",") > 0)
                     {
-                        if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w6.Substring(0, w6.IndexOf("=")).Trim() + "/") >= 0)
+                        if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + setClause.Substring(0, setClause.IndexOf("=")).Trim() + "/") >= 0)
                         {
-                            w2 = w2 + "\"long\",";
+                            setTypes = setTypes + "\"long\",";
                         }
                         else
                         {
-                            w2 = w2 + "\"string\",";
+                            setTypes = setTypes + "\"string\",";
                         }
 
-                        temp1 = w6.Substring(0, w6.IndexOf("=")).Trim();
+                        temp1 = setClause.Substring(0, setClause.IndexOf("=")).Trim();
 
-                        temp3 = w6.Substring(w6.IndexOf("=") + 1, w6.IndexOf(",") - (w6.IndexOf("=") + 1)).Trim().Replace("'", "").Trim();
+                        temp3 = setClause.Substring(setClause.IndexOf("=") + 1, setClause.IndexOf(",") - (setClause.IndexOf("=") + 1)).Trim().Replace("'", "").Trim();
 
-                        if (temp2.ToLower().Contains("project_id = '" + temp3 + "'"))
+                        if (originalSql.ToLower().Contains("project_id = '" + temp3 + "'"))
                         {
-                            temp3 = temp2.Substring(temp2.ToLower().IndexOf("project_id = '" + temp3 + "'"), ("project_id = '" + temp3 + "'").Length);
+                            temp3 = originalSql.Substring(originalSql.ToLower().IndexOf("project_id = '" + temp3 + "'"), ("project_id = '" + temp3 + "'").Length);
                             temp3 = temp3.Substring(temp3.IndexOf("=") + 1, temp3.Length - (temp3.IndexOf("=") + 1)).Trim().Replace("'", "").Trim();
                         }
 
-                        w5 = w5 + "\"" + temp1 + "\",";
-                        w10 = w10 + "\"" + temp3 + "\",";
-                        w6 = w6.Substring(w6.IndexOf(",") + 1, w6.Length - (w6.IndexOf(",") + 1)).Trim();
+                        setNames = setNames + "\"" + temp1 + "\",";
+                        setValues = setValues + "\"" + temp3 + "\",";
+                        setClause = setClause.Substring(setClause.IndexOf(",") + 1, setClause.Length - (setClause.IndexOf(",") + 1)).Trim();
                     }
 
-                    if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w6.Substring(0, w6.IndexOf("=")).Trim() + "/") >= 0)
+                    if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + setClause.Substring(0, setClause.IndexOf("=")).Trim() + "/") >= 0)
                     {
-                        w2 = w2 + "\"long\"";
+                        setTypes = setTypes + "\"long\"";
                     }
                     else
                     {
-                        w2 = w2 + "\"string\"";
+                        setTypes = setTypes + "\"string\"";
                     }
 
-                    w5 = w5 + "\"" + w6.Substring(0, w6.IndexOf("=")).Trim() + "\"";
-                    w10 = w10 + "\"" + w6.Substring(w6.IndexOf("=") + 1).Trim().Replace("'", "").Trim() + "\"";
+                    setNames = setNames + "\"" + setClause.Substring(0, setClause.IndexOf("=")).Trim() + "\"";
+                    setValues = setValues + "\"" + setClause.Substring(setClause.IndexOf("=") + 1).Trim().Replace("'", "").Trim() + "\"";
 
 
-                    w7 = a.Substring(a.IndexOf("where") + 5, a.Length - (a.IndexOf("where") + 5) - 1).Trim();
-                    w12 = w7;
+                    whereClause = a.Substring(a.IndexOf("where") + 5, a.Length - (a.IndexOf("where") + 5) - 1).Trim();
+                    clause = whereClause;
 
-                    while (w7.IndexOf("and") > 0)
+                    while (whereClause.IndexOf("and") > 0)
                     {
-                        if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w7.Substring(0, w7.IndexOf("=")).Trim() + "/") >= 0)
+                        if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + whereClause.Substring(0, whereClause.IndexOf("=")).Trim() + "/") >= 0)
                         {
-                            w4 = w4 + "\"long\",";
+                            whereTypes = whereTypes + "\"long\",";
                         }
                         else
                         {
-                            w4 = w4 + "\"string\",";
+                            whereTypes = whereTypes + "\"string\",";
 
                         }
 
-                        w1 = w1 + "\"" + w7.Substring(0, w7.IndexOf("=")).Trim() + "\",";
-                        w8 = w8 + "\"" + w7.Substring(w7.IndexOf("=") + 1, w7.IndexOf("and") - (w7.IndexOf("=") + 1)).Trim().Replace("'", "") + "\",";
+                        whereNames = whereNames + "\"" + whereClause.Substring(0, whereClause.IndexOf("=")).Trim() + "\",";
+                        whereValues = whereValues + "\"" + whereClause.Substring(whereClause.IndexOf("=") + 1, whereClause.IndexOf("and") - (whereClause.IndexOf("=") + 1)).Trim().Replace("'", "") + "\",";
 
-                        w7 = w7.Substring(w7.IndexOf("and") + 3, w7.Length - (w7.IndexOf("and") + 3)).Trim();
+                        whereClause = whereClause.Substring(whereClause.IndexOf("and") + 3, whereClause.Length - (whereClause.IndexOf("and") + 3)).Trim();
                     }
 
-                    if ("/id/flow_id/sequence/subject_level/".Contains("/" + (w7.Substring(0, w7.IndexOf("=")).Trim() + "/")))
+                    if ("/id/flow_id/sequence/subject_level/".Contains("/" + (whereClause.Substring(0, whereClause.IndexOf("=")).Trim() + "/")))
                     {
-                        w4 = w4 + "\"long\"";
+                        whereTypes = whereTypes + "\"long\"";
                     }
                     else
                     {
-                        w4 = w4 + "\"string\"";
+                        whereTypes = whereTypes + "\"string\"";
                     }
 
-                    w1 = w1 + "\"" + w7.Substring(0, w7.IndexOf("=")) + "\"";
+                    whereNames = whereNames + "\"" + whereClause.Substring(0, whereClause.IndexOf("=")) + "\"";
 
-                    if ("/flow_id/".Contains("/" + w12.Substring(0, w12.IndexOf("=")).Trim() + "/"))
+                    if ("/flow_id/".Contains("/" + clause.Substring(0, clause.IndexOf("=")).Trim() + "/"))
                     {
-                        if (w12.IndexOf("and") <= 0)
+                        if (clause.IndexOf("and") <= 0)
                         {
-                            w8 = w8 + "\"" + SQL_Xsubs(w12, '=', 2) + "\"";
+                            whereValues = whereValues + "\"" + SQL_Xsubs(clause, '=', 2) + "\"";
                         }
                         else
                         {
-                            w8 = w8 + "\"" + SQL_Xsubs(w7, '\'', 2) + "\"";
-                            w7 = w12.Substring(0,w12.IndexOf("and") - 1);
+                            whereValues = whereValues + "\"" + SQL_Xsubs(whereClause, '\'', 2) + "\"";
+                            whereClause = clause.Substring(0,clause.IndexOf("and") - 1);
                         }
-                        a = a.Replace(w7, "flow_id=?");
+                        a = a.Replace(whereClause, "flow_id=?");
                     }
-                    else if ("/id/".Contains("/" + SQL_Xsubs(w7, '=', 1).Trim() + "/"))
+                    else if ("/id/".Contains("/" + SQL_Xsubs(whereClause, '=', 1).Trim() + "/"))
                     {
 
-                        w8 = w8 + "\"" + SQL_Xsubs(w7, '=', 2) + "\"";
-                        a = a.Replace(w7, "id=?");
+                        whereValues = whereValues + "\"" + SQL_Xsubs(whereClause, '=', 2) + "\"";
+                        a = a.Replace(whereClause, "id=?");
                     }
                     else
                     {
-                        w8 = w8 + "\"" + SQL_Xsubs(w7, '\'', 2) + "\"";
+                        whereValues = whereValues + "\"" + SQL_Xsubs(whereClause, '\'', 2) + "\"";
                     }
 
-                    w17 = w17 + "[" + w5 + "," + w1 + "],";
-                    w18 = w18 + "[[" + w10 + "," + w8 + "]],";
-                    w19 = w19 + "[" + w2 + "," + w4 + "],";
+                    inParamesName = inParamesName + "[" + setNames + "," + whereNames + "],";
+                    inParamesValue = inParamesValue + "[[" + setValues + "," + whereValues + "]],";
+                    dataTypes = dataTypes + "[" + setTypes + "," + whereTypes + "],";
 
-                    w3 = a;
-                    temp1 = w3;
+                    statement = a;
+                    temp1 = statement;
 
                     while (temp1.IndexOf(" id") > 0 && temp1.IndexOf("and") > 0 && temp1.Length > 1)
                     {
                         temp1 = temp1.Substring(temp1.IndexOf(" id"), temp1.Length - temp1.IndexOf(" id"));
 
-                        w10 = temp1.Substring(0, temp1.IndexOf("and")).Trim();
-                        w3 = w3.Replace(w10, w10.Substring(0, w10.IndexOf("=") + 1) + "?");
+                        setValues = temp1.Substring(0, temp1.IndexOf("and")).Trim();
+                        statement = statement.Replace(setValues, setValues.Substring(0, setValues.IndexOf("=") + 1) + "?");
                         temp1 = temp1.Substring(temp1.IndexOf("and") + 3, temp1.Length - (temp1.IndexOf("and") + 3));
                     }
 
-                    temp1 = w3;
+                    temp1 = statement;
 
                     while (temp1.IndexOf("'") > 0 && temp1.Length > 1)
                     {
                         temp1 = temp1.Substring(temp1.IndexOf("'"), temp1.Length - temp1.IndexOf("'"));
-                        w10 = "'" + SQL_Xsubs(temp1, '\'', 2) + "'";
-                        w3 = w3.Replace(w10, "?");
-                        temp1 = temp1.Replace(w10, "?");
+                        setValues = "'" + SQL_Xsubs(temp1, '\'', 2) + "'";
+                        statement = statement.Replace(setValues, "?");
+                        temp1 = temp1.Replace(setValues, "?");
                     }
 
-                    w20 = w20 + "[\"" + w3 + "\"],";
+                    sqlList = sqlList + "[\"" + statement + "\"],";
                 }
                 else if (a.IndexOf("values") > 0 && a.Contains("values"))
                 {
-                    w1 = "";
-                    w2 = "";
-                    w3 = "";
-                    w4 = "";
+                    whereNames = "";
+                    setTypes = "";
+                    statement = "";
+                    whereTypes = "";
 
-                    w5 = "";
-                    w6 = "";
+                    setNames = "";
+                    setClause = "";
 
-                    w8 = "";
+                    whereValues = "";
 
-                    w10 = "";
-                    w11 = "";
-                    w14 = "";
+                    setValues = "";
+                    backDataTypes = "";
+                    insertTypes = "";
 
-                    w16 = "";
-                    w13 = "";
+                    backParames = "";
+                    marks = "";
 
-                    w12 = a.Substring(a.IndexOf("(") + 1, a.IndexOf(")") - a.IndexOf("(") - 1); //截取insert into(a,b,c)及char的个数
-                    int count = System.Text.RegularExpressions.Regex.Matches(w12, ",").Count + 1;
+                    clause = a.Substring(a.IndexOf("(") + 1, a.IndexOf(")") - a.IndexOf("(") - 1); //截取insert into(a,b,c)及char的个数
+                    int count = System.Text.RegularExpressions.Regex.Matches(clause, ",").Count + 1;
 
                     for (j = 0; j < count; j++)
                     {
-                        w13 = w13 + "?,";
-                        w14 = w14 + "\"string\",";
+                        marks = marks + "?,";
+                        insertTypes = insertTypes + "\"string\",";
 
                     }
 
-                    w13 = w13.Substring(0, w13.Length - 1);
-                    w13 = " (" + w13 + ")";
-                    w14 = w14.Substring(0, w14.Length - 1);
-                    w17 = w17 + "[\"" + w12.Replace(",", "\",\"") + "\"],";
+                    marks = marks.Substring(0, marks.Length - 1);
+                    marks = " (" + marks + ")";
+                    insertTypes = insertTypes.Substring(0, insertTypes.Length - 1);
+                    inParamesName = inParamesName + "[\"" + clause.Replace(",", "\",\"") + "\"],";
 
 
-                    w3 = a.Substring(a.IndexOf("values") + 6, a.IndexOf(";") - (a.IndexOf("values") + 6));
-                    w3 = w3.Substring(w3.IndexOf("(") + 1, w3.Length - (w3.IndexOf("(") + 1));
-                    w3 = w3.Substring(0, w3.LastIndexOf(")"));
-                    w3 = w3.Replace("'", "\"");
+                    statement = a.Substring(a.IndexOf("values") + 6, a.IndexOf(";") - (a.IndexOf("values") + 6));
+                    statement = statement.Substring(statement.IndexOf("(") + 1, statement.Length - (statement.IndexOf("(") + 1));
+                    statement = statement.Substring(0, statement.LastIndexOf(")"));
+                    statement = statement.Replace("'", "\"");
 
-                    w18 = w18 + "[[" + w3 + "]],";
-                    w20 = w20 + "[\"" + a.Substring(0, a.IndexOf("values") + 6) + w13 + ";\"],";
-                    w19 = w19 + "[" + w14 + "],";
+                    inParamesValue = inParamesValue + "[[" + statement + "]],";
+                    sqlList = sqlList + "[\"" + a.Substring(0, a.IndexOf("values") + 6) + marks + ";\"],";
+                    dataTypes = dataTypes + "[" + insertTypes + "],";
                 }
                 else if (a.IndexOf("delete") == 0 && a.Contains("delete"))
                 {
-                    w1 = "";
-                    w2 = "";
-                    w3 = "";
-                    w4 = "";
+                    whereNames = "";
+                    setTypes = "";
+                    statement = "";
+                    whereTypes = "";
 
-                    w5 = "";
-                    w6 = "";
-                    w8 = "";
+                    setNames = "";
+                    setClause = "";
+                    whereValues = "";
 
-                    w10 = "";
-                    w11 = "";
-                    w14 = "";
+                    setValues = "";
+                    backDataTypes = "";
+                    insertTypes = "";
                     
-                    w16 = "";
-                    w13 = "";
+                    backParames = "";
+                    marks = "";
 
-                    w7 = a.Substring(a.IndexOf("where") + 5, a.Length - (a.IndexOf("where") + 5) - 1).Trim();
+                    whereClause = a.Substring(a.IndexOf("where") + 5, a.Length - (a.IndexOf("where") + 5) - 1).Trim();
                     
 
-                    while (w7.IndexOf("and") > 0)
+                    while (whereClause.IndexOf("and") > 0)
                     {
-                        if ("/id/flow_id/sequence/subject_level/".Contains("/" + w7.Substring(0, w7.IndexOf("=")).Trim() + "/"))
+                        if ("/id/flow_id/sequence/subject_level/".Contains("/" + whereClause.Substring(0, whereClause.IndexOf("=")).Trim() + "/"))
                         {
-                            w4 = w4 + "\"long\",";
+                            whereTypes = whereTypes + "\"long\",";
                         }
                         else
                         {
-                            w4 = w4 + "\"string\",";
+                            whereTypes = whereTypes + "\"string\",";
 
                         }
 
-                        w1 = w1 + "\"" + w7.Substring(0, w7.IndexOf("=")).Trim() + "\",";
-                        w8 = w8 + "\"" + w7.Substring(w7.IndexOf("=") + 1, w7.IndexOf("and") - (w7.IndexOf("=") + 1)).Trim().Replace("'", "") + "\",";
+                        whereNames = whereNames + "\"" + whereClause.Substring(0, whereClause.IndexOf("=")).Trim() + "\",";
+                        whereValues = whereValues + "\"" + whereClause.Substring(whereClause.IndexOf("=") + 1, whereClause.IndexOf("and") - (whereClause.IndexOf("=") + 1)).Trim().Replace("'", "") + "\",";
 
-                        w7 = w7.Substring(w7.IndexOf("and") + 3, w7.Length - (w7.IndexOf("and") + 3)).Trim();
+                        whereClause = whereClause.Substring(whereClause.IndexOf("and") + 3, whereClause.Length - (whereClause.IndexOf("and") + 3)).Trim();
                     }
 
 
                     //last one name
-                    if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + w7.Substring(0, w7.IndexOf("=")) + "/") >= 0)
+                    if ("/id/flow_id/sequence/subject_level/".IndexOf("/" + whereClause.Substring(0, whereClause.IndexOf("=")) + "/") >= 0)
                     {
-                        w4 = w4 + "\"long\"";
+                        whereTypes = whereTypes + "\"long\"";
                     }
                     else
                     {
-                        w4 = w4 + "\"string\"";
+                        whereTypes = whereTypes + "\"string\"";
                     }
 
-                    w1 = w1 + "\"" + w7.Substring(0, w7.IndexOf("=")) + "\"";
+                    whereNames = whereNames + "\"" + whereClause.Substring(0, whereClause.IndexOf("=")) + "\"";
 
 
-                    w8 = w8 + "\"" + SQL_Xsubs(w7, '\'', 2) + "\"";
+                    whereValues = whereValues + "\"" + SQL_Xsubs(whereClause, '\'', 2) + "\"";
 
-                    w17 = w17 + "[" + w1 + "],";
-                    w18 = w18 + "[[" + w8 + "]],";
-                    w19 = w19 + "[" + w4 + "],";
+                    inParamesName = inParamesName + "[" + whereNames + "],";
+                    inParamesValue = inParamesValue + "[[" + whereValues + "]],";
+                    dataTypes = dataTypes + "[" + whereTypes + "],";
 
-                    w3 = a;
-                    temp1 = w3;
+                    statement = a;
+                    temp1 = statement;
 
                     while (temp1.IndexOf(" id") > 0 && temp1.IndexOf("and") > 0 && temp1.Length > 1)
                     {
                         temp1 = temp1.Substring(temp1.IndexOf("id"), temp1.Length - temp1.IndexOf("id"));
 
-                        w10 = temp1.Substring(0, temp1.IndexOf("and")).Trim();
-                        w3 = w3.Replace(w10, w10.Substring(0, w10.IndexOf("=") + 1) + "?");
+                        setValues = temp1.Substring(0, temp1.IndexOf("and")).Trim();
+                        statement = statement.Replace(setValues, setValues.Substring(0, setValues.IndexOf("=") + 1) + "?");
                         temp1 = temp1.Substring(temp1.IndexOf("and") + 3, temp1.Length - (temp1.IndexOf("and") + 3));
                     }
 
-                    temp1 = w3;
+                    temp1 = statement;
 
                     while (temp1.IndexOf("'") > 0 && temp1.Length > 1)
                     {
                         temp1 = temp1.Substring(temp1.IndexOf("'"), temp1.Length - temp1.IndexOf("'"));
-                        w10 = "'" + SQL_Xsubs(temp1, '\'', 2) + "'";
-                        w3 = w3.Replace(w10, "?");
-                        temp1 = temp1.Replace(w10, "?");
+                        setValues = "'" + SQL_Xsubs(temp1, '\'', 2) + "'";
+                        statement = statement.Replace(setValues, "?");
+                        temp1 = temp1.Replace(setValues, "?");
                     }
 
-                    w20 = w20 + "[\"" + w3 + "\"],";
+                    sqlList = sqlList + "[\"" + statement + "\"],";
 
                 }
 
@@ -979,18 +976,18 @@ namespace midevel
             }
 
 
-            w17 = w17.Substring(0, w17.Length - 1);
-            w19 = w19.Substring(0, w19.Length - 1);
-            w18 = w18.Substring(0, w18.Length - 1);
-            w20 = w20.Substring(0, w20.Length - 1);
+            inParamesName = inParamesName.Substring(0, inParamesName.Length - 1);
+            dataTypes = dataTypes.Substring(0, dataTypes.Length - 1);
+            inParamesValue = inParamesValue.Substring(0, inParamesValue.Length - 1);
+            sqlList = sqlList.Substring(0, sqlList.Length - 1);
 
             return "{" +
-                "\"backDataTypes\": [" + w11 + "]," +
-                "\"backParames\": [" + w16 + "]," +
-                "\"dataTypes\": [" + w19 + "]," +
-                "\"inParamesName\": [" + w17 + "]," +
-                "\"inParamesValue\": [" + w18 + "]," +
-                 "\"sqlStr\":[" + w20 + "] " +
+                "\"backDataTypes\": [" + backDataTypes + "]," +
+                "\"backParames\": [" + backParames + "]," +
+                "\"dataTypes\": [" + dataTypes + "]," +
+                "\"inParamesName\": [" + inParamesName + "]," +
+                "\"inParamesValue\": [" + inParamesValue + "]," +
+                 "\"sqlStr\":[" + sqlList + "] " +
                 "}";
         }
 

@@ -3,8 +3,6 @@ namespace midevel
     using System;
     using System.ComponentModel;
     using System.Data;
-    using System.Drawing;
-    using System.Linq;
     using System.Threading;
     using System.Windows.Forms;
     /// <summary>
@@ -43,7 +41,7 @@ namespace midevel
             }
             else
             {
-                this.progressBar1.Value = Convert.ToInt32(ipos);
+                this.progressBar1.Value = ipos;
             }
 
         }

@@ -2,7 +2,6 @@ namespace midevel
 {
     using System;
     using System.ComponentModel;
-    using System.Drawing;
     using System.IO;
     using System.Windows.Forms;
 
@@ -25,7 +24,7 @@ namespace midevel
         private void button1_Click(object sender, EventArgs e)
         {
             string url = "";
-            url = txt_url.Text.ToString();
+            url = txt_url.Text;
             if (url.IndexOf("/index") > 1)
             {
                 MideVelParm.XLSUrl = url.Substring(0, url.IndexOf("/index"));
