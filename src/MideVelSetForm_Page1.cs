@@ -114,8 +114,8 @@ namespace midevel
 
         private void tv_project_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            TreeNode seled = tv_project.SelectedNode;
-            if (seled == null)
+            TreeNode selNode = tv_project.SelectedNode;
+            if (selNode == null)
             {
                 return;
             }
@@ -127,20 +127,20 @@ namespace midevel
                     SaveData();
                 }
             }
-            string sid = seled.Name;
-            string sqlSeled = "project_type = '" + sid + "'";
+            string sid = selNode.Name;
+            string filter = "project_type = '" + sid + "'";
             // The root node has no Name, so selecting it shows all rows.
             if (string.IsNullOrEmpty(sid))
             {
-                sqlSeled = "1=1";
+                filter = "1=1";
             }
-            DataRow[] dre = dtProject.Select(sqlSeled);
+            DataRow[] rows = dtProject.Select(filter);
             // The clone gives an empty table with the right schema, because CopyToDataTable throws
             // when there are no matching rows.
             DataTable dt = dtProject.Clone();
-            if (dre.Length !=0)
+            if (rows.Length !=0)
             {
-               dt = dre.CopyToDataTable();
+               dt = rows.CopyToDataTable();
             }
             dtShow = dt;
             FillData(dgv_project, dtShow, true);

@@ -15,16 +15,16 @@ namespace midevel
         public event ChildClose CloseFather;        //关闭事件
         private string err = "";
         /// <summary>
-        /// ClikedRow is the dgv_subject row whose links are shown. comBoxIndex is the link combo's
+        /// ClickedRow is the dgv_subject row whose links are shown. comBoxIndex is the link combo's
         /// index at the start of editing.
         /// </summary>
-        private int ClikedRow = 0, comBoxIndex = 0;
+        private int ClickedRow = 0, comBoxIndex = 0;
         /// <summary>
-        /// dtSubJect holds every subject as last loaded; dtSubDetail is the part bound to
+        /// dtSubject holds every subject as last loaded; dtSubDetail is the part bound to
         /// dgv_subject. Grid row indexes are used directly on dtSubDetail.Rows, so both must list
         /// rows in the same order.
         /// </summary>
-        private DataTable dtSubPro = new DataTable(), dtSubDetail = new DataTable(), dtSubJect = new DataTable(), dtSubAbout = new DataTable(),
+        private DataTable dtSubPro = new DataTable(), dtSubDetail = new DataTable(), dtSubject = new DataTable(), dtSubAbout = new DataTable(),
                           dtSubTax = new DataTable(), dtSubPay = new DataTable(), dtSubPool = new DataTable(), dtSubCls = new DataTable(),
                           dtSubBank = new DataTable(), dtSubMoney = new DataTable(), dtSubStock = new DataTable(), dtSubSup = new DataTable();
 
@@ -41,18 +41,18 @@ namespace midevel
             InitCombox();
             IniTreeView();
 
-            dtSubJect = MideVelDao.GetSubProjectList("%", ref err);
+            dtSubject = MideVelDao.GetSubProjectList("%", ref err);
             XlsSubjectColumns();
 
-            for (int i = 0; i < dtSubJect.Rows.Count; i++)
+            for (int i = 0; i < dtSubject.Rows.Count; i++)
             {
                 // Link codes are compared as upper-case letters such as "P" or "T" throughout the
                 // form.
-                dtSubJect.Rows[i]["subject_about"] = dtSubJect.Rows[i]["subject_about"].ToString().ToUpper();
-                dtSubJect.Rows[i].AcceptChanges();
+                dtSubject.Rows[i]["subject_about"] = dtSubject.Rows[i]["subject_about"].ToString().ToUpper();
+                dtSubject.Rows[i].AcceptChanges();
 
-                string Subject_Id = SqlText(dtSubJect.Rows[i]["Subject_Id"].ToString().Trim());
-                string Subject_About = dtSubJect.Rows[i]["subject_about"].ToString().ToUpper().Trim();
+                string Subject_Id = SqlText(dtSubject.Rows[i]["Subject_Id"].ToString().Trim());
+                string Subject_About = dtSubject.Rows[i]["subject_about"].ToString().ToUpper().Trim();
 
                 string strSql = "";
                 // Each subject linked to payment methods gets every base payment method as a link
@@ -92,7 +92,7 @@ namespace midevel
 
 
             // A copy, so that edits in the grid do not change the full list.
-            dtSubDetail = dtSubJect.Copy();
+            dtSubDetail = dtSubject.Copy();
             FillData(dgv_subject, dtSubDetail, true);
 
             if (dtSubDetail.Rows.Count > 0)
@@ -111,7 +111,7 @@ namespace midevel
             dgv_subsup.CellValueChanged += new DataGridViewCellEventHandler(dgv_CellValueChanged);
             foreach (DataGridView dgv in new DataGridView[] { dgv_subject, dgv_subpro, dgv_subcls, dgv_subpool, dgv_subpay })
                 dgv.CellEndEdit += new DataGridViewCellEventHandler(Km_ConverHelper.ComboCellEndEdit);
-            DVGCheckBoxHeder();
+            DGVCheckBoxHeader();
         }
 
 
@@ -120,41 +120,41 @@ namespace midevel
         /// link grids. Sorting is turned off on those columns at the end, so a header click does
         /// not also reorder rows.
         /// </summary>
-        public void DVGCheckBoxHeder()
+        public void DGVCheckBoxHeader()
         {
-            datagridviewCheckboxHeaderCell hsp = new datagridviewCheckboxHeaderCell();
-            hsp.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
+            datagridviewCheckboxHeaderCell headerCell = new datagridviewCheckboxHeaderCell();
+            headerCell.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
             DataGridViewCheckBoxColumn checkboxHeader = dgv_substock.Columns[1] as DataGridViewCheckBoxColumn;
-            checkboxHeader.HeaderCell = hsp;
+            checkboxHeader.HeaderCell = headerCell;
             checkboxHeader.Width = 70;
             checkboxHeader.HeaderCell.Value = "选择   ";
 
 
-            datagridviewCheckboxHeaderCell hsp1 = new datagridviewCheckboxHeaderCell();
-            hsp1.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
+            datagridviewCheckboxHeaderCell headerCell1 = new datagridviewCheckboxHeaderCell();
+            headerCell1.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
             DataGridViewCheckBoxColumn checkboxHeader1 = dgv_subsup.Columns[1] as DataGridViewCheckBoxColumn;
-            checkboxHeader1.HeaderCell = hsp1;
+            checkboxHeader1.HeaderCell = headerCell1;
             checkboxHeader1.Width = 72;
             checkboxHeader1.HeaderCell.Value = "选择   ";
 
-            datagridviewCheckboxHeaderCell hsp2 = new datagridviewCheckboxHeaderCell();
-            hsp2.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
+            datagridviewCheckboxHeaderCell headerCell2 = new datagridviewCheckboxHeaderCell();
+            headerCell2.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
             DataGridViewCheckBoxColumn checkboxHeader2 = dgv_subtax.Columns[1] as DataGridViewCheckBoxColumn;
-            checkboxHeader2.HeaderCell = hsp2;
+            checkboxHeader2.HeaderCell = headerCell2;
             checkboxHeader2.Width = 70;
             checkboxHeader2.HeaderCell.Value = "选择   ";
 
-            datagridviewCheckboxHeaderCell hsp3 = new datagridviewCheckboxHeaderCell();
-            hsp3.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
+            datagridviewCheckboxHeaderCell headerCell3 = new datagridviewCheckboxHeaderCell();
+            headerCell3.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
             DataGridViewCheckBoxColumn checkboxHeader3 = dgv_subpool.Columns[1] as DataGridViewCheckBoxColumn;
-            checkboxHeader3.HeaderCell = hsp3;
+            checkboxHeader3.HeaderCell = headerCell3;
             checkboxHeader3.Width = 70;
             checkboxHeader3.HeaderCell.Value = "选择   ";
 
-            datagridviewCheckboxHeaderCell hsp4 = new datagridviewCheckboxHeaderCell();
-            hsp4.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
+            datagridviewCheckboxHeaderCell headerCell4 = new datagridviewCheckboxHeaderCell();
+            headerCell4.OnCheckBoxClicked += new datagridviewcheckboxHeaderEventHander(ch_OnCheckBoxClicked);
             DataGridViewCheckBoxColumn checkboxHeader4 = dgv_subpay.Columns[1] as DataGridViewCheckBoxColumn;
-            checkboxHeader4.HeaderCell = hsp4;
+            checkboxHeader4.HeaderCell = headerCell4;
             checkboxHeader4.Width = 70;
             checkboxHeader4.HeaderCell.Value = "选择   ";
 
@@ -313,7 +313,7 @@ namespace midevel
             // Shows the link grids for the given link type and loads the row's data. An empty
             // subAbout takes the type stored in the row; the combo handler passes the new choice
             // before the cell holds it.
-            ClikedRow = row;
+            ClickedRow = row;
             string subID = dgv_subject.Rows[row].Cells["subject_id"].Value.ToString();
             if (subAbout == "")
             {
@@ -551,12 +551,12 @@ namespace midevel
 
         /// <summary>
         /// A result of -1 (cancelled or failed save) or 2 (discarded, with the list already rebuilt
-        /// by ReshData) ends here. The tree selection has already moved at this point.
+        /// by RefreshList) ends here. The tree selection has already moved at this point.
         /// </summary>
         private void tv_project_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            int ibo = ShowNeedUpdate();
-            if (ibo == -1 || ibo == 2)
+            int answer = ShowNeedUpdate();
+            if (answer == -1 || answer == 2)
             {
                 return;
             }
@@ -572,15 +572,15 @@ namespace midevel
             // node the subject itself plus its direct children.
             if (level == 0)
             {
-                rwsList = dtSubJect.Select("1=1");
+                rwsList = dtSubject.Select("1=1");
             }
             else if (level == 1)
             {
-                rwsList = dtSubJect.Select("subject_type ='" + SqlText(key) + "'");
+                rwsList = dtSubject.Select("subject_type ='" + SqlText(key) + "'");
             }
             else
             {
-                rwsList = dtSubJect.Select("subject_parentid ='" + SqlText(key) + "' or subject_id ='" + SqlText(key) + "'");
+                rwsList = dtSubject.Select("subject_parentid ='" + SqlText(key) + "' or subject_id ='" + SqlText(key) + "'");
             }
 
             if (rwsList.Length != 0)
@@ -590,7 +590,7 @@ namespace midevel
             }
             else
             {
-                dtSubDetail = dtSubJect.Clone();
+                dtSubDetail = dtSubject.Clone();
             }
             FillData(dgv_subject, dtSubDetail, true);
             if (dtSubDetail.Rows.Count > 0)
@@ -782,16 +782,16 @@ namespace midevel
                 {
                     if (dgv_subject.RowCount > rowIndex + 1)
                     {
-                        ClikedRow = rowIndex;
+                        ClickedRow = rowIndex;
                     }
                     else
                     {
-                        ClikedRow = rowIndex - 1;
+                        ClickedRow = rowIndex - 1;
                     }
                     // This runs while the row is still present and clears the dirty flags. That is
                     // why NeedUpdateList is set only after the removal below; otherwise SaveData
                     // would see no pending list change.
-                    Subject_Selection(ClikedRow, "");
+                    Subject_Selection(ClickedRow, "");
                 }
 
                 DataGridViewRow row = dgv_subject.Rows[rowIndex];
@@ -812,9 +812,9 @@ namespace midevel
                     SaveData("del");
                 }
 
-                if (dgv_subject.RowCount > 0 && !dgv_subject.Rows[ClikedRow].Selected)
+                if (dgv_subject.RowCount > 0 && !dgv_subject.Rows[ClickedRow].Selected)
                 {
-                    dgv_subject.Rows[ClikedRow].Selected = true;
+                    dgv_subject.Rows[ClickedRow].Selected = true;
                 }
             }
             else
@@ -847,7 +847,7 @@ namespace midevel
                 }
                 else if (dlgs == DialogResult.No)
                 {
-                    ReshData();
+                    RefreshList();
                     return 2;
                 }
                 else if (dlgs == DialogResult.Cancel)
@@ -1103,7 +1103,7 @@ namespace midevel
                     IniBoolParm();
                     // Only the flat subject list is reloaded. The tree and the grid keep what they
                     // show until the tree selection changes or RefreshData runs.
-                    dtSubJect = MideVelDao.GetSubProjectList("%", ref err); //刷新科目列表
+                    dtSubject = MideVelDao.GetSubProjectList("%", ref err); //刷新科目列表
                     XlsSubjectColumns();
 
                     if (type == "del")
@@ -1179,7 +1179,7 @@ namespace midevel
             dgv_subject.ClearSelection();
             dgv_subject.CurrentCell = dgv_subject.Rows[dgv_subject.RowCount - 1].Cells[0];
             dgv_subject.Rows[dgv_subject.RowCount - 1].Selected = true;
-            ClikedRow = dtSubDetail.Rows.Count - 1;
+            ClickedRow = dtSubDetail.Rows.Count - 1;
             NeedUpdateList = true;
         }
         /// <summary>
@@ -1324,10 +1324,10 @@ namespace midevel
         /// <summary>
         /// 刷新列表
         /// </summary>
-        private void ReshData()
+        private void RefreshList()
         {
             // Rebuilds dtSubDetail from the last loaded list for the selected node, dropping
-            // unsaved grid edits. Below the type level only direct children are taken. ClikedRow
+            // unsaved grid edits. Below the type level only direct children are taken. ClickedRow
             // is kept while in range; otherwise the first row is shown.
             TreeNode tn = tv_subject.SelectedNode;
             if (tn == null)
@@ -1339,15 +1339,15 @@ namespace midevel
             DataRow[] rwsList = null;
             if (level == 0)
             {
-                rwsList = dtSubJect.Select("1=1");
+                rwsList = dtSubject.Select("1=1");
             }
             else if (level == 1)
             {
-                rwsList = dtSubJect.Select("subject_type ='" + SqlText(key) + "'");
+                rwsList = dtSubject.Select("subject_type ='" + SqlText(key) + "'");
             }
             else
             {
-                rwsList = dtSubJect.Select("subject_parentid ='" + SqlText(key) + "'");
+                rwsList = dtSubject.Select("subject_parentid ='" + SqlText(key) + "'");
             }
             if (rwsList.Length != 0)
             {
@@ -1355,18 +1355,18 @@ namespace midevel
             }
             else
             {
-                dtSubDetail = dtSubJect.Clone();
+                dtSubDetail = dtSubject.Clone();
             }
             FillData(dgv_subject, dtSubDetail, true);
             if (dtSubDetail.Rows.Count > 0)
             {
-                if (ClikedRow >= dtSubDetail.Rows.Count)
+                if (ClickedRow >= dtSubDetail.Rows.Count)
                 {
                     Subject_Selection(0, "");
                 }
                 else
                 {
-                    Subject_Selection(ClikedRow, "");
+                    Subject_Selection(ClickedRow, "");
                 }
             }
 
@@ -1833,9 +1833,9 @@ namespace midevel
             InitCombox();
             IniTreeView();
 
-            dtSubJect = MideVelDao.GetSubProjectList("%", ref err);
+            dtSubject = MideVelDao.GetSubProjectList("%", ref err);
             XlsSubjectColumns();
-            dtSubDetail = dtSubJect.Copy();
+            dtSubDetail = dtSubject.Copy();
             FillData(dgv_subject, dtSubDetail, true);
 
             if (dtSubDetail.Rows.Count > 0)
@@ -1845,15 +1845,15 @@ namespace midevel
         }
 
         /// <summary>
-        /// The ID of the subject whose items and links the grids show (row ClikedRow).
+        /// The ID of the subject whose items and links the grids show (row ClickedRow).
         /// </summary>
         private string ShownSubjectId()
         {
-            return ClikedRow >= 0 && ClikedRow < dgv_subject.RowCount ? SqlText(Convert.ToString(dgv_subject.Rows[ClikedRow].Cells["subject_id"].Value).Trim()) : "";
+            return ClickedRow >= 0 && ClickedRow < dgv_subject.RowCount ? SqlText(Convert.ToString(dgv_subject.Rows[ClickedRow].Cells["subject_id"].Value).Trim()) : "";
         }
 
         /// <summary>
-        /// Cuts dtSubJect down to the columns of this form under XLS; used at load and after each
+        /// Cuts dtSubject down to the columns of this form under XLS; used at load and after each
         /// reload of the subject list.
         /// </summary>
         private void XlsSubjectColumns()
@@ -1863,11 +1863,11 @@ namespace midevel
             if (MideVelParm.VsersionSet == "XLS" )
             {
                 string[] columns = new string[] { "subject_id", "subject_name", "subject_type", "subject_level", "subject_parentid", "subject_About" };
-                dtSubJect = dtSubJect.DefaultView.ToTable(false, columns);
-                for (int i = 0; i < dtSubJect.Rows.Count; i++)
+                dtSubject = dtSubject.DefaultView.ToTable(false, columns);
+                for (int i = 0; i < dtSubject.Rows.Count; i++)
                 {
                     //记录未修改状态
-                    dtSubJect.Rows[i].AcceptChanges();
+                    dtSubject.Rows[i].AcceptChanges();
                 }
             }
         }
