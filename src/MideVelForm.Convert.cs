@@ -192,9 +192,9 @@ namespace midevel
 					for (int j = 0; j < dt_export.Columns.Count; j++)
 					{
 						// numorder only drives the sort. It is never shown or summed.
-						if (!(dt_export.Columns[j].ColumnName.ToString() == "numorder"))
+						if (dt_export.Columns[j].ColumnName != "numorder")
 						{
-							if (dt_export.Columns[j].ColumnName.ToString() == "flow_no")
+							if (dt_export.Columns[j].ColumnName == "flow_no")
 							{
 								dgv_export.Rows[n].Cells[j].Value = (i + 1).ToString();
 								dt_export.Rows[i][j] = (i + 1).ToString();
@@ -202,11 +202,11 @@ namespace midevel
 							else
 							{
 								dgv_export.Rows[n].Cells[j].Value = dt_export.Rows[i][j].ToString();
-								if (dt_export.Columns[j].ColumnName.ToString() == "fdebit")
+								if (dt_export.Columns[j].ColumnName == "fdebit")
 								{
 									total_debitamt += Km_ConverHelper.StrToDecimal(dt_export.Rows[i][j]);
 								}
-								else if (dt_export.Columns[j].ColumnName.ToString() == "fcredit")
+								else if (dt_export.Columns[j].ColumnName == "fcredit")
 								{
 									total_creditamt += Km_ConverHelper.StrToDecimal(dt_export.Rows[i][j]);
 								}
@@ -306,45 +306,45 @@ namespace midevel
 				int columncount = dt.Columns.Count;
 				for (int i = 0; i < dt.Columns.Count; i++)
 				{
-					if (dt.Columns[i].ColumnName.ToString() == "flow_no")
+					if (dt.Columns[i].ColumnName == "flow_no")
 					{
 						dt.Columns[i].ColumnName = "序号";
 					}
-					else if (dt.Columns[i].ColumnName.ToString() == "fperiod")
+					else if (dt.Columns[i].ColumnName == "fperiod")
 					{
 						dt.Columns[i].ColumnName = "期间";
 					}
-					else if (dt.Columns[i].ColumnName.ToString() == "fgroup")
+					else if (dt.Columns[i].ColumnName == "fgroup")
 					{
 						dt.Columns[i].ColumnName = "字";
 					}
-					else if (dt.Columns[i].ColumnName.ToString() == "fnum")
+					else if (dt.Columns[i].ColumnName == "fnum")
 					{
 						dt.Columns[i].ColumnName = "号";
 					}
-					else if (dt.Columns[i].ColumnName.ToString() == "fexp")
+					else if (dt.Columns[i].ColumnName == "fexp")
 					{
 						dt.Columns[i].ColumnName = "摘要";
 					}
-					else if (dt.Columns[i].ColumnName.ToString() == "facctid")
+					else if (dt.Columns[i].ColumnName == "facctid")
 					{
 						dt.Columns[i].ColumnName = "科目";
 					}
-					else if (dt.Columns[i].ColumnName.ToString() == "fdebit")
+					else if (dt.Columns[i].ColumnName == "fdebit")
 					{
 						dt.Columns[i].ColumnName = "借方金额";
 					}
-					else if (dt.Columns[i].ColumnName.ToString() == "fcredit")
+					else if (dt.Columns[i].ColumnName == "fcredit")
 					{
 						dt.Columns[i].ColumnName = "贷方金额";
 					}
-					else if (dt.Columns[i].ColumnName.ToString() == "project_type")
+					else if (dt.Columns[i].ColumnName == "project_type")
 					{
 						dt.Columns[i].ColumnName = "核算项目";
 					}
-					else if (!"/序号/期间/字/号/摘要/科目/借方金额/贷方金额/核算项目/".Contains("/" + dt.Columns[i].ColumnName.ToString() + "/"))
+					else if (!"/序号/期间/字/号/摘要/科目/借方金额/贷方金额/核算项目/".Contains("/" + dt.Columns[i].ColumnName + "/"))
 					{
-						dt.Columns.Remove(dt.Columns[i].ColumnName.ToString());
+						dt.Columns.Remove(dt.Columns[i].ColumnName);
 						// Removing a column shifts the indexes, so the scan starts over. Columns
 						// already renamed match the Chinese list and are kept.
 						i = 0;
@@ -392,7 +392,7 @@ namespace midevel
 				{
 					string sheetdate = dt_saletmp.Rows[i]["sheet_date"].ToString();
 					// Blank dates, 小计 (subtotal) rows and rows without a branch are skipped.
-					if (!(sheetdate == "") && !sheetdate.Contains("小计") && !(dt_saletmp.Rows[i]["branch_no_s"].ToString().Trim() == ""))
+					if (sheetdate != "" && !sheetdate.Contains("小计") && dt_saletmp.Rows[i]["branch_no_s"].ToString().Trim() != "")
 					{
 						// The ItemSale key is "PS" + branch + yyyyMMdd from a "yyyy-MM-dd" date.
 						// For example, branch 01 on day 07 of month 05 of year YYYY gives
@@ -401,7 +401,7 @@ namespace midevel
 						// Only consecutive repeats are skipped. The same key appearing again after
 						// a different one produces another delete/insert pair, which leaves the
 						// same end state.
-						if (!(sheetnoold == sheetno))
+						if (sheetnoold != sheetno)
 						{
 							if (MideVelParm.VsersionSet == "XLS")
 							{
@@ -423,7 +423,7 @@ namespace midevel
 				for (int j = 0; j < dgv_detail.Rows.Count; j++)
 				{
 					sheetno = dgv_detail.Rows[j].Cells["sheetno"].Value.ToString();
-					if (!(sheetno == "") && !sheetno.Contains("小计") && !(sheetnoold == sheetno))
+					if (sheetno != "" && !sheetno.Contains("小计") && sheetnoold != sheetno)
 					{
 						if (MideVelParm.VsersionSet == "XLS")
 						{

@@ -77,11 +77,11 @@ namespace midevel
 						{
 							// Blank dates and rows whose date holds 小计 are subtotal or padding
 							// rows, so their categories are left out of the category filter.
-							if (!(Convert.ToString(this.dt_saletmp.Rows[i]["sheet_date"]) == "") && !Convert.ToString(this.dt_saletmp.Rows[i]["sheet_date"]).Contains("小计"))
+							if (Convert.ToString(this.dt_saletmp.Rows[i]["sheet_date"]) != "" && !Convert.ToString(this.dt_saletmp.Rows[i]["sheet_date"]).Contains("小计"))
 							{
 								for (int j = 0; j < this.dt_saletmp.Columns.Count; j++)
 								{
-									if (this.dt_saletmp.Columns[j].ColumnName.ToString() == "item_clsno_s" && Convert.ToString(this.dt_saletmp.Rows[i][j]) != "")
+									if (this.dt_saletmp.Columns[j].ColumnName == "item_clsno_s" && Convert.ToString(this.dt_saletmp.Rows[i][j]) != "")
 									{
 										clsBuilder.Append("'" + Convert.ToString(this.dt_saletmp.Rows[i][j]) + "',");
 									}
@@ -183,7 +183,7 @@ namespace midevel
 								// A blank subject_about skips the subject. S (smrate) subjects run
 								// only when the sheet type is a substring of ITEMSALE, case
 								// ignored. For example "sale" matches and "xs" does not.
-								if (!(subjectAbout == "") && (!(subjectAbout == "S") || "ItemSale".ToUpper().Contains(sheetType.ToUpper())))
+								if (subjectAbout != "" && (subjectAbout != "S" || "ItemSale".ToUpper().Contains(sheetType.ToUpper())))
 								{
 									DataTable filterConfig;
 									DataRow[] selectedRows;
@@ -586,7 +586,7 @@ namespace midevel
 																}
 																else
 																{
-																	if (!(protypeName == "部门"))
+																	if (protypeName != "部门")
 																	{
 																		continue;
 																	}
