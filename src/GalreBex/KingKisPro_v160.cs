@@ -31,7 +31,7 @@ namespace midevel.GalreBex
 		public void Interface_File_Kd160(DataTable dt)
 		{
 			//序号
-			Int32 num = 0;
+			Int32 serialNo = 0;
 			//科目代码，科目名称
 			string Code="", Name = "";
 
@@ -159,7 +159,7 @@ namespace midevel.GalreBex
 				{
 					// Serial numbers start at 1 and run across the whole file, not per voucher, so
 					// the caption row has none.
-					num++;
+					serialNo++;
 					DataRow dr = dt.Rows[i];
 
 					DataRow rows = MaxVoucherNumDt.NewRow();
@@ -220,7 +220,7 @@ namespace midevel.GalreBex
 					rows["ftransdate"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 					rows["ftrans"] = "";
 					rows["fattchment"] = 0;  //附件数
-					rows["fserialno"] = num;
+					rows["fserialno"] = serialNo;
 					rows["funitname"] = "";
 					rows["fparameter"] = "";
 

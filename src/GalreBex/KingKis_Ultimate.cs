@@ -34,7 +34,7 @@ namespace midevel.GalreBex
 			string sclsid = "";
 			string sclsname = "";
 			string item = "";
-			string fnum = "", code, name, num = "";
+			string fnum = "", code, name, lastfnum = "";
 			int ID = 0;
 			decimal famount = 0;
 
@@ -167,16 +167,16 @@ namespace midevel.GalreBex
 				// Entry IDs restart at 0 whenever the voucher number changes, so lines of one
 				// voucher must sit next to each other in the grid. For fnum 5,5,7 the IDs are
 				// 0,1,0.
-				if (num == "" || num != fnum)
+				if (lastfnum == "" || lastfnum != fnum)
 				{
 					ID = 0;
 				}
-				else if (num != "" && num == fnum)
+				else if (lastfnum != "" && lastfnum == fnum)
 				{
 					ID++;
 				}
 
-				num = fnum;
+				lastfnum = fnum;
 				rows["FEntryID"] = ID;
 				item = "";
 

@@ -204,7 +204,7 @@ namespace midevel.GalreBex
             DataTable table = new DataTable();
             //创建table
             //继承table的字段结构
-            int flag = 0;
+            int col = 0;
             for (int i = 0; i < dgv.Columns.Count; i++)
             {
                 if (dgv.Columns[i].Name != "flow_no" && dgv.Columns[i].Name != "project_type")
@@ -224,7 +224,7 @@ namespace midevel.GalreBex
                     continue;
                 }
                 DataRow ret = table.NewRow();
-                flag = 0;
+                col = 0;
 
                 for (int j = 0; j < dgv.Columns.Count; j++)
                 {
@@ -232,8 +232,8 @@ namespace midevel.GalreBex
                     {
                         // Values are placed by position, skipping the same two columns left out of
                         // the table above.
-                        ret[flag] = Convert.ToString(dgv.Rows[i].Cells[j].Value);
-                        flag++;
+                        ret[col] = Convert.ToString(dgv.Rows[i].Cells[j].Value);
+                        col++;
                     }
                 }
                 table.Rows.Add(ret);
@@ -402,8 +402,7 @@ namespace midevel.GalreBex
         {
             int columns = 0;
 
-            int flag = dgv.Columns.Count;
-            for (int i = 0, j = flag; i < j; i++)
+            for (int i = 0, j = dgv.Columns.Count; i < j; i++)
             {
                 // A column is kept only if its name appears after the first '|' of this list.
                 // IndexOf also matches partial names, so a name that is part of one in the list is

@@ -311,12 +311,12 @@ namespace midevel.GalreBex
                     return false;
                 }
                 MideVelLog.WriteLog("凭证日期[" + MideVelParm.VoucherDate + "]凭证字符串：" + p);
-                string result2 = client.BatchSave("GL_VOUCHER", p);
-                MideVelLog.WriteLog("上传凭证响应结果：" + result2);
+                string saveResult = client.BatchSave("GL_VOUCHER", p);
+                MideVelLog.WriteLog("上传凭证响应结果：" + saveResult);
 
                 // Whether the upload succeeded is decided by MideVelErrorForm from the response.
                 // Its dialog is shown only on failure and is disposed in both cases.
-                MideVelErrorForm fr = new MideVelErrorForm(result2, p);
+                MideVelErrorForm fr = new MideVelErrorForm(saveResult, p);
                 rtn = fr.Sucess;
                 if (!rtn)
                 {
