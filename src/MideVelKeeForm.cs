@@ -59,9 +59,9 @@ namespace midevel
 			}
 			else
 			{
-				int num = 0;
+				int loginResult = 0;
 				// A port that is not a number, an unreachable server or a reply that is not JSON
-				// leaves num at 0, which reports a failed login below.
+				// leaves loginResult at 0, which reports a failed login below.
 				try
 				{
 				// Only this exact interface-type text selects the ApiClient path; any other value,
@@ -79,16 +79,16 @@ namespace midevel
 					};
 					// The reply must be JSON with a LoginResultType field; below, only the value 1
 					// counts as a successful login.
-					num = JObject.Parse(apiClient.Execute<string>("Kingdee.BOS.WebApi.ServicesStub.AuthService.ValidateUser", parameter))["LoginResultType"].Value<int>();
+					loginResult = JObject.Parse(apiClient.Execute<string>("Kingdee.BOS.WebApi.ServicesStub.AuthService.ValidateUser", parameter))["LoginResultType"].Value<int>();
 				}
 				else
 				{
 					MideVelLog.WriteLog("初始化K3Cloud对象。。", "", null);
 					K3CloudApiClient k3CloudApiClient = new K3CloudApiClient(this.textBox_url.Text.Trim());
 					MideVelLog.WriteLog("创建K3Cloud对象成功！", "", null);
-					string text = k3CloudApiClient.ValidateLogin(this.textBox_date.Text.Trim(), this.textBox_user.Text.Trim(), this.textBox_pwd.Text.Trim(), Convert.ToInt32(this.textBox_port.Text.Trim()));
-					MideVelLog.WriteLog("登录返回值:" + text.ToString(), "", null);
-					num = JObject.Parse(text)["LoginResultType"].Value<int>();
+					string reply = k3CloudApiClient.ValidateLogin(this.textBox_date.Text.Trim(), this.textBox_user.Text.Trim(), this.textBox_pwd.Text.Trim(), Convert.ToInt32(this.textBox_port.Text.Trim()));
+					MideVelLog.WriteLog("登录返回值:" + reply, "", null);
+					loginResult = JObject.Parse(reply)["LoginResultType"].Value<int>();
 				}
 				}
 				catch (Exception ex)
@@ -97,7 +97,7 @@ namespace midevel
 				}
 				// On failure the settings, the INI file and the form stay as they were, so the
 				// user can correct the fields and retry.
-				if (num != 1)
+				if (loginResult != 1)
 				{
 					MessageBox.Show("验证登录失败，请核对参数！", "提示信息");
 				}

@@ -16,16 +16,16 @@ namespace midevel
 			{
 				MideVelParm.FileDir = Environment.CurrentDirectory;
 			}
-			string text = MideVelParm.FileDir + "\\Finance_Log";
+			string logDir = MideVelParm.FileDir + "\\Finance_Log";
 			try
 			{
-				MideVelLog.DeleteFiles(text);
-				DirectoryInfo directoryInfo = Directory.CreateDirectory(text);
+				MideVelLog.DeleteFiles(logDir);
+				DirectoryInfo directoryInfo = Directory.CreateDirectory(logDir);
 				if (!directoryInfo.Exists)
 				{
 					directoryInfo.Create();
 				}
-				StreamWriter streamWriter = new StreamWriter(text + string.Format("\\财务接口{0}.log", DateTime.Now.ToString("yyyyMMdd")), true, Encoding.GetEncoding("gb2312"));
+				StreamWriter streamWriter = new StreamWriter(logDir + string.Format("\\财务接口{0}.log", DateTime.Now.ToString("yyyyMMdd")), true, Encoding.GetEncoding("gb2312"));
 				str = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff   ") + str + errorMethod;
 				streamWriter.WriteLine(str);
 				streamWriter.Flush();
