@@ -1234,7 +1234,7 @@ namespace midevel
         }
         private void dgv_subject_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
-            if (dgv_subject.CurrentCell.OwningColumn.Name.ToString().ToLower() == "subject_about" && dgv_subject.CurrentCell.RowIndex != -1)
+            if (dgv_subject.CurrentCell.OwningColumn.Name.ToLower() == "subject_about" && dgv_subject.CurrentCell.RowIndex != -1)
             {
                 ComboBox cBox = e.Control as ComboBox;
                 if (cBox != null)
