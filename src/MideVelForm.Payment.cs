@@ -510,7 +510,7 @@ namespace midevel
                                     }
                                     voucherRow["ffcyamt"] = Km_ConverHelper.StrToDouble(strAmount).ToString("0.00");
 
-                                    int examount = 0;
+                                    int slot = 0;
                                     if (dt_SheetAccountValue != null && dt_SheetAccountValue.Rows.Count > 0)
                                     {
                                         string obj_no = "";
@@ -601,30 +601,30 @@ namespace midevel
                                                 switch (protype_name)
                                                 {
                                                     case "客户":
-                                                        examount = 6;
+                                                        slot = 6;
                                                         break;
                                                     case "供应商":
-                                                        examount = 4;
+                                                        slot = 4;
                                                         break;
                                                     case "仓库":
-                                                        examount = 11;
+                                                        slot = 11;
                                                         break;
                                                     case "类别":
-                                                        examount = 12;
+                                                        slot = 12;
                                                         break;
                                                     case "部门":
-                                                        examount = 5;
+                                                        slot = 5;
                                                         break;
                                                 }
-                                                voucherRow["fclsname" + examount.ToString()] = protype_voucher;
-                                                voucherRow["fobjid" + examount.ToString()] = projectid;
-                                                voucherRow["fobjname" + examount.ToString()] = obj_name;
+                                                voucherRow["fclsname" + slot.ToString()] = protype_voucher;
+                                                voucherRow["fobjid" + slot.ToString()] = projectid;
+                                                voucherRow["fobjname" + slot.ToString()] = obj_name;
                                                 // Kingdee cloud uses fixed slots (customer 6,
                                                 // supplier 4, warehouse 11, class 12, department 5).
                                                 // Setting 15 makes the summary loop below scan slots
                                                 // 1 to 15, which covers every one of these fixed
                                                 // slots.
-                                                examount = 15;
+                                                slot = 15;
                                             }
                                             else
                                             {
@@ -632,12 +632,12 @@ namespace midevel
                                                 // slots 1, 2, 3 and so on, in the order of
                                                 // dt_SheetAccountValue. A slot is written only if
                                                 // the export table has a matching fobjid column.
-                                                examount++;
-                                                if (dt_export.Columns.Contains("fobjid" + examount.ToString()))
+                                                slot++;
+                                                if (dt_export.Columns.Contains("fobjid" + slot.ToString()))
                                                 {
-                                                    voucherRow["fclsname" + examount.ToString()] = protype_voucher;
-                                                    voucherRow["fobjid" + examount.ToString()] = projectid;
-                                                    voucherRow["fobjname" + examount.ToString()] = obj_name;
+                                                    voucherRow["fclsname" + slot.ToString()] = protype_voucher;
+                                                    voucherRow["fobjid" + slot.ToString()] = projectid;
+                                                    voucherRow["fobjname" + slot.ToString()] = obj_name;
                                                 }
                                             }
                                         }
@@ -646,11 +646,11 @@ namespace midevel
                                     if (dt_SheetAccountValue.Rows.Count > 0)
                                     {
                                         StringBuilder strfzx = new StringBuilder();
-                                        // examount is the highest slot used. The loop builds a
+                                        // slot is the highest slot used. The loop builds a
                                         // text such as "[class-id-name][class-id-name]" from every
                                         // filled slot, and this text is later used as the merge
                                         // key.
-                                        for (int f = 1; f <= examount; f++)
+                                        for (int f = 1; f <= slot; f++)
                                         {
                                             if (dt_export.Columns.Contains("fobjid" + f.ToString()) && voucherRow["fobjid" + f.ToString()] != null &&
                                                 voucherRow["fobjid" + f.ToString()].ToString() != "")
