@@ -576,10 +576,10 @@ namespace midevel
                                                 projectid = drSheets[j]["department"].ToString();
                                                 // A department without a project mapping gets no
                                                 // analysis item on this line.
-                                                DataRow[] dr7 = dt_jxc_project.Select("project_id ='" + projectid + "' AND project_type ='"
+                                                DataRow[] projectRows = dt_jxc_project.Select("project_id ='" + projectid + "' AND project_type ='"
                                                     + protype_id + "' ");
-                                                if (dr7.Length == 0) continue;
-                                                obj_name = dr7[0]["jxc_name"].ToString();
+                                                if (projectRows.Length == 0) continue;
+                                                obj_name = projectRows[0]["jxc_name"].ToString();
                                             }
                                             else
                                             {
@@ -591,10 +591,10 @@ namespace midevel
                                                 // Other analysis items need a project row whose id,
                                                 // name and type all match. Otherwise the item is
                                                 // left out.
-                                                DataRow[] dr7 = dt_jxc_project.Select("jxc_id ='" + obj_no + "' AND jxc_name ='"
+                                                DataRow[] projectRows = dt_jxc_project.Select("jxc_id ='" + obj_no + "' AND jxc_name ='"
                                                     + obj_name + "'AND project_type ='" + protype_id + "' ");
-                                                if (dr7.Length == 0) continue;
-                                                projectid = dr7[0]["project_id"].ToString();
+                                                if (projectRows.Length == 0) continue;
+                                                projectid = projectRows[0]["project_id"].ToString();
                                             }
                                             if (MideVelParm.InterfaceType == "金蝶云星空" || MideVelParm.InterfaceType == "金蝶K3Cloud")
                                             {
