@@ -38,14 +38,14 @@ namespace midevel.GalreBex
             // These grid column names are read by name during export (facctid, fnum, fdate,
             // fgroup, fexp, fclsname1-3, fobjid1-3, fobjname1-3, fdebit, fcredit). Renaming any of
             // them breaks the lookups in WriteExcel_K3Cloud.
-            string[] colsajj = {"fdate","ftransdate","fperiod","fgroup","fnum","fentryid","fexp",
+            string[] dgvString = {"fdate","ftransdate","fperiod","fgroup","fnum","fentryid","fexp",
                                    "facctid","fclsname1","fobjid1","fobjname1","fclsname2","fobjid2","fobjname2","fclsname3","fobjid3","fobjname3","fclsname4","fobjid4","fobjname4",
                                    "fclsname5","fobjid5","fobjname5","fclsname6","fobjid6","fobjname6","fclsname7","fobjid7","fobjname7","fclsname8","fobjid8","fobjname8","fclsname9",
                                    "fobjid9","fobjname9","fclsname10","fobjid10","fobjname10","fclsname11","fobjid11","fobjname11","fclsname12","fobjid12","fobjname12","fclsname13",
                                    "fobjid13","fobjname13","fclsname14","fobjid14","fobjname14","fclsname15","fobjid15","fobjname15","ftransid","fcyid","fexchrate","fdc","ffcyamt",
                                    "fqty","fprice","fdebit","fcredit","fsettlcode","fsettleno","fprepare","fpay","fcash","fposter","fchecker","fattchment","fposted","fmodule","fdeleted",
                                    "fserialno","funitname","freference","fcashflow","fhandler","fexrttype"};
-            CreateDGVColumn(ref dgv,colsajj);
+            CreateDGVColumn(ref dgv,dgvString);
             return false;
         }
         #region 生成K3Cloud凭证接口文件

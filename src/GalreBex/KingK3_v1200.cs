@@ -46,7 +46,7 @@ namespace midevel.GalreBex
         public override bool CreateGridView(ref DataGridView dgv)
         {
             // This column list must mirror columnTypes in Export, one for one, including the order.
-            string[] colsajj = {
+            string[] dgvString = {
                                 "fdate","ftransdate","fperiod","fgroup","fnum","fentryid","fexp","facctid","fclsname1","fobjid1",
                                 "fobjname1","fclsname2","fobjid2","fobjname2","fclsname3","fobjid3","fobjname3","fclsname4","fobjid4","fobjname4",
                                 "fclsname5","fobjid5","fobjname5","fclsname6","fobjid6","fobjname6","fclsname7","fobjid7","fobjname7","fclsname8",
@@ -56,7 +56,7 @@ namespace midevel.GalreBex
                                };
             // The grid gets exactly these columns, which are later read back by GetDgvToTable for
             // export.
-            CreateDGVColumn(ref dgv, colsajj);
+            CreateDGVColumn(ref dgv, dgvString);
             return false;
         }
     }
