@@ -378,7 +378,7 @@ namespace midevel
             }
             rootNode.Text="商品类别";
             tv_itemcls.Nodes.Add(rootNode);
-            // With no source rows, tbCt stays null and the tree shows only the root node.
+            // With no source rows, tbCls stays null and the tree shows only the root node.
             var toplevelRows = tbCls == null ? new DataRow[0] : tbCls.Select("parent_cls=''");
             foreach (DataRow item in toplevelRows)
             {
